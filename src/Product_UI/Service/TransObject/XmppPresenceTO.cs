@@ -1,0 +1,31 @@
+using System;
+
+namespace GroupOffice.Service.TransObject
+{
+    public class XmppPresenceTO
+    {
+        public String UserSeq
+        {
+            get;
+            set;
+        }
+
+        public String DeviceResource
+        {
+            get;
+            set;
+        }
+
+        public XmppDeviceType Device
+        {
+            get;
+            set;
+        }
+
+        public XmppPresenceType Status
+        {
+            get;
+            set;
+        }
+    }
+}
