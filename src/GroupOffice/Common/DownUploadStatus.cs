@@ -1,0 +1,7 @@
+namespace GroupOffice.Common
+{
+    public enum DownUploadStatus
+    {
+        Start, Doing, Finish
+    }
+}

@@ -1,0 +1,7 @@
+namespace GroupOffice.Define
+{
+    public enum FileType
+    {
+        etc, doc, hwp, pdf, ppt, txt, xls, movie, music, photo
+    }
+}

@@ -1,0 +1,7 @@
+namespace GroupOffice.Define
+{
+    public enum MsgBoxButtonType
+    {
+        OK, YESNO, RETRYDEL
+    }
+}

@@ -1,0 +1,7 @@
+namespace GroupOffice.Define
+{
+    public enum SendMessageStatus
+    {
+        Sending, Success, Fail
+    }
+}

@@ -1,0 +1,7 @@
+namespace GroupOffice.Service.TransObject
+{
+    public enum XmppDeviceType
+    {
+        All, PC, Mobile, Web
+    }
+}

@@ -1,0 +1,7 @@
+namespace GroupOffice.Service.TransObject
+{
+    public enum XmppPresenceType
+    {
+        Offline, Online, Away
+    }
+}

@@ -1,0 +1,11 @@
+// Stand-in for the agsXMPP client library (DESIGN 4): agsXMPP.XmppConnectionState (the subset this stand-in passes through).
+namespace agsXMPP
+{
+    public enum XmppConnectionState
+    {
+        Disconnected,
+        Connecting,
+        Authenticating,
+        SessionStarted
+    }
+}

@@ -1,0 +1,7 @@
+// Stand-in for the agsXMPP client library (DESIGN 4): the handler delegates of XmppClientConnection's stanza events.
+namespace agsXMPP.protocol.client
+{
+    public delegate void PresenceHandler(object sender, Presence pres);
+
+    public delegate void MessageHandler(object sender, Message msg);
+}

@@ -1,0 +1,12 @@
+// Stand-in for the agsXMPP client library (DESIGN 4): agsXMPP.protocol.client.MessageType (values as in agsXMPP).
+namespace agsXMPP.protocol.client
+{
+    public enum MessageType
+    {
+        normal = -1,
+        error,
+        chat,
+        groupchat,
+        headline
+    }
+}

@@ -1,0 +1,8 @@
+// Stand-in for the agsXMPP client library (DESIGN 4): ChatMessageDispatcher imports agsXMPP.protocol.iq.disco but uses
+// no type from it; this empty placeholder only makes that namespace exist.
+namespace agsXMPP.protocol.iq.disco
+{
+    public class DiscoInfo
+    {
+    }
+}
