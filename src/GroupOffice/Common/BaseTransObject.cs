@@ -29,10 +29,16 @@ namespace GroupOffice.Common
             }
         }
 
+        /// <summary>
+        /// 응답 stream 을 읽고 닫는다 (연결을 돌려준다)
+        /// </summary>
         public static T DeserializeJson<T>(Stream stream)
         {
-            DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(T));
-            return (T)serializer.ReadObject(stream);
+            using (stream)
+            {
+                DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(T));
+                return (T)serializer.ReadObject(stream);
+            }
         }
 
         public override string ToString()
