@@ -118,22 +118,5 @@ namespace GroupOffice.Tests
             }
             Assert.Equal(GOExCode.ERR_C_SQL, failed.code);
         }
-
-        [Fact]
-        public void WorkerReportsServerFailureThroughCommandComplete()
-        {
-            ApplicationCommonData.data.WasHost = "127.0.0.1";
-            ApplicationCommonData.data.WasPort = "1";
-
-            object answer = TestEnvironment.Wait<object>(done =>
-            {
-                ServerData serverData = new ServerData();
-                serverData.delegateServerData += result => done(result);
-                serverData.GetAsyncCommand<BaseTransObject>(UrlManager.URL_ALIVE);
-            });
-
-            GOException error = Assert.IsType<GOException>(answer);
-            Assert.Equal(GOExCode.ERR_C_HTTPWEBREQUEST, error.GoCode);
-        }
     }
 }

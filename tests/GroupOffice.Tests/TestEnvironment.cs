@@ -2,6 +2,9 @@ using System;
 using System.IO;
 using System.Threading;
 using GroupOffice.Common;
+using GroupOffice.Common.Server;
+using GroupOffice.Login.TransObject;
+using GroupOfficeServer;
 using Xunit;
 
 namespace GroupOffice.Tests
@@ -26,6 +29,29 @@ namespace GroupOffice.Tests
             Environment.SetEnvironmentVariable("APPDATA", DataHome);
             // completions of BackgroundWorker go to the thread pool, where a test can wait for them
             SynchronizationContext.SetSynchronizationContext(null);
+        }
+
+        /// <summary>
+        /// The server stand-in on a free loopback port; the program pointed at it with a fresh session store.
+        /// </summary>
+        public static StandInServer StartServer()
+        {
+            StandInServer server = new StandInServer();
+            server.Start("127.0.0.1", 0);
+            ApplicationCommonData.data.CookieContainer = new System.Net.CookieContainer();
+            ApplicationCommonData.data.WasHost = "127.0.0.1";
+            ApplicationCommonData.data.WasPort = server.Port.ToString();
+            ApplicationConfigData.GetConfig().SetHost("127.0.0.1");
+            return server;
+        }
+
+        /// <summary>
+        /// Signs in as LoginWorker.LoginToServer does (ServerData POST of a LoginReqTO as JSON).
+        /// </summary>
+        public static LoginTO Login(string id, string password)
+        {
+            LoginReqTO request = new LoginReqTO() { username = id, password = password, IsQueryString = false };
+            return new ServerData().PostSyncCommand<LoginTO>(UrlManager.GetServerContext() + UrlManager.URL_LOGIN, request);
         }
 
         public static T Wait<T>(Action<Action<T>> start) where T : class

@@ -51,6 +51,10 @@ namespace GroupOffice.Common
         public string GetUserID() { return mConfigXml.GetUserID(); }
         public void SetUserID(string userId) { mConfigXml.SetUserID(userId); }
         public string GetPassword() { return mConfigXml.GetPassword(); }
+        /// <summary>
+        /// 재로그인 (ReloginService) 에 쓰는 비밀번호
+        /// </summary>
+        public void SetPassword(string password) { mConfigXml.SetPassword(password); }
         public bool GetSavePass() { return ToFlag(mConfigXml.GetSavePass()); }
         public void SetSavePass(bool value) { mConfigXml.SetSavePass(FromFlag(value)); }
         public bool GetAutoLoginFlag() { return ToFlag(mConfigXml.GetAutoLogin()); }
