@@ -2,7 +2,7 @@
 // Line protocol of /work/notes/decisions.md, one XML element per '\n'-terminated UTF-8 line:
 //   <- <auth user="USERSEQ" domain="XMPPDOMAIN" resource="RESOURCE" password="TOKEN"/>
 //      TOKEN must equal GroupOffice.Service.EncryptRule.encryptChatRule(USERSEQ) (the program's own EncryptRule.cs,
-//      linked into this project)
+//      linked into this project), and USERSEQ must be known (IsKnownUser, when set)
 //   -> <success/> (then the current presences of the other connections)  or  <failure reason="..."/> (then closes)
 //   <- <presence type=".."><show>..</show><status>..</status></presence>: kept as the connection's last presence and
 //      relayed, with from="user@domain/resource" filled in, to every other connection
@@ -68,6 +68,9 @@ namespace GroupOfficeServer
         public event Action<ChatConnectionInfo> ConnectionOpened;
         /// <summary>Raised after an authenticated connection ended (and its unavailable was relayed).</summary>
         public event Action<ChatConnectionInfo> ConnectionClosed;
+
+        /// <summary>When set, a user seq it answers false for is refused (the server knows its accounts).</summary>
+        public Func<string, bool> IsKnownUser { get; set; }
 
         public string Host { get; private set; }
         public int Port { get; private set; }
@@ -193,7 +196,9 @@ namespace GroupOfficeServer
                 conn.Domain = Attr(auth, "domain") ?? "";
                 conn.Resource = Attr(auth, "resource") ?? "";
                 string password = Attr(auth, "password") ?? "";
-                if (conn.User.Length == 0 || password != EncryptRule.encryptChatRule(conn.User))
+                Func<string, bool> known = IsKnownUser;
+                if (conn.User.Length == 0 || password != EncryptRule.encryptChatRule(conn.User)
+                    || (known != null && !known(conn.User)))
                 {
                     conn.Send(ToLine(new XElement("failure", new XAttribute("reason", "not-authorized"))));
                     return;

@@ -34,8 +34,10 @@ namespace GroupOfficeServer
         public State State { get; private set; }
         public string Host { get; private set; }
         public int Port { get; private set; }
-        /// <summary>The chat port given at start (0: none); the login answer's xmppHost is "Host:ChatPortNumber".</summary>
+        /// <summary>The chat port given at start (0: a free one, then the one it got); the login answer's xmppHost is "Host:ChatPortNumber".</summary>
         public int ChatPortNumber { get; set; }
+        /// <summary>The chat port (ChatPort.cs), started and stopped with the server.</summary>
+        public ChatPort Chat { get; private set; }
         public string BaseUrl { get { return "http://" + Host + ":" + Port; } }
 
         /// <param name="seedPath">the data file; default: seed.json beside this assembly</param>
@@ -70,15 +72,17 @@ namespace GroupOfficeServer
             loop = new Thread(Listen) { IsBackground = true, Name = "GroupOfficeServer" };
             loop.Start();
 
-            // ---- CHAT PORT: start it here, next to the HTTP listener (ChatPort.cs), and keep the port it got in
-            //      ChatPortNumber (the login answer's xmppHost is Host:ChatPortNumber), e.g.
-            //      Chat = new ChatPort(); Chat.Start(Host, ChatPortNumber); ChatPortNumber = Chat.Port;
-            //      Handlers that push (PushToUser) run under lock(State).
+            // The chat port, next to the HTTP listener; the login answer's xmppHost is Host:ChatPortNumber.
+            // Handlers that push (PushToUser) run under lock(State).
+            Chat = new ChatPort();
+            Chat.IsKnownUser = seq => { lock (State) return State.UserById(seq) != null; };
+            Chat.Start(Host, ChatPortNumber);
+            ChatPortNumber = Chat.Port;
         }
 
         public void Stop()
         {
-            // ---- CHAT PORT: stop it here (Chat.Stop()).
+            if (Chat != null) Chat.Stop();
             if (listener == null) return;
             listener.Close();
             listener = null;

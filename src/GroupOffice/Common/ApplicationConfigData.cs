@@ -57,6 +57,7 @@ namespace GroupOffice.Common
         public void SetAutoLoginFlag(bool value) { mConfigXml.SetAutoLogin(FromFlag(value)); }
         public bool GetAutoExecuteFlag() { return ToFlag(mConfigXml.GetAutoExecute()); }
         public void SetAutoExecuteFlag(bool value) { mConfigXml.SetAutoExecute(FromFlag(value)); }
+        public string GetXmppPort() { return mConfigXml.GetXmppPort(); }
         #endregion
 
         #region 알림

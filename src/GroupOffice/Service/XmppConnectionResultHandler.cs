@@ -1,0 +1,4 @@
+namespace GroupOffice.Service
+{
+    public delegate void XmppConnectionResultHandler(XmppConnectionResult result);
+}
