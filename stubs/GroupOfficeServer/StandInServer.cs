@@ -46,6 +46,7 @@ namespace GroupOfficeServer
             State = State.Load(seedPath ?? Path.Combine(Path.GetDirectoryName(typeof(StandInServer).Assembly.Location), "seed.json"));
             RegisterSessionRoutes();       // issue 3: login, alive, token login, logout, user session, files
             RegisterOrganizationRoutes();  // issue 4: departments, users, relations, domain codes, favorites, configs
+            RegisterLoginRoutes();         // issue 6: OTP, certificate, SSO, version, link menu, mobile and chat config
         }
 
         /// <summary>Adds a path. open: answered without a session (login and the like).</summary>

@@ -25,6 +25,8 @@ namespace GroupOfficeServer
         public List<DomainCode> DomainCodes { get; set; }
         /// <summary>Favorite user ids, keyed by the repId of the person who keeps them.</summary>
         public Dictionary<string, List<string>> Favorites { get; set; }
+        /// <summary>The messenger version the version check answers.</summary>
+        public string MessengerVersion { get; set; }
 
         // ---- run time ----
         [ScriptIgnore] public Dictionary<string, Session> Sessions = new Dictionary<string, Session>();
@@ -159,6 +161,14 @@ namespace GroupOfficeServer
         public List<string> visibleProfileItems { get; set; }
         /// <summary>Member order columns (positionCode, gradeCode, titleCode, empCode); none: no order config.</summary>
         public List<string> memberOrder { get; set; }
+        // configuration the program reads after sign-in (issue 6)
+        public List<Link> links { get; set; }
+        public bool noteService { get; set; }
+        public bool usePubsubCircle { get; set; }
+        public bool conference { get; set; }
+        /// <summary>Largest chat attachment in MB; 0: no limit.</summary>
+        public int maxAttachSize { get; set; }
+        public string excludeExtension { get; set; }
         [ScriptIgnore] public DateTime RelationStamp;
     }
 
@@ -189,6 +199,12 @@ namespace GroupOfficeServer
         /// <summary>Login answers this certType ("normal", "regist", "expireRegist"); the session waits for the certificate step.</summary>
         public string certType { get; set; }
         public bool serviceAdmin { get; set; }
+        /// <summary>The OTP number the OTP step accepts, the certificate serial the certificate step accepts, the SSO key.</summary>
+        public string otpCode { get; set; }
+        public string certSn { get; set; }
+        public string ssoKey { get; set; }
+        /// <summary>Has the mobile app (answers in the APNS users list).</summary>
+        public bool mobileApp { get; set; }
         public string locale { get; set; }
         public string name { get; set; }
         public string email { get; set; }

@@ -1,4 +1,5 @@
 using System.Net;
+using GroupOffice.Main.Model;
 
 namespace GroupOffice.Common
 {
@@ -30,6 +31,7 @@ namespace GroupOffice.Common
         public HttpsScope HttpsScope { get; set; }
 
         public string RepUserLoginId { get; set; }
+        public LinkMenuModel LegacyLinkMenu { get; set; }
 
         public CompanyInfo CurruntCompany { get; set; }
         public GroupCompanyInfo GroupCompany { get; set; }

@@ -1,0 +1,10 @@
+using System.Runtime.Serialization;
+using GroupOffice.Common;
+
+namespace GroupOffice.Login.TransObject
+{
+    [System.Serializable, DataContract]
+    public class OTPLoginTO : BaseTransObject
+    {
+    }
+}
