@@ -47,6 +47,7 @@ namespace GroupOfficeServer
             RegisterSessionRoutes();       // issue 3: login, alive, token login, logout, user session, files
             RegisterOrganizationRoutes();  // issue 4: departments, users, relations, domain codes, favorites, configs
             RegisterLoginRoutes();         // issue 6: OTP, certificate, SSO, version, link menu, mobile and chat config
+            RegisterNoteRoutes();          // issue 14: unread note count
         }
 
         /// <summary>Adds a path. open: answered without a session (login and the like).</summary>

@@ -206,6 +206,8 @@ namespace GroupOfficeServer
         /// <summary>Has the mobile app (answers in the APNS users list).</summary>
         public bool mobileApp { get; set; }
         public string locale { get; set; }
+        /// <summary>Unread notes in the note folder (the unread note count answers it).</summary>
+        public int noteUnread { get; set; }
         public string name { get; set; }
         public string email { get; set; }
         public string position { get; set; }

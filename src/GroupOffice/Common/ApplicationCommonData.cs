@@ -20,6 +20,7 @@ namespace GroupOffice.Common
             Xmpp = new XmppInfo();
             functionPolicy = new FunctionPolicy();
             StartArgument = new StartArgumentInfo();
+            NoteProcessManager = new NoteProcessManagerInfo();
         }
 
         public CookieContainer CookieContainer { get; set; }
@@ -39,5 +40,6 @@ namespace GroupOffice.Common
         public XmppInfo Xmpp { get; set; }
         public FunctionPolicy functionPolicy { get; set; }
         public StartArgumentInfo StartArgument { get; set; }
+        public NoteProcessManagerInfo NoteProcessManager { get; set; }
     }
 }
