@@ -19,6 +19,9 @@ namespace GroupOffice.Common
             Xmpp = new XmppInfo();
             functionPolicy = new FunctionPolicy();
             StartArgument = new StartArgumentInfo();
+            ConnectIconMap = new ConnectIconMapInfo();
+            UserImageReqManager = new DownloadRequestManager();
+            MetaUrlReqManager = new DownloadRequestManager();
         }
 
         public CookieContainer CookieContainer { get; set; }
@@ -37,5 +40,15 @@ namespace GroupOffice.Common
         public XmppInfo Xmpp { get; set; }
         public FunctionPolicy functionPolicy { get; set; }
         public StartArgumentInfo StartArgument { get; set; }
+
+        public ConnectIconMapInfo ConnectIconMap { get; set; }
+        /// <summary>
+        /// 사용자 사진 다운로드 중복 방지
+        /// </summary>
+        public DownloadRequestManager UserImageReqManager { get; set; }
+        /// <summary>
+        /// URL 미리보기 이미지 다운로드 중복 방지
+        /// </summary>
+        public DownloadRequestManager MetaUrlReqManager { get; set; }
     }
 }

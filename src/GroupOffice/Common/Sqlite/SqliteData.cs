@@ -12,16 +12,18 @@ namespace GroupOffice.Common.Sqlite
         /// <summary>
         /// 테이블 구성이 바뀌면 올린다 (PRAGMA user_version)
         /// </summary>
-        public const int DATABASE_VERSION = 1;
+        public const int DATABASE_VERSION = 2;
         public const string DATABASE_FILE = "groupoffice.db";
 
         public const string TABLE_WINDOW = "TB_WINDOW";
+        public const string TABLE_CHAT_TOPMOST = "TB_CHAT_TOPMOST";
 
-        private static readonly string[] TABLES = { TABLE_WINDOW };
+        private static readonly string[] TABLES = { TABLE_WINDOW, TABLE_CHAT_TOPMOST };
 
         private static readonly string[] CREATE_TABLES =
         {
-            "CREATE TABLE IF NOT EXISTS " + TABLE_WINDOW + " (identity TEXT PRIMARY KEY, width TEXT, height TEXT)"
+            "CREATE TABLE IF NOT EXISTS " + TABLE_WINDOW + " (identity TEXT PRIMARY KEY, width TEXT, height TEXT)",
+            "CREATE TABLE IF NOT EXISTS " + TABLE_CHAT_TOPMOST + " (windowTag TEXT PRIMARY KEY)"
         };
 
         protected SQLiteConnection mConnection;
