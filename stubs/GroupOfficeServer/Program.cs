@@ -1,5 +1,5 @@
 // Stand-in for the groupware server (DESIGN 4): console start.
-//   mono GroupOfficeServer.exe [host] [port] [chatPort]     (defaults: 127.0.0.1 18080 0 = no chat port)
+//   mono GroupOfficeServer.exe [host] [port] [chatPort]     (defaults: 127.0.0.1 18080 0 = a free chat port)
 using System;
 using System.Threading;
 

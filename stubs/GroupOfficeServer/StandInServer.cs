@@ -34,8 +34,10 @@ namespace GroupOfficeServer
         public State State { get; private set; }
         public string Host { get; private set; }
         public int Port { get; private set; }
-        /// <summary>The chat port given at start (0: none); the login answer's xmppHost is "Host:ChatPortNumber".</summary>
+        /// <summary>The chat port given at start (0: a free one, read back after Start); the login answer's xmppHost is "Host:ChatPortNumber".</summary>
         public int ChatPortNumber { get; set; }
+        /// <summary>The chat port (started by Start); chat paths push through it.</summary>
+        public ChatPort Chat;
         public string BaseUrl { get { return "http://" + Host + ":" + Port; } }
 
         /// <param name="seedPath">the data file; default: seed.json beside this assembly</param>
@@ -44,6 +46,7 @@ namespace GroupOfficeServer
             State = State.Load(seedPath ?? Path.Combine(Path.GetDirectoryName(typeof(StandInServer).Assembly.Location), "seed.json"));
             RegisterSessionRoutes();       // issue 3: login, alive, token login, logout, user session, files
             RegisterOrganizationRoutes();  // issue 4: departments, users, relations, domain codes, favorites, configs
+            RegisterChatRoutes();          // issue 9: rooms, messages, history, confirm, attachments
         }
 
         /// <summary>Adds a path. open: answered without a session (login and the like).</summary>
@@ -70,15 +73,16 @@ namespace GroupOfficeServer
             loop = new Thread(Listen) { IsBackground = true, Name = "GroupOfficeServer" };
             loop.Start();
 
-            // ---- CHAT PORT: start it here, next to the HTTP listener (ChatPort.cs), and keep the port it got in
-            //      ChatPortNumber (the login answer's xmppHost is Host:ChatPortNumber), e.g.
-            //      Chat = new ChatPort(); Chat.Start(Host, ChatPortNumber); ChatPortNumber = Chat.Port;
-            //      Handlers that push (PushToUser) run under lock(State).
+            // the chat port next to the HTTP listener; the login answer's xmppHost is Host:ChatPortNumber.
+            // Handlers that push (PushToUser) run under lock(State).
+            Chat = new ChatPort();
+            Chat.Start(Host, ChatPortNumber);
+            ChatPortNumber = Chat.Port;
         }
 
         public void Stop()
         {
-            // ---- CHAT PORT: stop it here (Chat.Stop()).
+            if (Chat != null) Chat.Stop();
             if (listener == null) return;
             listener.Close();
             listener = null;
