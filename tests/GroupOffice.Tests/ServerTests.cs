@@ -111,9 +111,10 @@ namespace GroupOffice.Tests
             });
             Assert.Equal(GOExCode.SUCCESS, ((BaseTransObject)downloaded).code);
             Assert.Equal(bytes, File.ReadAllBytes(target));
-            Assert.Equal(DownUploadStatus.Start, statuses[0]);
+            // progress is posted through the thread pool: its order is not kept
+            Assert.Contains(DownUploadStatus.Start, statuses);
             Assert.Contains(DownUploadStatus.Doing, statuses);
-            Assert.Equal(DownUploadStatus.Finish, statuses[statuses.Count - 1]);
+            Assert.Contains(DownUploadStatus.Finish, statuses);
 
             BaseTransObject unknown = new ServerData().DownloadFileSync(UrlManager.URL_CHAT_FILES + "/nothing/none.txt",
                 Path.Combine(TestEnvironment.DataHome, "none.txt"), new BaseTransObject());

@@ -21,6 +21,9 @@ namespace GroupOffice.Common
             functionPolicy = new FunctionPolicy();
             StartArgument = new StartArgumentInfo();
             NoteProcessManager = new NoteProcessManagerInfo();
+            ConnectIconMap = new ConnectIconMapInfo();
+            UserImageReqManager = new DownloadRequestManager();
+            MetaUrlReqManager = new DownloadRequestManager();
         }
 
         public CookieContainer CookieContainer { get; set; }
@@ -41,5 +44,15 @@ namespace GroupOffice.Common
         public FunctionPolicy functionPolicy { get; set; }
         public StartArgumentInfo StartArgument { get; set; }
         public NoteProcessManagerInfo NoteProcessManager { get; set; }
+
+        public ConnectIconMapInfo ConnectIconMap { get; set; }
+        /// <summary>
+        /// 사용자 사진 다운로드 중복 방지
+        /// </summary>
+        public DownloadRequestManager UserImageReqManager { get; set; }
+        /// <summary>
+        /// URL 미리보기 이미지 다운로드 중복 방지
+        /// </summary>
+        public DownloadRequestManager MetaUrlReqManager { get; set; }
     }
 }
