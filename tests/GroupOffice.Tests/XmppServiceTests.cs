@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading;
 using agsXMPP;
 using agsXMPP.protocol.client;
+using GroupOffice.Chat.TransObject;
 using GroupOffice.Common;
 using GroupOffice.Common.Server;
 using GroupOffice.Login.TransObject;
@@ -82,7 +83,7 @@ namespace GroupOffice.Tests
         public void AwayPresenceIsRelayedAndMessagesComeIn()
         {
             XmppService xmpp = new XmppService("alice");
-            string body = null;
+            ChatMessageTO body = null;
             xmpp.OnChatMessage += b => body = b;
             Assert.Equal(XmppConnectionResult.StartSession, Open(xmpp));
 
@@ -103,9 +104,11 @@ namespace GroupOffice.Tests
             Assert.Equal(ApplicationCommonData.data.Xmpp.Resource, relayed.From.Resource);
             Assert.Equal("away", server.Chat.ReceivedPresences.Single(p => p.User == "1001").Show);
 
-            server.Chat.PushToUser("1001", "{\"type\":\"chat\",\"message\":\"hi\nthere\"}");
+            server.Chat.PushToUser("1001", "{\"type\":\"chat\",\"subtype\":\"single\",\"messageId\":\"m1\",\"message\":\"hi\\nthere\"}");
             WaitUntil(() => body != null, "message not received");
-            Assert.Equal("{\"type\":\"chat\",\"message\":\"hi\nthere\"}", body);
+            Assert.Equal("chat", body.type);
+            Assert.Equal("m1", body.messageId);
+            Assert.Equal("hi\nthere", body.message);
 
             bob.Close();
             xmpp.close();

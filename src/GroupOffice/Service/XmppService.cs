@@ -1,6 +1,7 @@
 using System;
 using agsXMPP;
 using agsXMPP.protocol.client;
+using GroupOffice.Chat.TransObject;
 using GroupOffice.Common;
 using GroupOffice.Util;
 
@@ -23,9 +24,9 @@ namespace GroupOffice.Service
         public event XmppConnectionResultHandler OnXmppConnectionResult;
 
         /// <summary>
-        /// 받은 채팅 메시지의 body (ChatMessageTO JSON). 연결의 수신 스레드에서 호출된다.
+        /// 받은 채팅 메시지 (body 의 ChatMessageTO JSON). 연결의 수신 스레드에서 호출된다.
         /// </summary>
-        public event Action<string> OnChatMessage;
+        public event Action<ChatMessageTO> OnChatMessage;
 
         /// <summary>
         /// 받은 presence. 연결의 수신 스레드에서 호출된다.
@@ -148,12 +149,12 @@ namespace GroupOffice.Service
         {
             try
             {
+                ChatMessageTO cmto = BaseTransObject.DeserializeJson<ChatMessageTO>(msg.Body);
                 // ChatMessageDispatcher 연결 지점 (채팅창 이슈에서 ChatMessageDispatcher 가 빌드에 들어올 때):
-                // body 를 BaseTransObject.DeserializeJson<GroupOffice.Chat.TransObject.ChatMessageTO>(msg.Body) 로 읽어
                 // System.Windows.Application.Current.Dispatcher 로 UI 스레드에서
-                // ChatMessageDispatcher.dispatchChatMessageTO(cmto) 를 부른다. 그때까지는 body 문자열을 OnChatMessage 로 넘긴다.
-                Action<string> handler = OnChatMessage;
-                if (handler != null) handler(msg.Body);
+                // ChatMessageDispatcher.dispatchChatMessageTO(cmto) 를 부른다. 그때까지는 OnChatMessage 로 넘긴다.
+                Action<ChatMessageTO> handler = OnChatMessage;
+                if (handler != null) handler(cmto);
             }
             catch (Exception e)
             {
