@@ -12,16 +12,32 @@ namespace GroupOffice.Common.Sqlite
         /// <summary>
         /// 테이블 구성이 바뀌면 올린다 (PRAGMA user_version)
         /// </summary>
-        public const int DATABASE_VERSION = 1;
+        public const int DATABASE_VERSION = 2;
         public const string DATABASE_FILE = "groupoffice.db";
 
         public const string TABLE_WINDOW = "TB_WINDOW";
+        // 조직도 (OrganizationSqliteData)
+        public const string TABLE_DEPARTMENT = "department";
+        public const string TABLE_MEMBER = "member";
+        public const string TABLE_RELATION = "relation";
+        public const string TABLE_DOMAIN_CODES = "domain_codes";
+        public const string TABLE_FAVORITE_USER = "favorite_user";
 
-        private static readonly string[] TABLES = { TABLE_WINDOW };
+        private static readonly string[] TABLES = { TABLE_WINDOW, TABLE_DEPARTMENT, TABLE_MEMBER, TABLE_RELATION, TABLE_DOMAIN_CODES, TABLE_FAVORITE_USER };
 
         private static readonly string[] CREATE_TABLES =
         {
-            "CREATE TABLE IF NOT EXISTS " + TABLE_WINDOW + " (identity TEXT PRIMARY KEY, width TEXT, height TEXT)"
+            "CREATE TABLE IF NOT EXISTS " + TABLE_WINDOW + " (identity TEXT PRIMARY KEY, width TEXT, height TEXT)",
+            // isCompany=1: MakeSiteRootOrg 가 넣는 회사 행 (부서 id 는 회사의 최상위 부서 id 와 같다)
+            "CREATE TABLE IF NOT EXISTS " + TABLE_DEPARTMENT + " (id INTEGER, name TEXT, searchName TEXT, sortOrder INTEGER, email TEXT, companyid INTEGER, isCompany INTEGER DEFAULT 0, useOrg INTEGER)",
+            "CREATE TABLE IF NOT EXISTS " + TABLE_MEMBER + " (mem_id INTEGER, repId INTEGER, name TEXT, searchName TEXT, email TEXT, position TEXT, positionId INTEGER, grade TEXT, gradeId INTEGER, employeeNumber TEXT, thumbnail TEXT, mobileNo TEXT"
+                + ", directTel TEXT, repTel TEXT, fax TEXT, customFieldA TEXT, customFieldB TEXT, customFieldC TEXT, customFieldD TEXT, customFieldE TEXT, job TEXT, selfInfo TEXT"
+                + ", birthday TEXT, anniversary TEXT, companyid INTEGER, status TEXT)",
+            // 부서 -> 하위 부서 (child_depts_id) 또는 소속 사용자 (child_member_id) 한 행, parent_id=-1 은 회사
+            "CREATE TABLE IF NOT EXISTS " + TABLE_RELATION + " (parent_id INTEGER, child_depts_id INTEGER, child_member_id INTEGER, sortOrder INTEGER, child_dept_sort INTEGER, child_mem_sort INTEGER"
+                + ", duty_id INTEGER, duty_name TEXT, member_type TEXT, child_dept_sortFlag INTEGER, companyid INTEGER, isCompany INTEGER DEFAULT 0)",
+            "CREATE TABLE IF NOT EXISTS " + TABLE_DOMAIN_CODES + " (id INTEGER, code TEXT, name TEXT, codeType TEXT, sortOrder INTEGER, companyid INTEGER)",
+            "CREATE TABLE IF NOT EXISTS " + TABLE_FAVORITE_USER + " (id INTEGER, name TEXT, email TEXT, position TEXT, thumbnail TEXT, companyid INTEGER)"
         };
 
         protected SQLiteConnection mConnection;

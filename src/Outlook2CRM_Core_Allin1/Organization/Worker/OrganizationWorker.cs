@@ -66,7 +66,7 @@ namespace GroupOffice.Organization.Worker
             sqliteTask.SyncDepartment(departments.data, clearDepartments);
             waitHandle.WaitOne();
 
-            bool lastPage = Convert.ToBoolean(departments.page.lastPage);
+            bool lastPage = System.Convert.ToBoolean(departments.page.lastPage);
             if (lastPage)
             {
                 SetRevisionNumber(departments.date, Organization.DEPARTMENTS);
@@ -132,7 +132,7 @@ namespace GroupOffice.Organization.Worker
             };
             waitHandle.WaitOne();
 
-            bool lastPage = Convert.ToBoolean(users.page.lastPage);
+            bool lastPage = System.Convert.ToBoolean(users.page.lastPage);
             if (lastPage)
             {
                 SetRevisionNumber(users.date, Organization.USERS);
@@ -191,7 +191,7 @@ namespace GroupOffice.Organization.Worker
             string initDate = relationTO.date;
             relationTO.data.ForEach(relation =>
             {
-                if (Convert.ToBoolean(relation.root) && Convert.ToBoolean(relation.sortFlag)) // 서비스 응답은 string
+                if (System.Convert.ToBoolean(relation.root) && System.Convert.ToBoolean(relation.sortFlag)) // 서비스 응답은 string
                 {
                     ApplicationConfigData.GetConfig().SetCompanySortFlag(relation.companyId, "1");
                 }
@@ -217,7 +217,7 @@ namespace GroupOffice.Organization.Worker
             };
             waitHandle.WaitOne();
 
-            bool lastPage = Convert.ToBoolean(relationTO.page.lastPage);
+            bool lastPage = System.Convert.ToBoolean(relationTO.page.lastPage);
             if (lastPage)
             {
                 SetRevisionNumber(relationTO.date, Organization.RELATIONS);
@@ -296,7 +296,7 @@ namespace GroupOffice.Organization.Worker
             };
             waitHandle.WaitOne();
 
-            bool lastPage = Convert.ToBoolean(domainCodesTO.page.lastPage);
+            bool lastPage = System.Convert.ToBoolean(domainCodesTO.page.lastPage);
             if (!lastPage)
             {
                 SyncDomainCodes(++page);
