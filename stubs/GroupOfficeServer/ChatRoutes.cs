@@ -19,6 +19,7 @@
 //            page {page: position of the first one (oldest = 0), offset: size, total, lastPage: newest reached}
 //   search  (/api/chat/buddies/search) ?chatType(single|room)&chatSeq&keyword&page&size -> newest first, paged
 //   attachments (/api/chat/buddies/attaches/{buddy}, /api/chat/rooms/attaches/{room}) ?fileType(image|file)&page&size
+//                                newest first, paged; attach {attId, attName, attSize, attPath, thumbnailPath (AttachRoutes.cs)}
 //   members (/api/chat/members) ?chatType&chatSeq -> {chatSeq, roomName, pushSetting, members:[user]}
 //   unread  (/api/chat/unread) -> [{chatType, chatSeq, unreadCount}] for the chats with unread messages
 using System;
@@ -328,7 +329,7 @@ namespace GroupOfficeServer
             {
                 attach = new Dictionary<string, object> {
                     { "attId", m.File.Id }, { "attName", m.File.Name }, { "attSize", m.File.Bytes.Length.ToString() },
-                    { "attPath", FileInfo(m.File)["path"] } };
+                    { "attPath", FileInfo(m.File)["path"] }, { "thumbnailPath", ThumbnailPath(m.File) } };
             }
             return new Dictionary<string, object> {
                 { "type", "chat" }, { "subtype", r.Single ? "single" : "group" }, { "messageId", m.Id.ToString() },

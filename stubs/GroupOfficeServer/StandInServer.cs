@@ -49,6 +49,7 @@ namespace GroupOfficeServer
             RegisterLoginRoutes();         // issue 6: OTP, certificate, SSO, version, link menu, mobile and chat config
             RegisterNoteRoutes();          // issue 14: unread note count
             RegisterChatRoutes();          // issue 9: rooms, messages, history, confirm, attachments
+            RegisterAttachRoutes();        // issue 10: thumbnails of attached images
         }
 
         /// <summary>Adds a path. open: answered without a session (login and the like).</summary>
