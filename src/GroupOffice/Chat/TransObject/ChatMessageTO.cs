@@ -121,5 +121,11 @@ namespace GroupOffice.Chat.TransObject
         /// </summary>
         [DataMember]
         public string attPath { get; set; }
+
+        /// <summary>
+        /// 이미지의 썸네일 경로 (이미지가 아니면 비어 있다)
+        /// </summary>
+        [DataMember]
+        public string thumbnailPath { get; set; }
     }
 }
