@@ -659,6 +659,15 @@ namespace GroupOffice.Properties {
         }
 
         /// <summary>
+        ///   Looks up a localized string similar to No messages found..
+        /// </summary>
+        public static string SEARCH_CHAT_NO_RESULT {
+            get {
+                return ResourceManager.GetString("SEARCH_CHAT_NO_RESULT", resourceCulture);
+            }
+        }
+
+        /// <summary>
         ///   Looks up a localized string similar to Search mode: messages cannot be sent while searching..
         /// </summary>
         public static string SEARCH_MODE_CHAT_HINT {

@@ -107,7 +107,7 @@ namespace GroupOffice.attchFile
         /// <summary>
         /// 다운로드 폴더의 attName, 있으면 "이름 (n).확장자"
         /// </summary>
-        private static string GetDownloadFilePath(string attName)
+        internal static string GetDownloadFilePath(string attName)
         {
             string folder = ApplicationConfigData.GetConfig().GetDownloadPath();
             Directory.CreateDirectory(folder);

@@ -10,5 +10,7 @@ namespace GroupOffice.Chat.Model
     {
         public string messageId { get; set; }
         public AttachFileFileEntity uploadFile { get; set; }
+        public string senderName { get; set; }
+        public string regDate { get; set; }
     }
 }

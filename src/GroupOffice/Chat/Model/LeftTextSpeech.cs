@@ -12,7 +12,10 @@ namespace GroupOffice.Chat.Model
         public ChatType chatType { get; set; }
         public string chatSeq { get; set; }
         public string chatUserSeq { get; set; }
+        public string messageId { get; set; }
         public string message { get; set; }
         public OGMeta ogMetaData { get; set; }
+        public string senderName { get; set; }
+        public string regDate { get; set; }
     }
 }

@@ -22,5 +22,6 @@ namespace GroupOffice.Chat.Model
         public SendMessageStatus SendState { get; set; }
         public OGMeta ogMetaData { get; set; }
         public AttachFileFileEntity uploadFile { get; set; }
+        public string regDate { get; set; }
     }
 }
