@@ -69,7 +69,7 @@ namespace GroupOffice.Login.Worker
 
             try
             {
-                mResult = serverData.GetSyncCommand<AliveTO>(UrlManager.GetServerContext() + UrlManager.URL_ALIVE, null);
+                mResult = serverData.GetSyncCommand<AliveTO>(UrlManager.GetServerContext() + UrlManager.URL_ALIVE, (BaseReqTransObject)null);
                 Logger.writeInfo("LoginServerData/alive [" + mResult + "]");
             }
             catch(Exception ex)
