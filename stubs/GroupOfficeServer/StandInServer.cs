@@ -48,6 +48,7 @@ namespace GroupOfficeServer
             RegisterOrganizationRoutes();  // issue 4: departments, users, relations, domain codes, favorites, configs
             RegisterLoginRoutes();         // issue 6: OTP, certificate, SSO, version, link menu, mobile and chat config
             RegisterNoteRoutes();          // issue 14: unread note count
+            RegisterChatRoutes();          // issue 9: rooms, messages, history, confirm, attachments
         }
 
         /// <summary>Adds a path. open: answered without a session (login and the like).</summary>
