@@ -307,7 +307,7 @@ namespace GroupOffice.Login.Worker
 
                 ServerData sd = new ServerData();
                 string sso_key = ApplicationCommonData.data.StartArgument.ArgumentDictionary["--sso-key"];
-                taskResult = sd.PostSyncCommand<LoginTO>(UrlManager.GetServerContext() + UrlManager.URL_SSO_LOGIN + "?authKey=" + sso_key, null);
+                taskResult = sd.PostSyncCommand<LoginTO>(UrlManager.GetServerContext() + UrlManager.URL_SSO_LOGIN + "?authKey=" + sso_key, (BaseReqTransObject)null);
 
                 if (taskResult.GetType() != typeof(LoginTO)
                     || !((LoginTO)taskResult).code.Equals(GOExCode.SUCCESS)) {
@@ -385,7 +385,7 @@ namespace GroupOffice.Login.Worker
             try
             {
                 UserSessionTO userAccount = new UserSessionTO();
-                userAccount = sd.GetSyncCommand<UserSessionTO>(UrlManager.GetServerContext() + UrlManager.URL_USER_SESSION, null);
+                userAccount = sd.GetSyncCommand<UserSessionTO>(UrlManager.GetServerContext() + UrlManager.URL_USER_SESSION, (BaseReqTransObject)null);
 
                 if (SuccessCheckProc(userAccount))
                 {
@@ -697,7 +697,7 @@ namespace GroupOffice.Login.Worker
             ApnsUsersTO apnsTO = null;
             try {
                 ServerData sd = new ServerData();
-                apnsTO = sd.GetSyncCommand<ApnsUsersTO>(UrlManager.GetServerContext() + UrlManager.URL_APNS_TOKENS, null);
+                apnsTO = sd.GetSyncCommand<ApnsUsersTO>(UrlManager.GetServerContext() + UrlManager.URL_APNS_TOKENS, (BaseReqTransObject)null);
 
                 ApnsUsersTO result = apnsTO;
                 if (result.code.Equals(GOExCode.SUCCESS))
@@ -812,7 +812,7 @@ namespace GroupOffice.Login.Worker
             try
             {
                 ServerData sd = new ServerData();
-                taskResult = sd.GetSyncCommand<LinkMenuTO>(UrlManager.GetServerContext() + UrlManager.URL_MESSENGER_LINKS, null);
+                taskResult = sd.GetSyncCommand<LinkMenuTO>(UrlManager.GetServerContext() + UrlManager.URL_MESSENGER_LINKS, (BaseReqTransObject)null);
             }
             catch (Exception e)
             {
@@ -859,7 +859,7 @@ namespace GroupOffice.Login.Worker
             try
             {
                 ServerData sd = new ServerData();
-                taskResult = sd.GetSyncCommand<MobileBaseConfigTO>(UrlManager.GetServerContext() + UrlManager.URL_MOBILE_BASE_CONFIG, null);
+                taskResult = sd.GetSyncCommand<MobileBaseConfigTO>(UrlManager.GetServerContext() + UrlManager.URL_MOBILE_BASE_CONFIG, (BaseReqTransObject)null);
             }
             catch (Exception e)
             {
@@ -900,7 +900,7 @@ namespace GroupOffice.Login.Worker
             try
             {
                 ServerData sd = new ServerData();
-                taskResult = sd.GetSyncCommand<ChatConfigTO>(UrlManager.GetServerContext() + UrlManager.URL_CHAT_CONFIG, null);
+                taskResult = sd.GetSyncCommand<ChatConfigTO>(UrlManager.GetServerContext() + UrlManager.URL_CHAT_CONFIG, (BaseReqTransObject)null);
             }
             catch (Exception e)
             {
@@ -954,7 +954,7 @@ namespace GroupOffice.Login.Worker
             try
             {
                 ServerData sd = new ServerData();
-                taskResult = sd.GetSyncCommand<MyNewsTO>(UrlManager.GetServerContext() + UrlManager.URL_MY_NEWS, null);
+                taskResult = sd.GetSyncCommand<MyNewsTO>(UrlManager.GetServerContext() + UrlManager.URL_MY_NEWS, (BaseReqTransObject)null);
             }
             catch (Exception e)
             {
