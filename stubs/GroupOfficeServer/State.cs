@@ -23,6 +23,8 @@ namespace GroupOfficeServer
         public List<Department> Departments { get; set; }
         public List<User> Users { get; set; }
         public List<DomainCode> DomainCodes { get; set; }
+        /// <summary>User groups (notice targets, issue 13).</summary>
+        public List<UserGroup> UserGroups { get; set; }
         /// <summary>Favorite user ids, keyed by the repId of the person who keeps them.</summary>
         public Dictionary<string, List<string>> Favorites { get; set; }
         /// <summary>The messenger version the version check answers.</summary>
@@ -44,6 +46,7 @@ namespace GroupOfficeServer
             s.Departments = s.Departments ?? new List<Department>();
             s.Users = s.Users ?? new List<User>();
             s.DomainCodes = s.DomainCodes ?? new List<DomainCode>();
+            s.UserGroups = s.UserGroups ?? new List<UserGroup>();
             s.Favorites = s.Favorites ?? new Dictionary<string, List<string>>();
             if (s.PageSizeLimit <= 0) s.PageSizeLimit = int.MaxValue;
             DateTime now = DateTime.Now;
@@ -249,6 +252,15 @@ namespace GroupOfficeServer
         public string codeType { get; set; }
         public string sortOrder { get; set; }
         public string companyId { get; set; }
+    }
+
+    /// <summary>A named group of users of one company.</summary>
+    public class UserGroup
+    {
+        public string id { get; set; }
+        public string name { get; set; }
+        public string companyId { get; set; }
+        public List<string> members { get; set; }
     }
 
     public class Session
