@@ -112,7 +112,7 @@ namespace GroupOffice.AlimTalk.Worker
 				{
 					UserGroupListTO userGroupListTO = new UserGroupListTO();
 					ServerData serverData = new ServerData();
-					userGroupListTO = serverData.GetSyncCommand<UserGroupListTO>(string.Concat(UrlManager.GetServerContext(), UrlManager.URL_USERGROUP_LIST), null);
+					userGroupListTO = serverData.GetSyncCommand<UserGroupListTO>(string.Concat(UrlManager.GetServerContext(), UrlManager.URL_USERGROUP_LIST), (BaseReqTransObject)null);
 					if (!base.IsUnAuthenticate<UserGroupListTO>(userGroupListTO))
 					{
 						base.SetResult(base.MakeResult(userGroupListTO.code, userGroupListTO.message, userGroupListTO.name, userGroupListTO));
@@ -174,7 +174,7 @@ namespace GroupOffice.AlimTalk.Worker
 				{
 					AlimTalkDetailTO alimTalkDetailTO = new AlimTalkDetailTO();
 					ServerData serverData = new ServerData();
-					alimTalkDetailTO = serverData.GetSyncCommand<AlimTalkDetailTO>(string.Concat(UrlManager.GetServerContext(), UrlManager.URL_CHAT_PUBSUBS_CIRCLE, "/", messageId, "?userSeq=", userSeq), null);
+					alimTalkDetailTO = serverData.GetSyncCommand<AlimTalkDetailTO>(string.Concat(UrlManager.GetServerContext(), UrlManager.URL_CHAT_PUBSUBS_CIRCLE, "/", messageId, "?userSeq=", userSeq), (BaseReqTransObject)null);
 					if (!base.IsUnAuthenticate<AlimTalkDetailTO>(alimTalkDetailTO))
 					{
 						base.SetResult(base.MakeResult(alimTalkDetailTO.code, alimTalkDetailTO.message, alimTalkDetailTO.name, alimTalkDetailTO));
