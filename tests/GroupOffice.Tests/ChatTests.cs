@@ -27,7 +27,7 @@ namespace GroupOffice.Tests
         /// <summary>
         /// A user's chat-port connection (the agsXMPP stand-in), collecting the ChatMessageTOs pushed to it.
         /// </summary>
-        class ChatListener : IDisposable
+        internal class ChatListener : IDisposable
         {
             private readonly XmppClientConnection connection = new XmppClientConnection();
             private readonly BlockingCollection<ChatMessageTO> received = new BlockingCollection<ChatMessageTO>();
