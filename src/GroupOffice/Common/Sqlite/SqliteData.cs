@@ -12,7 +12,7 @@ namespace GroupOffice.Common.Sqlite
         /// <summary>
         /// 테이블 구성이 바뀌면 올린다 (PRAGMA user_version)
         /// </summary>
-        public const int DATABASE_VERSION = 2;
+        public const int DATABASE_VERSION = 3;
         public const string DATABASE_FILE = "groupoffice.db";
 
         public const string TABLE_WINDOW = "TB_WINDOW";
@@ -24,6 +24,9 @@ namespace GroupOffice.Common.Sqlite
         public const string TABLE_RELATION = "relation";
         public const string TABLE_DOMAIN_CODES = "domain_codes";
         public const string TABLE_FAVORITE_USER = "favorite_user";
+
+        // 저장한 대화 (SaveChatSqliteData): 사용자가 남긴 것이라 버전이 바뀌어도 지우지 않는다 (TABLES 에 없음)
+        public const string TABLE_SAVE_CHAT = "TB_SAVE_CHAT";
 
         private static readonly string[] TABLES = { TABLE_WINDOW, TABLE_CHAT_TOPMOST, TABLE_DEPARTMENT, TABLE_MEMBER, TABLE_RELATION, TABLE_DOMAIN_CODES, TABLE_FAVORITE_USER };
 
@@ -40,7 +43,8 @@ namespace GroupOffice.Common.Sqlite
             "CREATE TABLE IF NOT EXISTS " + TABLE_RELATION + " (parent_id INTEGER, child_depts_id INTEGER, child_member_id INTEGER, sortOrder INTEGER, child_dept_sort INTEGER, child_mem_sort INTEGER"
                 + ", duty_id INTEGER, duty_name TEXT, member_type TEXT, child_dept_sortFlag INTEGER, companyid INTEGER, isCompany INTEGER DEFAULT 0)",
             "CREATE TABLE IF NOT EXISTS " + TABLE_DOMAIN_CODES + " (id INTEGER, code TEXT, name TEXT, codeType TEXT, sortOrder INTEGER, companyid INTEGER)",
-            "CREATE TABLE IF NOT EXISTS " + TABLE_FAVORITE_USER + " (id INTEGER, name TEXT, email TEXT, position TEXT, thumbnail TEXT, companyid INTEGER)"
+            "CREATE TABLE IF NOT EXISTS " + TABLE_FAVORITE_USER + " (id INTEGER, name TEXT, email TEXT, position TEXT, thumbnail TEXT, companyid INTEGER)",
+            "CREATE TABLE IF NOT EXISTS " + TABLE_SAVE_CHAT + " (id INTEGER PRIMARY KEY AUTOINCREMENT, title TEXT, saveAt TEXT, content TEXT)"
         };
 
         protected SQLiteConnection mConnection;
