@@ -1,9 +1,13 @@
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 
 using GroupOffice.Common;
 using GroupOffice.Main.Model;
+using GroupOffice.Main.Status;
 using GroupOffice.Organization.Model;
+using GroupOffice.Service.TransObject;
+using GroupOffice.Util;
 
 namespace GroupOffice.Main
 {
@@ -27,6 +31,7 @@ namespace GroupOffice.Main
             SetTabColor();
             LinkMenuModel linkMenu = ApplicationCommonData.data.LegacyLinkMenu;
             _LinkMenuButton.Visibility = linkMenu != null && linkMenu.IsShow ? Visibility.Visible : Visibility.Collapsed;
+            SetMyStatusItems();
         }
 
         // 내 사진, 이름과 직위, 부서 (로그인 때 채운 UsersInfoMap)
@@ -57,5 +62,73 @@ namespace GroupOffice.Main
                 SetTabColor();
             }
         }
+
+        #region 내 상태, 잠금
+        private List<MyStatus> myStatusItems;
+        // 보여주기만 할 때 (ShowMyStatus) 선택 이벤트가 상태를 다시 보내지 않도록
+        private bool isShowingMyStatus = false;
+
+        /// <summary>
+        /// 잠금 상태 (MainWindow 의 잠금 메뉴)
+        /// </summary>
+        public bool IsLocked { get; private set; }
+
+        private void SetMyStatusItems()
+        {
+            myStatusItems = new List<MyStatus>();
+            myStatusItems.Add(new MyStatus(Properties.Resources.LAB_STATUS_ONLINE, XmppPresenceType.Online));
+            myStatusItems.Add(new MyStatus(Properties.Resources.LAB_STATUS_AWAY, XmppPresenceType.Away));
+            _MyStatusComboBox.ItemsSource = myStatusItems;
+            ShowMyStatus(XmppPresenceType.Online);
+        }
+
+        /// <summary>
+        /// 내 상태를 선택란에 보인다 (보내지 않는다)
+        /// </summary>
+        public void ShowMyStatus(XmppPresenceType type)
+        {
+            isShowingMyStatus = true;
+            _MyStatusComboBox.SelectedItem = myStatusItems.Find(item => item.value == type);
+            isShowingMyStatus = false;
+        }
+
+        // 사용자가 고른 상태를 보낸다: 자리비움은 직접 고른 것 (입력이 있어도 온라인으로 돌아가지 않는다)
+        private void _MyStatusComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            MyStatus status = _MyStatusComboBox.SelectedItem as MyStatus;
+            if (isShowingMyStatus || status == null)
+            {
+                return;
+            }
+            Logger.writeInfo("MainPage/MyStatus selected " + status.value);
+            if (status.value == XmppPresenceType.Away)
+            {
+                MyStatusManager.getInstance().SetExplicitAway(true);
+                MyStatusManager.getInstance().sendAwayPresence();
+            }
+            else
+            {
+                MyStatusManager.getInstance().SetExplicitAway(false);
+                MyStatusManager.getInstance().sendOnlinePresence();
+            }
+            MyStatusChangeEventHandler.getInstance().statusChange(status.value);
+        }
+
+        /// <summary>
+        /// 잠그면 상태 선택과 탭을 숨기고 잠금 화면 (잠금 해제 버튼) 을 보인다
+        /// </summary>
+        public void SetLock(bool isLock)
+        {
+            IsLocked = isLock;
+            _LockPanel.Visibility = isLock ? Visibility.Visible : Visibility.Collapsed;
+            _MyStatusComboBox.Visibility = isLock ? Visibility.Collapsed : Visibility.Visible;
+            _MainTabControl.Visibility = isLock ? Visibility.Collapsed : Visibility.Visible;
+        }
+
+        private void _UnlockButton_Click(object sender, RoutedEventArgs e)
+        {
+            ((App)Application.Current).MainWindow.UnlockMessenger();
+        }
+        #endregion
     }
 }

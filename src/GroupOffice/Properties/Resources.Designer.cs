@@ -416,6 +416,24 @@ namespace GroupOffice.Properties {
         }
 
         /// <summary>
+        ///   Looks up a localized string similar to Away.
+        /// </summary>
+        public static string LAB_STATUS_AWAY {
+            get {
+                return ResourceManager.GetString("LAB_STATUS_AWAY", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Online.
+        /// </summary>
+        public static string LAB_STATUS_ONLINE {
+            get {
+                return ResourceManager.GetString("LAB_STATUS_ONLINE", resourceCulture);
+            }
+        }
+
+        /// <summary>
         ///   Looks up a localized string similar to Sync.
         /// </summary>
         public static string LAB_SYNC {
