@@ -105,13 +105,14 @@ namespace GroupOffice.Tests
             object downloaded = TestEnvironment.Wait<object>(done =>
             {
                 ServerData serverData = new ServerData();
-                serverData.delegateServerDataStatus += status => statuses.Add(((DownUploadStatusInfo)status).status);
+                serverData.delegateServerDataStatus += status => { lock (statuses) statuses.Add(((DownUploadStatusInfo)status).status); };
                 serverData.delegateServerData += result => done(result);
                 serverData.DownloadFile(uploaded.data.path, target, new BaseTransObject());
             });
             Assert.Equal(GOExCode.SUCCESS, ((BaseTransObject)downloaded).code);
             Assert.Equal(bytes, File.ReadAllBytes(target));
-            // progress is posted through the thread pool: its order is not kept
+            // progress is posted through the thread pool: neither its order nor its arrival before the result is kept
+            for (int i = 0; i < 50 && !statuses.Contains(DownUploadStatus.Finish); i++) System.Threading.Thread.Sleep(100);
             Assert.Contains(DownUploadStatus.Start, statuses);
             Assert.Contains(DownUploadStatus.Doing, statuses);
             Assert.Contains(DownUploadStatus.Finish, statuses);
