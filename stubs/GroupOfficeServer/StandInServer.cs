@@ -50,6 +50,7 @@ namespace GroupOfficeServer
             RegisterNoteRoutes();          // issue 14: unread note count
             RegisterChatRoutes();          // issue 9: rooms, messages, history, confirm, attachments
             RegisterAttachRoutes();        // issue 10: thumbnails of attached images
+            RegisterProfileRoutes();       // issue 7: one user's profile with its exposure flags
         }
 
         /// <summary>Adds a path. open: answered without a session (login and the like).</summary>

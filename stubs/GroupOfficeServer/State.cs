@@ -228,7 +228,15 @@ namespace GroupOfficeServer
         public string job { get; set; }
         public string selfInfo { get; set; }
         public string birthday { get; set; }
+        /// <summary>The birthday is on the lunar calendar.</summary>
+        public bool lunarCal { get; set; }
         public string anniversary { get; set; }
+        // further profile fields (the profile path answers them)
+        public string location { get; set; }
+        public string homePage { get; set; }
+        public string messanger { get; set; }
+        public string address { get; set; }
+        public string memo { get; set; }
         public string status { get; set; }
         // place in the organisation
         public string deptId { get; set; }
