@@ -172,7 +172,7 @@ namespace GroupOffice.Tests
         /// As LoginWorker.GetUserSessionData: the session's user and companies, then the company settings
         /// (SetCompaniesRevisionToConfigData). Returns the settings of the companies no longer in the session.
         /// </summary>
-        static List<CompanyConfigInfo> LoadSession()
+        internal static List<CompanyConfigInfo> LoadSession()
         {
             UserSessionTO session = new ServerData().GetSyncCommand<UserSessionTO>(UrlManager.GetServerContext() + UrlManager.URL_USER_SESSION);
             Assert.Equal(GOExCode.SUCCESS, session.code);
@@ -209,7 +209,7 @@ namespace GroupOffice.Tests
         /// <summary>
         /// The organisation part of LoginWorker.SyncOrganizationChart.
         /// </summary>
-        static void Sync()
+        internal static void Sync()
         {
             OrganizationWorker organizationWorker = new OrganizationWorker();
             organizationWorker.SyncDepartments(0);
@@ -222,7 +222,7 @@ namespace GroupOffice.Tests
             organizationWorker.SyncDomainCodes(0);
         }
 
-        static SqliteResultTO Run(Action<OrganizationSqliteTask> start)
+        internal static SqliteResultTO Run(Action<OrganizationSqliteTask> start)
         {
             return TestEnvironment.Wait<SqliteResultTO>(done =>
             {
@@ -237,7 +237,7 @@ namespace GroupOffice.Tests
             return Column("SELECT id || '|' || name || '|' || companyid FROM favorite_user ORDER BY id");
         }
 
-        static List<string> Column(string sql)
+        internal static List<string> Column(string sql)
         {
             List<string> values = new List<string>();
             using (SQLiteConnection connection = new SQLiteConnection("Data Source=" + SqliteData.GetDatabasePath()))

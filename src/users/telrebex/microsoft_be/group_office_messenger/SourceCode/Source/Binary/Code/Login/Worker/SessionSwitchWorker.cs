@@ -117,7 +117,7 @@ namespace GroupOffice.Login.Worker
             try
             {
                 ServerData serverData = new ServerData();
-                mResult = serverData.GetSyncCommand<MobileBaseConfigTO>(UrlManager.GetServerContext() + UrlManager.URL_MOBILE_BASE_CONFIG, null);
+                mResult = serverData.GetSyncCommand<MobileBaseConfigTO>(UrlManager.GetServerContext() + UrlManager.URL_MOBILE_BASE_CONFIG, (BaseReqTransObject)null);
             }
             catch (Exception ex)
             {
@@ -159,7 +159,7 @@ namespace GroupOffice.Login.Worker
             try
             {
                 ServerData serverData = new ServerData();
-                mResult = serverData.GetSyncCommand<LinkMenu.TransObject.LinkMenuTO>(UrlManager.GetServerContext() + UrlManager.URL_MESSENGER_LINKS, null);
+                mResult = serverData.GetSyncCommand<LinkMenu.TransObject.LinkMenuTO>(UrlManager.GetServerContext() + UrlManager.URL_MESSENGER_LINKS, (BaseReqTransObject)null);
             }
             catch (Exception ex)
             {
