@@ -111,12 +111,20 @@ namespace GroupOffice.Oranization
                 Logger.writeError("OrganizationPage/ShowOrganization tab=" + mTabType + ", result=" + (result == null ? "null" : result.message));
                 return;
             }
-            mMultiSelectedUser.Clear();
             mOrganization = result.obj as OrganizationModel;
             if (_SearchTextBox.Text.Length == 0)
             {
-                DataContext = mOrganization;
+                Show(mOrganization);
             }
+        }
+
+        /// <summary>
+        /// 트리에 보인다 (조직도/즐겨찾기 또는 검색 결과). 여러 사용자 선택은 비운다
+        /// </summary>
+        private void Show(OrganizationModel model)
+        {
+            mMultiSelectedUser.Clear();
+            DataContext = model;
         }
 
         private void _SearchTextBox_TextChanged(object sender, TextChangedEventArgs e)
@@ -125,7 +133,7 @@ namespace GroupOffice.Oranization
             if (searchText.Length == 0)
             {
                 _SearchCount.Visibility = Visibility.Collapsed;
-                DataContext = mOrganization;
+                Show(mOrganization);
                 return;
             }
 
@@ -152,10 +160,9 @@ namespace GroupOffice.Oranization
                 return;
             }
             OrganizationModel found = (OrganizationModel)result.obj;
-            mMultiSelectedUser.Clear();
-            _SearchCount.Text = found.totalCount;
+            _SearchCount.Text = found.totalCount + " found";
             _SearchCount.Visibility = Visibility.Visible;
-            DataContext = found;
+            Show(found);
         }
 
         #endregion
