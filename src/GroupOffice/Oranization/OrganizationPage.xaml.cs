@@ -1,6 +1,4 @@
 using System;
-using System.Collections;
-using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -10,7 +8,6 @@ using GroupOffice.Common.BaseWindow;
 using GroupOffice.Common.Sqlite;
 using GroupOffice.Config;
 using GroupOffice.Define;
-using GroupOffice.Login.Worker;
 using GroupOffice.Main;
 using GroupOffice.Member;
 using GroupOffice.Organization.Component;
@@ -22,7 +19,7 @@ using GroupOffice.Util;
 namespace GroupOffice.Oranization
 {
     /// <summary>
-    /// 메인 화면의 조직도 탭 (TabType.ORGANIZATION: 현재 회사의 조직도, 검색, 회사 전환) 과
+    /// 메인 화면의 조직도 탭 (TabType.ORGANIZATION: 현재 회사의 조직도와 검색) 과
     /// 즐겨찾기 탭 (TabType.FAVORITE: 즐겨찾기 사용자).
     /// Ctrl+클릭으로 여러 사용자 선택, 사용자/부서 끌어 놓기 (OrgDragNDrop), 더블클릭으로 프로필
     /// </summary>
@@ -35,7 +32,6 @@ namespace GroupOffice.Oranization
         private OrganizationModel mOrganization;
         private object mContextItem;
         private bool isLoaded = false;
-        private bool isSwitching = false;
 
         public OrganizationPage(TabType tabType)
         {
@@ -58,18 +54,20 @@ namespace GroupOffice.Oranization
             else if (!isLoaded)
             {
                 isLoaded = true;
-                LoadCompanies();
                 LoadOrganization();
+                // 즐겨찾기를 읽으면 그 사용자들의 FavoriteFlag 가 켜진다 (메뉴의 즐겨찾기 추가/삭제)
+                new OrganizationSqliteTask().SelectFavorite();
             }
         }
 
         #region 조직도, 즐겨찾기, 검색
 
         /// <summary>
-        /// 현재 회사 (CurruntCompany) 의 조직도. 회사가 여럿이면 그 회사만
+        /// 현재 회사 (CurruntCompany) 의 조직도. 회사가 여럿이면 그 회사만 (회사를 바꾼 뒤 MainPage 가 다시 부른다)
         /// </summary>
         public void LoadOrganization()
         {
+            _SearchTextBox.Text = "";
             string companyId = ApplicationCommonData.data.CurruntCompany.CompanyId;
             OrganizationSqliteTask deptTask = new OrganizationSqliteTask();
             deptTask.delegateTaskComplete += delegate (object obj)
@@ -163,63 +161,6 @@ namespace GroupOffice.Oranization
             _SearchCount.Text = found.totalCount + " found";
             _SearchCount.Visibility = Visibility.Visible;
             Show(found);
-        }
-
-        #endregion
-
-        #region 회사 전환
-
-        private void LoadCompanies()
-        {
-            Hashtable companies = ApplicationCommonData.data.GroupCompany.GetCompaniesHashtable();
-            if (companies.Count < 2)
-            {
-                _CompanyComboBox.Visibility = Visibility.Collapsed;
-                return;
-            }
-            isSwitching = true;
-            _CompanyComboBox.ItemsSource = companies.Values.Cast<CompanyInfo>().OrderBy(c => c.sortOrder).ToList();
-            _CompanyComboBox.SelectedValue = ApplicationCommonData.data.CurruntCompany.CompanyId;
-            _CompanyComboBox.Visibility = Visibility.Visible;
-            isSwitching = false;
-        }
-
-        private void _CompanyComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
-        {
-            string companyId = _CompanyComboBox.SelectedValue as string;
-            if (isSwitching || companyId == null || companyId.Equals(ApplicationCommonData.data.CurruntCompany.CompanyId))
-            {
-                return;
-            }
-            SwitchCompany(companyId);
-        }
-
-        /// <summary>
-        /// 세션을 다른 회사로 전환 (SessionSwitchWorker) 하고 그 회사의 조직도를 읽는다.
-        /// 서버가 거절하면 worker 가 이전 회사로 되돌린다
-        /// </summary>
-        public void SwitchCompany(string companyId)
-        {
-            isSwitching = true;
-            _CompanyComboBox.IsEnabled = false;
-            SessionSwitchWorker worker = new SessionSwitchWorker();
-            worker.CommandComplete += delegate (CommandResultTO result)
-            {
-                Dispatcher.Invoke(() =>
-                {
-                    _CompanyComboBox.SelectedValue = ApplicationCommonData.data.CurruntCompany.CompanyId;
-                    _CompanyComboBox.IsEnabled = true;
-                    isSwitching = false;
-                    if (!GOExCode.SUCCESS.Equals(result.code))
-                    {
-                        GOMsgBox.Show(result, Window.GetWindow(this));
-                        return;
-                    }
-                    _SearchTextBox.Text = "";
-                    LoadOrganization();
-                });
-            };
-            worker.sessionSwitchCommand(companyId);
         }
 
         #endregion
