@@ -51,6 +51,7 @@ namespace GroupOfficeServer
             RegisterChatRoutes();          // issue 9: rooms, messages, history, confirm, attachments
             RegisterAttachRoutes();        // issue 10: thumbnails of attached images
             RegisterAlimTalkRoutes();      // issue 13: notices (pubsub) to a company or a circle, user groups
+            RegisterProfileRoutes();       // issue 7: one user's profile with its exposure flags
         }
 
         /// <summary>Adds a path. open: answered without a session (login and the like).</summary>
