@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
@@ -22,6 +23,10 @@ namespace GroupOffice.Common
 
         private static LogViewWindow mLogViewWindow;
         private static String LOG_PATH = FileUtil.GetApplicationLogPath() + "\\" + "groupoffice.log";
+        // 이미 보여준 곳까지의 로그 파일 위치 (창을 연 뒤 쓰인 줄만 보인다)
+        private static long mLogPosition = 0;
+        private static readonly Object mLogLock = new Object();
+        private FileSystemWatcher watcher;
        
 
         public LogViewWindow()
@@ -34,13 +39,20 @@ namespace GroupOffice.Common
         {
             Logger.TurnOnLogging(log4net.Core.Level.Debug);
 
-            FileSystemWatcher watcher = new FileSystemWatcher();
+            mLogPosition = File.Exists(LOG_PATH) ? new FileInfo(LOG_PATH).Length : 0;
+
+            watcher = new FileSystemWatcher();
             watcher.Path = FileUtil.GetApplicationLogPath();
             watcher.Filter = "groupoffice.log";
             watcher.NotifyFilter = NotifyFilters.Size | NotifyFilters.LastWrite;
 
             watcher.Changed += new FileSystemEventHandler(OnChanged);
             watcher.EnableRaisingEvents = true;
+        }
+        private void Window_Closed(object sender, EventArgs e)
+        {
+            watcher.Dispose();
+            Logger.TurnOnLogging(log4net.Core.Level.Info);
         }
         private static void OnChanged(object source, FileSystemEventArgs e)
         {
@@ -78,18 +90,25 @@ namespace GroupOffice.Common
         }
         private static void addLog(Boolean useAutoScroll)
         {
-            using (StreamReader stream = new StreamReader(new FileStream(LOG_PATH, FileMode.Open, FileAccess.Read, FileShare.ReadWrite), Encoding.Default))
+            // log4net (MinimalLock) 이 쓰는 중에도 읽는다: 지난 위치부터 새 줄을 모두, 파일이 새로 시작했으면 처음부터
+            lock (mLogLock)
+            using (FileStream file = new FileStream(LOG_PATH, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            using (StreamReader stream = new StreamReader(file, Encoding.Default))
             {
-                String lastText = "";
+                if (file.Length < mLogPosition) mLogPosition = 0;
+                file.Seek(mLogPosition, SeekOrigin.Begin);
+                List<String> lines = new List<String>();
                 while (!stream.EndOfStream)
                 {
-                    lastText = stream.ReadLine();
+                    lines.Add(stream.ReadLine());
                 }
+                mLogPosition = file.Position;
+                if (lines.Count == 0) return;
 
                 mLogViewWindow.Dispatcher.Invoke((Action)(() =>
                 {
                     System.Windows.Controls.ListView _LogView = mLogViewWindow._Logs;
-                    _LogView.Items.Add(lastText);
+                    foreach (String line in lines) _LogView.Items.Add(line);
 
                     if (useAutoScroll == true)
                     {

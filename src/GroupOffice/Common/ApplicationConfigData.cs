@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using GroupOffice.Config.Today;
 using GroupOffice.Util;
 
 namespace GroupOffice.Common
@@ -93,6 +95,22 @@ namespace GroupOffice.Common
         public void ClearTodaySequence() { mConfigXml.SetTodaySequence(new Dictionary<string, string>()); }
         #endregion
 
+        #region 오늘업무 설정
+        public TodayMailBox GetTodayMailBox() { return (TodayMailBox)Enum.Parse(typeof(TodayMailBox), mConfigXml.GetTodayMailBox()); }
+        public void SetTodayMailBox(TodayMailBox value) { mConfigXml.SetTodayMailBox(value.ToString()); }
+        public TodayMailTerm GetTodayMailTerm() { return (TodayMailTerm)Enum.Parse(typeof(TodayMailTerm), mConfigXml.GetTodayMailTerm()); }
+        public void SetTodayMailTerm(TodayMailTerm value) { mConfigXml.SetTodayMailTerm(value.ToString()); }
+        public TodayMailIsRead GetTodayMailIsRead() { return (TodayMailIsRead)Enum.Parse(typeof(TodayMailIsRead), mConfigXml.GetTodayMailIsRead()); }
+        public void SetTodayMailIsRead(TodayMailIsRead value) { mConfigXml.SetTodayMailIsRead(value.ToString()); }
+        public bool GetTodayAutoRefreshFlag() { return ToFlag(mConfigXml.GetTodayAutoRefresh()); }
+        public void SetTodayAutoRefreshFlag(bool value) { mConfigXml.SetTodayAutoRefresh(FromFlag(value)); }
+        /// <summary>
+        /// 자동갱신 주기 (분)
+        /// </summary>
+        public string GetTodayAutoRefreshPeriod() { return mConfigXml.GetTodayAutoRefreshPeriod(); }
+        public void SetTodayAutoRefreshPeriod(string minutes) { mConfigXml.SetTodayAutoRefreshPeriod(minutes); }
+        #endregion
+
         #region 조직도 리비전
         public void SetFavoriteRevnum(string revnum) { mConfigXml.SetFavoriteRevNum(revnum); }
         public string GetOrgDeptsRevnum() { return mConfigXml.GetOrgDeptsRevNum(); }
@@ -162,6 +180,15 @@ namespace GroupOffice.Common
         public void SetCompanyDeptOrderConfigByString(string companyId, string orderString)
         {
             GetOrAddCompanyConfig(companyId).DeptOrderConfigByString = orderString;
+            SetCompanyConfigs(GetCompanyConfigs());
+        }
+
+        /// <summary>
+        /// 조직도 툴팁에 보일 프로필 항목 ("grade,job,...")
+        /// </summary>
+        public void SetCompanyProfileVisibleItems(string companyId, string items)
+        {
+            GetOrAddCompanyConfig(companyId).ProfileVisibleItems = items;
             SetCompanyConfigs(GetCompanyConfigs());
         }
 

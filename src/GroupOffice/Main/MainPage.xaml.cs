@@ -27,6 +27,10 @@ namespace GroupOffice.Main
             SetTabColor();
             LinkMenuModel linkMenu = ApplicationCommonData.data.LegacyLinkMenu;
             _LinkMenuButton.Visibility = linkMenu != null && linkMenu.IsShow ? Visibility.Visible : Visibility.Collapsed;
+            if (linkMenu != null && linkMenu.IsLoadFail)
+            {
+                mDataCtx.LegacyLinkMenuButtonTooltip = LinkMenuManager.MSG_LOAD_FAIL;
+            }
         }
 
         // 내 사진, 이름과 직위, 부서 (로그인 때 채운 UsersInfoMap)
@@ -48,6 +52,12 @@ namespace GroupOffice.Main
             mDataCtx.OrgTabColor = _MainTabControl.SelectedItem == _OrganizationTab ? TAB_COLOR_SELECTED : TAB_COLOR;
             mDataCtx.FavTabColor = _MainTabControl.SelectedItem == _FavoriteTab ? TAB_COLOR_SELECTED : TAB_COLOR;
             mDataCtx.ChatTabColor = _MainTabControl.SelectedItem == _ChatTab ? TAB_COLOR_SELECTED : TAB_COLOR;
+        }
+
+        // 링크 메뉴: 바로가기 목록 (NEW / EXE / SELF 로 연다)
+        private void _LinkMenuButton_Click(object sender, RoutedEventArgs e)
+        {
+            LinkMenuManager.ShowLinkMenu(_LinkMenuButton);
         }
 
         private void _MainTabControl_SelectionChanged(object sender, SelectionChangedEventArgs e)

@@ -56,6 +56,9 @@ namespace GroupOffice.Common.Control
 
                 // 2. Show this window.
                 Show();
+
+                // 3. 대상 위치와 SIZE 로 바로 맞춘다 (이미 보이는 창은 다음 변경 Event 까지 기다리지 않도록)
+                OnSizeLocationChanged();
                 return;
             }
 
