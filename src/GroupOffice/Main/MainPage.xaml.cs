@@ -49,6 +49,10 @@ namespace GroupOffice.Main
             LinkMenuModel linkMenu = ApplicationCommonData.data.LegacyLinkMenu;
             _LinkMenuButton.Visibility = linkMenu != null && linkMenu.IsShow ? Visibility.Visible : Visibility.Collapsed;
             SetMyStatusItems();
+            if (linkMenu != null && linkMenu.IsLoadFail)
+            {
+                mDataCtx.LegacyLinkMenuButtonTooltip = LinkMenuManager.MSG_LOAD_FAIL;
+            }
         }
 
         // 내 사진, 이름과 직위, 부서 (로그인 때 채운 UsersInfoMap)
@@ -124,6 +128,12 @@ namespace GroupOffice.Main
         }
 
         #endregion
+
+        // 링크 메뉴: 바로가기 목록 (NEW / EXE / SELF 로 연다)
+        private void _LinkMenuButton_Click(object sender, RoutedEventArgs e)
+        {
+            LinkMenuManager.ShowLinkMenu(_LinkMenuButton);
+        }
 
         private void _MainTabControl_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
