@@ -21,18 +21,6 @@ namespace GroupOffice.Tests
     [Collection("program")]
     public class NoteMailTests : IDisposable
     {
-        [DataContract]
-        class NoteCountTO : BaseTransObject
-        {
-            [DataMember] public NoteCountData data { get; set; }
-        }
-
-        [DataContract]
-        class NoteCountData
-        {
-            [DataMember] public string count { get; set; }
-        }
-
         private readonly StandInServer server;
         private readonly NoteMailCRWinformCaller caller = new NoteMailCRWinformCaller();
 
@@ -159,9 +147,9 @@ namespace GroupOffice.Tests
         {
             TestEnvironment.Login("alice", "alice-pw");
             string url = UrlManager.GetServerContext() + UrlManager.URL_NOTEMAIL_NEWCOUNT;
-            Assert.Equal("2", new ServerData().GetSyncCommand<NoteCountTO>(url, (BaseReqTransObject)null).data.count);
+            Assert.Equal("2", new ServerData().GetSyncCommand<GroupOffice.NoteMail.TransObject.NoteMailNewCountTO>(url, (BaseReqTransObject)null).data.count);
             server.State.UserById("1001").noteUnread = 5;
-            Assert.Equal("5", new ServerData().GetSyncCommand<NoteCountTO>(url, (BaseReqTransObject)null).data.count);
+            Assert.Equal("5", new ServerData().GetSyncCommand<GroupOffice.NoteMail.TransObject.NoteMailNewCountTO>(url, (BaseReqTransObject)null).data.count);
         }
     }
 }

@@ -42,13 +42,14 @@ namespace GroupOffice.Main
             _OrganizationFrame.Navigate(mOrganizationPage);
             _FavoriteFrame.Navigate(new OrganizationPage(TabType.FAVORITE));
             SetCompanies();
+            SetMyStatusItems();
+            StartNoteMailCount();
         }
 
         private void SetLinkMenuButton()
         {
             LinkMenuModel linkMenu = ApplicationCommonData.data.LegacyLinkMenu;
             _LinkMenuButton.Visibility = linkMenu != null && linkMenu.IsShow ? Visibility.Visible : Visibility.Collapsed;
-            SetMyStatusItems();
             if (linkMenu != null && linkMenu.IsLoadFail)
             {
                 mDataCtx.LegacyLinkMenuButtonTooltip = LinkMenuManager.MSG_LOAD_FAIL;
@@ -209,6 +210,62 @@ namespace GroupOffice.Main
         {
             ((App)Application.Current).MainWindow.UnlockMessenger();
         }
+        #endregion
+    
+        #region 쪽지, 알림톡
+
+        private const int NOTE_COUNT_INTERVAL_MINUTES = 1;
+        private System.Windows.Threading.DispatcherTimer mNoteCountTimer;
+        private int mNoteCount = -1;
+
+        // 쪽지를 쓰는 회사면 쪽지 버튼과 안 읽은 수 (1분마다)
+        private void StartNoteMailCount()
+        {
+            if (!ApplicationCommonData.data.functionPolicy.UseNoteMail)
+            {
+                return;
+            }
+            _NoteButton.Visibility = Visibility.Visible;
+            mNoteCountTimer = new System.Windows.Threading.DispatcherTimer() { Interval = System.TimeSpan.FromMinutes(NOTE_COUNT_INTERVAL_MINUTES) };
+            mNoteCountTimer.Tick += (sender, e) => RefreshNoteMailCount();
+            mNoteCountTimer.Start();
+            Unloaded += (sender, e) => mNoteCountTimer.Stop();
+            RefreshNoteMailCount();
+        }
+
+        // 안 읽은 쪽지 수를 보이고, 늘었으면 (쪽지 자동 열기 설정일 때) 쪽지함을 연다
+        private void RefreshNoteMailCount()
+        {
+            Common.Server.ServerData sd = new Common.Server.ServerData();
+            sd.delegateServerData += result =>
+            {
+                NoteMail.TransObject.NoteMailNewCountTO to = result as NoteMail.TransObject.NoteMailNewCountTO;
+                int count;
+                if (to == null || to.data == null || !int.TryParse(to.data.count, out count))
+                {
+                    Logger.writeInfo("MainPage/RefreshNoteMailCount fail result=" + result);
+                    return;
+                }
+                _NoteButton.Content = "Notes (" + count + ")";
+                if (mNoteCount >= 0 && count > mNoteCount && ApplicationConfigData.GetConfig().GetNoteMailAutoOpenFlag())
+                {
+                    NoteMail.NoteWindowCallManager.GetInstance().callNoteList(Common.Server.UrlManager.APP_NOTEMAIL);
+                }
+                mNoteCount = count;
+            };
+            sd.GetAsyncCommand<NoteMail.TransObject.NoteMailNewCountTO>(Common.Server.UrlManager.GetServerContext() + Common.Server.UrlManager.URL_NOTEMAIL_NEWCOUNT);
+        }
+
+        private void _NoteButton_Click(object sender, RoutedEventArgs e)
+        {
+            NoteMail.NoteWindowCallManager.GetInstance().callNoteList(Common.Server.UrlManager.APP_NOTEMAIL);
+        }
+
+        private void _AlimTalkButton_Click(object sender, RoutedEventArgs e)
+        {
+            Common.BaseWindow.BaseWindow.ShowActiveSingleWindow(typeof(AlimTalk.AlimTalkListWindow), null, null);
+        }
+
         #endregion
     }
 }
