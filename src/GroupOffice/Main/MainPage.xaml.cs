@@ -1,10 +1,15 @@
 using System.Collections.Generic;
+using System.Collections;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 
 using GroupOffice.Common;
+using GroupOffice.Config;
+using GroupOffice.Login.Worker;
 using GroupOffice.Main.Model;
 using GroupOffice.Main.Status;
+using GroupOffice.Oranization;
 using GroupOffice.Organization.Model;
 using GroupOffice.Service.TransObject;
 using GroupOffice.Util;
@@ -12,7 +17,7 @@ using GroupOffice.Util;
 namespace GroupOffice.Main
 {
     /// <summary>
-    /// 로그인 후 메인 화면: 내 정보, 링크 메뉴 버튼, 조직도 / 즐겨찾기 / 대화 탭
+    /// 로그인 후 메인 화면: 내 정보, 회사 전환, 링크 메뉴 버튼, 조직도 / 즐겨찾기 / 대화 탭
     /// </summary>
     public partial class MainPage : Page
     {
@@ -20,6 +25,8 @@ namespace GroupOffice.Main
         private const string TAB_COLOR = "#E4E4E4";
 
         private MainPageDataContext mDataCtx;
+        private OrganizationPage mOrganizationPage;
+        private bool isSwitching = false;
 
         public MainPage()
         {
@@ -29,9 +36,24 @@ namespace GroupOffice.Main
 
             SetMyInfo();
             SetTabColor();
+            SetLinkMenuButton();
+
+            mOrganizationPage = new OrganizationPage(TabType.ORGANIZATION);
+            _OrganizationFrame.Navigate(mOrganizationPage);
+            _FavoriteFrame.Navigate(new OrganizationPage(TabType.FAVORITE));
+            SetCompanies();
+            SetMyStatusItems();
+            StartNoteMailCount();
+        }
+
+        private void SetLinkMenuButton()
+        {
             LinkMenuModel linkMenu = ApplicationCommonData.data.LegacyLinkMenu;
             _LinkMenuButton.Visibility = linkMenu != null && linkMenu.IsShow ? Visibility.Visible : Visibility.Collapsed;
-            SetMyStatusItems();
+            if (linkMenu != null && linkMenu.IsLoadFail)
+            {
+                mDataCtx.LegacyLinkMenuButtonTooltip = LinkMenuManager.MSG_LOAD_FAIL;
+            }
         }
 
         // 내 사진, 이름과 직위, 부서 (로그인 때 채운 UsersInfoMap)
@@ -53,6 +75,65 @@ namespace GroupOffice.Main
             mDataCtx.OrgTabColor = _MainTabControl.SelectedItem == _OrganizationTab ? TAB_COLOR_SELECTED : TAB_COLOR;
             mDataCtx.FavTabColor = _MainTabControl.SelectedItem == _FavoriteTab ? TAB_COLOR_SELECTED : TAB_COLOR;
             mDataCtx.ChatTabColor = _MainTabControl.SelectedItem == _ChatTab ? TAB_COLOR_SELECTED : TAB_COLOR;
+        }
+
+        #region 회사 전환
+
+        // 세션의 회사가 여럿이면 고를 수 있게 보인다
+        private void SetCompanies()
+        {
+            Hashtable companies = ApplicationCommonData.data.GroupCompany.GetCompaniesHashtable();
+            if (companies.Count < 2)
+            {
+                return;
+            }
+            isSwitching = true;
+            _CompanyComboBox.ItemsSource = companies.Values.Cast<CompanyInfo>().OrderBy(c => c.sortOrder).ToList();
+            _CompanyComboBox.SelectedValue = ApplicationCommonData.data.CurruntCompany.CompanyId;
+            _CompanyComboBox.Visibility = Visibility.Visible;
+            isSwitching = false;
+        }
+
+        /// <summary>
+        /// 고른 회사로 세션을 전환 (SessionSwitchWorker) 하고 내 정보, 링크 메뉴, 그 회사의 조직도를 다시 보인다.
+        /// 서버가 거절하면 worker 가 이전 회사로 되돌린다
+        /// </summary>
+        private void _CompanyComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            string companyId = _CompanyComboBox.SelectedValue as string;
+            if (isSwitching || companyId == null || companyId.Equals(ApplicationCommonData.data.CurruntCompany.CompanyId))
+            {
+                return;
+            }
+            isSwitching = true;
+            _CompanyComboBox.IsEnabled = false;
+            SessionSwitchWorker worker = new SessionSwitchWorker();
+            worker.CommandComplete += delegate (CommandResultTO result)
+            {
+                Dispatcher.Invoke(() =>
+                {
+                    _CompanyComboBox.SelectedValue = ApplicationCommonData.data.CurruntCompany.CompanyId;
+                    _CompanyComboBox.IsEnabled = true;
+                    isSwitching = false;
+                    if (!GOExCode.SUCCESS.Equals(result.code))
+                    {
+                        GOMsgBox.Show(result, Window.GetWindow(this));
+                        return;
+                    }
+                    SetMyInfo();
+                    SetLinkMenuButton();
+                    mOrganizationPage.LoadOrganization();
+                });
+            };
+            worker.sessionSwitchCommand(companyId);
+        }
+
+        #endregion
+
+        // 링크 메뉴: 바로가기 목록 (NEW / EXE / SELF 로 연다)
+        private void _LinkMenuButton_Click(object sender, RoutedEventArgs e)
+        {
+            LinkMenuManager.ShowLinkMenu(_LinkMenuButton);
         }
 
         private void _MainTabControl_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -129,6 +210,62 @@ namespace GroupOffice.Main
         {
             ((App)Application.Current).MainWindow.UnlockMessenger();
         }
+        #endregion
+    
+        #region 쪽지, 알림톡
+
+        private const int NOTE_COUNT_INTERVAL_MINUTES = 1;
+        private System.Windows.Threading.DispatcherTimer mNoteCountTimer;
+        private int mNoteCount = -1;
+
+        // 쪽지를 쓰는 회사면 쪽지 버튼과 안 읽은 수 (1분마다)
+        private void StartNoteMailCount()
+        {
+            if (!ApplicationCommonData.data.functionPolicy.UseNoteMail)
+            {
+                return;
+            }
+            _NoteButton.Visibility = Visibility.Visible;
+            mNoteCountTimer = new System.Windows.Threading.DispatcherTimer() { Interval = System.TimeSpan.FromMinutes(NOTE_COUNT_INTERVAL_MINUTES) };
+            mNoteCountTimer.Tick += (sender, e) => RefreshNoteMailCount();
+            mNoteCountTimer.Start();
+            Unloaded += (sender, e) => mNoteCountTimer.Stop();
+            RefreshNoteMailCount();
+        }
+
+        // 안 읽은 쪽지 수를 보이고, 늘었으면 (쪽지 자동 열기 설정일 때) 쪽지함을 연다
+        private void RefreshNoteMailCount()
+        {
+            Common.Server.ServerData sd = new Common.Server.ServerData();
+            sd.delegateServerData += result =>
+            {
+                NoteMail.TransObject.NoteMailNewCountTO to = result as NoteMail.TransObject.NoteMailNewCountTO;
+                int count;
+                if (to == null || to.data == null || !int.TryParse(to.data.count, out count))
+                {
+                    Logger.writeInfo("MainPage/RefreshNoteMailCount fail result=" + result);
+                    return;
+                }
+                _NoteButton.Content = "Notes (" + count + ")";
+                if (mNoteCount >= 0 && count > mNoteCount && ApplicationConfigData.GetConfig().GetNoteMailAutoOpenFlag())
+                {
+                    NoteMail.NoteWindowCallManager.GetInstance().callNoteList(Common.Server.UrlManager.APP_NOTEMAIL);
+                }
+                mNoteCount = count;
+            };
+            sd.GetAsyncCommand<NoteMail.TransObject.NoteMailNewCountTO>(Common.Server.UrlManager.GetServerContext() + Common.Server.UrlManager.URL_NOTEMAIL_NEWCOUNT);
+        }
+
+        private void _NoteButton_Click(object sender, RoutedEventArgs e)
+        {
+            NoteMail.NoteWindowCallManager.GetInstance().callNoteList(Common.Server.UrlManager.APP_NOTEMAIL);
+        }
+
+        private void _AlimTalkButton_Click(object sender, RoutedEventArgs e)
+        {
+            Common.BaseWindow.BaseWindow.ShowActiveSingleWindow(typeof(AlimTalk.AlimTalkListWindow), null, null);
+        }
+
         #endregion
     }
 }

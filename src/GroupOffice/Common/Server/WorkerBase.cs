@@ -108,6 +108,11 @@ namespace GroupOffice.Common.Server
                     return;
                 mLastReportPercent = current;
             }
+            // 진행 보고는 비동기로 전달된다: 계속 바뀌는 상태 객체는 보고 시점의 값으로 넘긴다
+            if (info != null)
+            {
+                status = new DownUploadStatusInfo() { status = info.status, totalSize = info.totalSize, currentSize = info.currentSize, messageKey = info.messageKey };
+            }
             mBaseCommandWorker.ReportProgress(percent, status);
         }
 
