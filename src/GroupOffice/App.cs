@@ -20,6 +20,8 @@ namespace GroupOffice
 		private PipeServer mPipeServer;
 		public bool isDuplication = false;
 		private XmppService xmppService;
+		// 받은 채팅 메시지와 presence 를 처리한다 (MainWindow 가 트레이 알림을 구독)
+		public readonly ChatMessageDispatcher mChatMessageDispatcher = new ChatMessageDispatcher();
 		public XmppService mXmppService
 		{
 			get
@@ -303,8 +305,23 @@ namespace GroupOffice
 			if (this.xmppService == null)
 			{
 				this.xmppService = new XmppService(username);
+				// XmppService 는 수신 스레드에서 알린다: UI 스레드에서 ChatMessageDispatcher 로
+				this.xmppService.OnChatMessage += cmto => System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(() => this.DispatchChat(() => this.mChatMessageDispatcher.dispatchChatMessageTO(cmto))));
+				this.xmppService.OnPresence += pre => System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(() => this.DispatchChat(() => this.mChatMessageDispatcher.dispatchPresence(pre))));
 			}
 			return this.xmppService;
+		}
+		// 메시지 하나의 처리 실패가 프로그램 예외 창이 되지 않도록
+		private void DispatchChat(Action dispatch)
+		{
+			try
+			{
+				dispatch();
+			}
+			catch (Exception e)
+			{
+				Logger.writeError("App/DispatchChat Exception " + e);
+			}
 		}
 		public XmppService GetXmppService()
 		{

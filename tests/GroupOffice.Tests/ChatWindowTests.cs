@@ -48,5 +48,60 @@ namespace GroupOffice.Tests
             List<string> names = themes.SelectMany(t => ImageLoader.LoadEmoticon(t.index)).Select(e => e.emoticonName).ToList();
             Assert.Equal(names.Count, names.Distinct().Count());
         }
+
+        [Fact]
+        public void DispatchPresenceSetsDeviceFlagsOnEveryAccountOfThePerson()
+        {
+            UserInfoModel pc = new UserInfoModel() { UserId = "t11-u1", RepId = "t11-rep" };
+            UserInfoModel other = new UserInfoModel() { UserId = "t11-u2", RepId = "t11-rep" };
+            UserInfoModel stranger = new UserInfoModel() { UserId = "t11-u3", RepId = "t11-rep3" };
+            UsersInfoMap.Instance().AddUserInfo(pc.UserId, pc);
+            UsersInfoMap.Instance().AddUserInfo(other.UserId, other);
+            UsersInfoMap.Instance().AddUserInfo(stranger.UserId, stranger);
+            try
+            {
+                ChatMessageDispatcher dispatcher = new ChatMessageDispatcher();
+
+                dispatcher.dispatchPresence(Presence("t11-u1", "_pc_a", PresenceType.available, ShowType.NONE));
+                dispatcher.dispatchPresence(Presence("t11-u1", "_pc_b", PresenceType.available, ShowType.away));
+                dispatcher.dispatchPresence(Presence("t11-u1", "phone1", PresenceType.available, ShowType.NONE));
+                foreach (UserInfoModel account in new[] { pc, other })
+                {
+                    Assert.Equal(XmppPresenceType.Away, account.PcConnectFlag);
+                    Assert.Equal(2, account.PCConnectDevices.Count);
+                    Assert.Equal(XmppPresenceType.Online, account.MobileConnectFlag);
+                    Assert.Single(account.MobileConnectDevices);
+                }
+                Assert.Equal(XmppPresenceType.Offline, stranger.PcConnectFlag);
+                Assert.Empty(stranger.PCConnectDevices);
+
+                // one PC leaves: the flag stays while another PC is connected, then goes offline with the last one
+                dispatcher.dispatchPresence(Presence("t11-u1", "_pc_a", PresenceType.unavailable, ShowType.NONE));
+                Assert.Equal(XmppPresenceType.Away, pc.PcConnectFlag);
+                Assert.Single(pc.PCConnectDevices);
+                dispatcher.dispatchPresence(Presence("t11-u1", "_pc_b", PresenceType.unavailable, ShowType.NONE));
+                Assert.Equal(XmppPresenceType.Offline, pc.PcConnectFlag);
+                Assert.Empty(pc.PCConnectDevices);
+                Assert.Equal(XmppPresenceType.Online, pc.MobileConnectFlag);
+
+                dispatcher.dispatchPresence(Presence("t11-u1", "phone1", PresenceType.unavailable, ShowType.NONE));
+                Assert.Equal(XmppPresenceType.Offline, other.MobileConnectFlag);
+                Assert.Empty(other.MobileConnectDevices);
+
+                // someone not in the directory changes nothing
+                dispatcher.dispatchPresence(Presence("t11-nobody", "_pc_x", PresenceType.available, ShowType.NONE));
+            }
+            finally
+            {
+                UsersInfoMap.Instance().usersInfoMap.Remove(pc.UserId);
+                UsersInfoMap.Instance().usersInfoMap.Remove(other.UserId);
+                UsersInfoMap.Instance().usersInfoMap.Remove(stranger.UserId);
+            }
+        }
+
+        private static Presence Presence(string user, string resource, PresenceType type, ShowType show)
+        {
+            return new Presence(show, null) { Type = type, From = new Jid(user, "chat.test", resource) };
+        }
     }
 }

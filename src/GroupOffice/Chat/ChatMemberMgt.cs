@@ -80,7 +80,7 @@ namespace GroupOffice.Chat
                     if (myAccount == null && ApplicationCommonData.data.GroupCompany.ExistGroupInUser(member.userSeq))
                         myAccount = member.userSeq;
                 }
-                parent.mDataCtx.RoomLabel = to.data.roomName;
+                parent.mDataCtx.RoomLabel = to.data.roomName ?? string.Empty;
 
                 if (myAccount == null)
                 {

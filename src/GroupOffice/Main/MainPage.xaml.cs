@@ -1,11 +1,18 @@
+using System;
 using System.Collections.Generic;
 using System.Collections;
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 
+using GroupOffice.Chat;
+using GroupOffice.Chat.TransObject;
+using GroupOffice.Chat.Worker;
 using GroupOffice.Common;
 using GroupOffice.Config;
+using GroupOffice.Define;
 using GroupOffice.Login.Worker;
 using GroupOffice.Main.Model;
 using GroupOffice.Main.Status;
@@ -27,6 +34,12 @@ namespace GroupOffice.Main
         private MainPageDataContext mDataCtx;
         private OrganizationPage mOrganizationPage;
         private bool isSwitching = false;
+        private readonly ObservableCollection<RecentChatItem> recentChats = new ObservableCollection<RecentChatItem>();
+
+        /// <summary>
+        /// 읽지 않은 메시지 수 (모든 대화의 합) 가 바뀌면
+        /// </summary>
+        public event Action<int> UnreadChanged;
 
         public MainPage()
         {
@@ -44,6 +57,10 @@ namespace GroupOffice.Main
             SetCompanies();
             SetMyStatusItems();
             StartNoteMailCount();
+
+            _RecentChatList.ItemsSource = recentChats;
+            Loaded += MainPage_Loaded;
+            Unloaded += MainPage_Unloaded;
         }
 
         private void SetLinkMenuButton()
@@ -55,6 +72,113 @@ namespace GroupOffice.Main
                 mDataCtx.LegacyLinkMenuButtonTooltip = LinkMenuManager.MSG_LOAD_FAIL;
             }
         }
+
+        private void MainPage_Loaded(object sender, RoutedEventArgs e)
+        {
+            ChatEventHandler.Instance().ChatNotify += ChatEvent_ChatNotify;
+            ChatEventHandler.Instance().Notify += ChatEvent_Notify;
+            RefreshUnread();
+        }
+
+        private void MainPage_Unloaded(object sender, RoutedEventArgs e)
+        {
+            ChatEventHandler.Instance().ChatNotify -= ChatEvent_ChatNotify;
+            ChatEventHandler.Instance().Notify -= ChatEvent_Notify;
+        }
+
+        #region 대화 탭
+
+        // 메시지가 오간 대화를 맨 위로
+        private void ChatEvent_ChatNotify(ChatType chatType, string chatSeq, string message, bool isNew)
+        {
+            RecentChatItem item = GetRecentChat(chatType, chatSeq);
+            item.Message = message;
+            recentChats.Move(recentChats.IndexOf(item), 0);
+            if (isNew)
+            {
+                item.UnreadCount++;
+                RaiseUnreadChanged();
+            }
+        }
+
+        // 채팅창이 닫히거나 읽혔거나 이름이 바뀌면: 읽지 않은 수를 다시 읽는다
+        private void ChatEvent_Notify(string chatName)
+        {
+            RefreshUnread();
+        }
+
+        /// <summary>
+        /// 대화별 읽지 않은 수 (ChatWorker.GetUnreadCommand)
+        /// </summary>
+        public void RefreshUnread()
+        {
+            ChatWorker worker = new ChatWorker();
+            worker.CommandComplete += delegate (CommandResultTO result)
+            {
+                ChatUnreadTO to = result.obj as ChatUnreadTO;
+                if (!GOExCode.SUCCESS.Equals(result.code) || to == null)
+                {
+                    Logger.writeError("MainPage/RefreshUnread code=" + result.code + ", message=" + result.message);
+                    return;
+                }
+                foreach (RecentChatItem item in recentChats)
+                {
+                    item.UnreadCount = 0;
+                }
+                foreach (ChatUnreadData data in to.data ?? new List<ChatUnreadData>())
+                {
+                    int count;
+                    int.TryParse(data.unreadCount, out count);
+                    GetRecentChat("room".Equals(data.chatType) ? ChatType.room : ChatType.single, data.chatSeq).UnreadCount = count;
+                }
+                RaiseUnreadChanged();
+            };
+            worker.GetUnreadCommand(ApplicationCommonData.data.My.UserId);
+        }
+
+        private RecentChatItem GetRecentChat(ChatType chatType, string chatSeq)
+        {
+            foreach (RecentChatItem item in recentChats)
+            {
+                if (item.chatType == chatType && item.chatSeq == chatSeq)
+                {
+                    return item;
+                }
+            }
+            UserInfoModel user = chatType == ChatType.single && chatSeq != null ? UsersInfoMap.Instance().usersInfoMap[chatSeq] as UserInfoModel : null;
+            RecentChatItem recent = new RecentChatItem()
+            {
+                chatType = chatType,
+                chatSeq = chatSeq,
+                Title = chatType == ChatType.room ? Properties.Resources.LAB_GROUPCHAT : (user == null ? chatSeq : user.Name)
+            };
+            recentChats.Add(recent);
+            return recent;
+        }
+
+        private void RaiseUnreadChanged()
+        {
+            int total = 0;
+            foreach (RecentChatItem item in recentChats)
+            {
+                total += item.UnreadCount;
+            }
+            if (UnreadChanged != null)
+            {
+                UnreadChanged(total);
+            }
+        }
+
+        private void RecentChat_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            RecentChatItem item = ((FrameworkElement)sender).DataContext as RecentChatItem;
+            if (e.ClickCount == 2 && item != null)
+            {
+                ChatWindowManager.ShowChatWindow(Window.GetWindow(this), item.chatType, item.chatSeq, item.chatType == ChatType.room ? null : ApplicationCommonData.data.My.UserId);
+            }
+        }
+
+        #endregion
 
         // 내 사진, 이름과 직위, 부서 (로그인 때 채운 UsersInfoMap)
         private void SetMyInfo()

@@ -375,6 +375,17 @@ namespace GroupOffice.Main
         }
 
         /// <summary>
+        /// 트레이 알림 풍선 (ChatMessageDispatcher 의 새 메시지)
+        /// </summary>
+        public void ShowTrayMessage(string title, string message)
+        {
+            if (trayIconController != null)
+            {
+                trayIconController.ShowBalloonTip(3000, title, message, ToolTipIcon.Info);
+            }
+        }
+
+        /// <summary>
         /// Context Menu가 현재 상황에서 사용가능하도록 UI 제어
         /// </summary>
         public void SetMainContextMenuVisible(ContextMenuType type)

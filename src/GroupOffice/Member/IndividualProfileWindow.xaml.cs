@@ -1,10 +1,13 @@
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using GroupOffice.Chat;
 using GroupOffice.Common;
 using GroupOffice.Common.BaseWindow;
 using GroupOffice.Config;
 using GroupOffice.Member.Worker;
+using GroupOffice.Organization.Model;
 
 namespace GroupOffice.Member
 {
@@ -14,6 +17,8 @@ namespace GroupOffice.Member
     /// </summary>
     public partial class IndividualProfileWindow : BaseWindow
     {
+        private string mUserId;
+
         public IndividualProfileWindow()
         {
             InitializeComponent();
@@ -40,6 +45,8 @@ namespace GroupOffice.Member
             {
                 return;
             }
+            mUserId = data[0];
+            _ChatButton.Visibility = ApplicationCommonData.data.GroupCompany.ExistGroupInUser(mUserId) ? Visibility.Collapsed : Visibility.Visible;
             UserProfileWorker worker = new UserProfileWorker();
             worker.CommandComplete += delegate (CommandResultTO result)
             {
@@ -56,6 +63,12 @@ namespace GroupOffice.Member
                 });
             };
             worker.GetUserProfileCommand(data[0]);
+        }
+
+        private void _ChatButton_Click(object sender, RoutedEventArgs e)
+        {
+            UserInfoModel user = UsersInfoMap.Instance().usersInfoMap[mUserId] as UserInfoModel ?? new UserInfoModel() { UserId = mUserId };
+            ChatWindowManager.ShowChatWindow(this, new List<UserInfoModel>() { user });
         }
 
         protected override void EscCloseEvent(object sender, KeyEventArgs e)

@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
+using GroupOffice.Chat;
 using GroupOffice.Common;
 using GroupOffice.Common.BaseWindow;
 using GroupOffice.Common.Sqlite;
@@ -259,9 +262,10 @@ namespace GroupOffice.Oranization
         {
             OrgaPersonViewModel person = (OrgaPersonViewModel)mContextItem;
             Logger.writeInfo("OrganizationPage/Chat_MenuClick userId=" + person.UserInfo.UserId);
-            // 대화창 (ChatWindow, issue 11) 과 여기서 만난다: 이 사람 (선택 목록이 있으면 그 사람들) 으로
-            // ChatMemberModel 을 만들어 ChatNewWindowArg { parent = Window.GetWindow(this), members } 를
-            // BaseWindow.ShowActiveSingleWindow(typeof(ChatWindow), null, arg) 로 연다 (ProfileWindow.OpenMultiChatWindow 처럼)
+            // 이 사람 (선택 목록이 있으면 그 사람들과 함께) 과 대화: 한 명이면 1:1, 여럿이면 새 대화방
+            List<UserInfoModel> people = mMultiSelectedUser.GetItems().Select(item => item.UserInfo).ToList();
+            people.Add(person.UserInfo);
+            ChatWindowManager.ShowChatWindow(Window.GetWindow(this), people);
         }
 
         private void Favorite_MenuClick(object sender, RoutedEventArgs e)

@@ -150,9 +150,7 @@ namespace GroupOffice.Service
             try
             {
                 ChatMessageTO cmto = BaseTransObject.DeserializeJson<ChatMessageTO>(msg.Body);
-                // ChatMessageDispatcher 연결 지점 (채팅창 이슈에서 ChatMessageDispatcher 가 빌드에 들어올 때):
-                // System.Windows.Application.Current.Dispatcher 로 UI 스레드에서
-                // ChatMessageDispatcher.dispatchChatMessageTO(cmto) 를 부른다. 그때까지는 OnChatMessage 로 넘긴다.
+                // App.GetXmppService 가 OnChatMessage 를 UI 스레드의 ChatMessageDispatcher.dispatchChatMessageTO 로 넘긴다
                 Action<ChatMessageTO> handler = OnChatMessage;
                 if (handler != null) handler(cmto);
             }
@@ -166,8 +164,7 @@ namespace GroupOffice.Service
         {
             try
             {
-                // ChatMessageDispatcher 연결 지점: System.Windows.Application.Current.Dispatcher 로 UI 스레드에서
-                // ChatMessageDispatcher.dispatchPresence(pres) 를 부른다 (채팅창 이슈). 그때까지는 OnPresence 로 넘긴다.
+                // App.GetXmppService 가 OnPresence 를 UI 스레드의 ChatMessageDispatcher.dispatchPresence 로 넘긴다
                 Action<Presence> handler = OnPresence;
                 if (handler != null) handler(pres);
             }

@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Globalization;
 using System.IO;
+using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
@@ -15,9 +16,12 @@ using GroupOffice.Chat.UrlMeta;
 using GroupOffice.Chat.Worker;
 using GroupOffice.Common;
 using GroupOffice.Common.Server;
+using GroupOffice.Common.Sqlite;
 using GroupOffice.Config;
 using GroupOffice.Define;
 using GroupOffice.ImageViewer.Entity;
+using GroupOffice.SaveChat.Data;
+using GroupOffice.SaveChat.Worker;
 using GroupOffice.Util;
 
 namespace GroupOffice.Chat.Controller
@@ -599,11 +603,51 @@ namespace GroupOffice.Chat.Controller
         }
 
         /// <summary>
-        /// 대화 저장 (저장한 대화 목록): 저장한 대화의 데이터는 아직 빌드에 없다
+        /// 보이는 대화 내역을 "[시각] 이름: 글" 줄로 저장한 대화에 넣고, 저장한 대화 목록을 연다
         /// </summary>
         public void SaveChatHistoryToSqlite()
         {
-            Logger.writeWarn("ChatHistoryController/SaveChatHistoryToSqlite saved chats are not in the build yet, chatSeq=" + window.mDataCtx.ChatSeq);
+            StringBuilder content = new StringBuilder();
+            foreach (object item in items)
+            {
+                string line = ToSaveLine(item);
+                if (line != null)
+                    content.AppendLine(line);
+            }
+
+            SaveChatSqliteTask task = new SaveChatSqliteTask();
+            // SQLite 작업의 완료는 UI 스레드가 아닐 수 있다
+            task.delegateTaskComplete += obj => window.Dispatcher.Invoke(() =>
+            {
+                SqliteResultTO result = obj as SqliteResultTO;
+                if (result != null && GOExCode.SUCCESS.Equals(result.code))
+                    SaveChatWindowManager.GetInstance().ShowSaveChatListWindow(true, window);
+                else
+                    GOMsgBox.Show(Properties.Resources.ALERT_SAVECHAT_SAVE_FAIL, window);
+            });
+            task.SaveChat(window.mDataCtx.ChatTitle, content.ToString());
+        }
+
+        private static string ToSaveLine(object item)
+        {
+            if (item is PresenceSpeech)
+                return ((PresenceSpeech)item).message;
+            if (item is LeftTextSpeech)
+            {
+                LeftTextSpeech left = (LeftTextSpeech)item;
+                return "[" + left.regDate + "] " + left.senderName + ": " + left.message;
+            }
+            if (item is LeftFileSpeech)
+            {
+                LeftFileSpeech left = (LeftFileSpeech)item;
+                return "[" + left.regDate + "] " + left.senderName + ": " + left.uploadFile.attName;
+            }
+            if (item is RightTextSpeech && ((RightTextSpeech)item).SendState == SendMessageStatus.Success)
+            {
+                RightTextSpeech right = (RightTextSpeech)item;
+                return "[" + right.regDate + "] " + ApplicationCommonData.data.My.UserName + ": " + right.message;
+            }
+            return null;
         }
 
         /// <summary>

@@ -11,7 +11,7 @@ namespace GroupOffice.Chat.Model
     public class ChatWindowDataContext : DataContextBase
     {
         private string chatTitle;
-        private string roomLabel;
+        private string roomLabel = string.Empty;
         private int memberCount;
         private string memberImage;
         private string memberExtInfo;
