@@ -217,13 +217,30 @@ namespace GroupOffice.Oranization
 
         private void TreeItem_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            OrgaPersonViewModel person = ((TreeViewItem)sender).Header as OrgaPersonViewModel;
-            if (person != null && !e.Handled)
+            if (e.Handled)
+            {
+                return;
+            }
+            object header = ((TreeViewItem)sender).Header;
+            OrgaPersonViewModel person = header as OrgaPersonViewModel;
+            List<OrgaPersonViewModel> selected = mMultiSelectedUser.GetItems();
+            if (person != null && selected.Count > 1 && selected.Contains(person))
+            {
+                // 여러 사람을 골랐으면 그 사람들의 프로필 (대화, 쪽지, 알림톡)
+                e.Handled = true;
+                new ProfileWindow(new List<OrgaPersonViewModel>(selected), ProfileWindow.ProfileWindowOpenType.GROUP) { Owner = Window.GetWindow(this) }.Show();
+            }
+            else if (person != null)
             {
                 e.Handled = true;
                 ShowProfile(person);
             }
-            // 부서 프로필 (ProfileWindow, DEPARTMENT) 은 그 창이 빌드에 들어올 때 여기서 연다
+            else if (header is OrgaDepartmentViewModel)
+            {
+                // 부서 프로필: 부서원 대화, 쪽지, 알림톡, 부서 메일
+                e.Handled = true;
+                new ProfileWindow(header, ProfileWindow.ProfileWindowOpenType.DEPARTMENT) { Owner = Window.GetWindow(this) }.Show();
+            }
         }
 
         private static void ShowProfile(OrgaPersonViewModel person)

@@ -39,7 +39,7 @@ namespace GroupOffice.Member
         {
             this.mCurrentWindowType = openType;
             this.InitializeComponent();
-            this.Icon = (System.Windows.Media.ImageSource)ImageUtil.IconToBitmapFram(Resources.icon32, 0);
+            this.Icon = (System.Windows.Media.ImageSource)ImageUtil.IconToBitmapFram(Properties.Resources.icon32, 0);
 
             Grid _DeptGrid = (Grid)FindResource("DeptProfile");
             _ProfileContent.Content = _DeptGrid;
@@ -50,7 +50,7 @@ namespace GroupOffice.Member
             Button _Button4 = (Button)LogicalTreeHelper.FindLogicalNode(_DeptGrid, "_DButton4");
             mImportDownRoot = (CheckBox)LogicalTreeHelper.FindLogicalNode(_DeptGrid, "_ImportDownRoot");
 
-            _Button2.Content = Resources.LAB_CLOSE;
+            _Button2.Content = Properties.Resources.LAB_CLOSE;
             _Button2.Click += new RoutedEventHandler(_CloseButtom_Click);
             initAlimTalk(_Button4);
             initNoteMail(_Button3);
@@ -62,7 +62,7 @@ namespace GroupOffice.Member
         #region Event handles
         private void initGroupChat(object deptViewModel)
         {
-            groupChatButton.Content = Resources.LAB_GROUPCHAT;
+            groupChatButton.Content = Properties.Resources.LAB_GROUPCHAT;
             if (this.mCurrentWindowType == ProfileWindowOpenType.DEPARTMENT)
             {
                 this.mDepartmentViewModel = (OrgaDepartmentViewModel)deptViewModel;
@@ -81,7 +81,7 @@ namespace GroupOffice.Member
             if (ApplicationCommonData.data.functionPolicy.UseNoteMail)
             {
                 _Button.Visibility = System.Windows.Visibility.Visible;
-                _Button.Content = Resources.LAB_NOTEMAIL;
+                _Button.Content = Properties.Resources.LAB_NOTEMAIL;
                 if (this.mCurrentWindowType == ProfileWindowOpenType.DEPARTMENT)
                 {
                     _Button.Click += new RoutedEventHandler(_DeptNotMailButton_Click);
@@ -102,7 +102,7 @@ namespace GroupOffice.Member
             if (ApplicationCommonData.data.functionPolicy.UsePubsubCircle)
             {
                 _Button.Visibility = System.Windows.Visibility.Visible;
-                _Button.Content = Resources.PUBSUB_TALK;
+                _Button.Content = Properties.Resources.PUBSUB_TALK;
                 if (this.mCurrentWindowType == ProfileWindowOpenType.DEPARTMENT)
                 {
                     _Button.Click += new RoutedEventHandler(_DeptAlimTalkButton_Click);
@@ -139,17 +139,17 @@ namespace GroupOffice.Member
         #region Languauge Setting Methods
         protected override void SetOnTitleLeft(ContentPresenter presenter)
         {
-            SetTitleText(Resources.LAB_PROFILE, presenter);
+            SetTitleText(Properties.Resources.LAB_PROFILE, presenter);
         }
         #endregion Languauge Setting Methods
 
         #region Set To Control
         private void SetGroupInfo()
         {
-            this.mDataCtx.UserNameTitle = Resources.LAB_PROFILE_MULTI;
+            this.mDataCtx.UserNameTitle = Properties.Resources.LAB_PROFILE_MULTI;
             this.mDataCtx.UserEmailVisibility = System.Windows.Visibility.Collapsed;
         
-            this.mDataCtx.UserDepartmentName = string.Format(Resources.LAB_GROUPCHATMEMBER, this.mMultiSelectedItem.Count.ToString());
+            this.mDataCtx.UserDepartmentName = string.Format(Properties.Resources.LAB_GROUPCHATMEMBER, this.mMultiSelectedItem.Count.ToString());
         }
         private void SetDepartmentInfo()
         {
@@ -205,7 +205,7 @@ namespace GroupOffice.Member
                     this.groupChatButton.IsEnabled = true;
                 }
             }
-            this.mDataCtx.UserDepartmentName = string.Format(Resources.LAB_GROUPCHATMEMBER, departmentMemberCount.ToString());
+            this.mDataCtx.UserDepartmentName = string.Format(Properties.Resources.LAB_GROUPCHATMEMBER, departmentMemberCount.ToString());
         }
 
         private int GetDepartmentChatMemberCount(OrgaDepartmentViewModel od)
@@ -251,7 +251,7 @@ namespace GroupOffice.Member
             }
             else
             {
-                GOMsgBox.Show(Resources.PUBSUB_CROSS_COMPANY_MSG, this);
+                GOMsgBox.Show(Properties.Resources.PUBSUB_CROSS_COMPANY_MSG, this);
             }
         }
 
@@ -405,7 +405,7 @@ namespace GroupOffice.Member
                 //채팅방 멤버의 최대 수 150명을 제한을 둠. 컴퓨터의 리소스 고려.
                 //보내는 메시지 글자 최대 수촤와 같이 input태그에 채팅방 멤버 최대 수 제한을 두는 방식이 아니라
                 //채팅방의 멤버의 수가 큰 경우, 컴퓨터의 리소스와 성능을 생각해서 해결해야 할 문제라고 생각함.
-                chatMemberSizeMaxMsg = string.Format(Resources.ALERT_MAX_MEMBER, 150);
+                chatMemberSizeMaxMsg = string.Format(Properties.Resources.ALERT_MAX_MEMBER, 150);
                 GOMsgBox.Show(chatMemberSizeMaxMsg, this);
                 return;
             }
