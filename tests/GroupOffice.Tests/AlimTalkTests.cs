@@ -19,35 +19,13 @@ namespace GroupOffice.Tests
         public AlimTalkTests()
         {
             server = TestEnvironment.StartServer();
-            SignIn("alice", "1001");
+            TestEnvironment.SignIn("alice", "1001");
         }
 
         public void Dispose()
         {
             server.Stop();
         }
-
-        private void SignIn(string loginId, string userSeq)
-        {
-            Assert.Equal(GOExCode.SUCCESS, TestEnvironment.Login(loginId, loginId + "-pw").code);
-            ApplicationCommonData.data.My.UserId = userSeq;
-        }
-
-        /// <summary>
-        /// Runs one AlimTalkWorker command; returns the answer TO after checking the result code.
-        /// </summary>
-        private static T Run<T>(Action<AlimTalkWorker> start, string code = GOExCode.SUCCESS) where T : class
-        {
-            CommandResultTO result = TestEnvironment.Wait<CommandResultTO>(done =>
-            {
-                AlimTalkWorker worker = new AlimTalkWorker();
-                worker.CommandComplete += r => done(r);
-                start(worker);
-            });
-            Assert.Equal(code, result.code);
-            return result.obj as T;
-        }
-
         /// <summary>
         /// A circle as the notice window's CircleCollectionManager holds it.
         /// </summary>
@@ -74,27 +52,27 @@ namespace GroupOffice.Tests
             {
                 CircleData access = Circle(new CircleDepartmentViewModel() { DeptId = "120", DepartmentName = "Development" });
                 CircleData exception = Circle(new CirclePersonViewModel() { UserInfo = new UserInfoModel() { UserId = "1004" } });
-                string messageId = Run<SendMessageTO>(w => w.SendPubsubCircleCommand("1001", "Release on Friday", access, exception)).data.messageId;
+                string messageId = TestEnvironment.Run<AlimTalkWorker, SendMessageTO>(w => w.SendPubsubCircleCommand("1001", "Release on Friday", access, exception)).data.messageId;
                 AssertNotice(carol.Next(ChatMessageTO.TYPE_CHAT), messageId, "Release on Friday");
 
                 // the excepted one's next message is the later company notice
-                string companyNoticeId = Run<SendMessageTO>(w => w.SendPubsubCompanyCommand("1001", "Office closed")).data.messageId;
+                string companyNoticeId = TestEnvironment.Run<AlimTalkWorker, SendMessageTO>(w => w.SendPubsubCompanyCommand("1001", "Office closed")).data.messageId;
                 AssertNotice(dave.Next(ChatMessageTO.TYPE_CHAT), companyNoticeId, "Office closed");
 
-                AlimTalkListTO list = Run<AlimTalkListTO>(w => w.GetTalkListCommand(0, 10));
+                AlimTalkListTO list = TestEnvironment.Run<AlimTalkWorker, AlimTalkListTO>(w => w.GetTalkListCommand(0, 10));
                 Assert.Equal(new[] { companyNoticeId, messageId }, list.data.Select(n => n.messageId));
-                AlimTalkListTO second = Run<AlimTalkListTO>(w => w.GetTalkListCommand(1, 1));
+                AlimTalkListTO second = TestEnvironment.Run<AlimTalkWorker, AlimTalkListTO>(w => w.GetTalkListCommand(1, 1));
                 Assert.Equal(messageId, second.data.Single().messageId);
                 Assert.Equal(PageData.LASTPAGE_TRUE, second.page.lastPage);
 
-                AlimTalkData detail = Run<AlimTalkDetailTO>(w => w.GetTalkDetailCommand(messageId, "1001")).data;
+                AlimTalkData detail = TestEnvironment.Run<AlimTalkWorker, AlimTalkDetailTO>(w => w.GetTalkDetailCommand(messageId, "1001")).data;
                 Assert.Equal("Release on Friday", detail.message);
                 Assert.Equal("Development (except Dave Choi)", detail.targetName);
                 Assert.Equal(new[] { "Carol Park" }, detail.receivers);
 
-                Run<BaseTransObject>(w => w.RemoveTalkCommand(messageId, "1001"));
-                Assert.Equal(new[] { companyNoticeId }, Run<AlimTalkListTO>(w => w.GetTalkListCommand(0, 10)).data.Select(n => n.messageId));
-                Run<AlimTalkDetailTO>(w => w.GetTalkDetailCommand(messageId, "1001"), "404");
+                TestEnvironment.Run<AlimTalkWorker, BaseTransObject>(w => w.RemoveTalkCommand(messageId, "1001"));
+                Assert.Equal(new[] { companyNoticeId }, TestEnvironment.Run<AlimTalkWorker, AlimTalkListTO>(w => w.GetTalkListCommand(0, 10)).data.Select(n => n.messageId));
+                TestEnvironment.Run<AlimTalkWorker, AlimTalkDetailTO>(w => w.GetTalkDetailCommand(messageId, "1001"), "404");
             }
         }
 
@@ -105,16 +83,16 @@ namespace GroupOffice.Tests
             ChatTests.ChatListener frank = new ChatTests.ChatListener(server, "2002");
             try
             {
-                string messageId = Run<SendMessageTO>(w => w.SendPubsubCompanyCommand("1001", "All hands at three")).data.messageId;
+                string messageId = TestEnvironment.Run<AlimTalkWorker, SendMessageTO>(w => w.SendPubsubCompanyCommand("1001", "All hands at three")).data.messageId;
                 foreach (ChatTests.ChatListener member in members)
                 {
                     AssertNotice(member.Next(ChatMessageTO.TYPE_CHAT), messageId, "All hands at three");
                 }
-                Assert.Equal("4", Run<AlimTalkDetailTO>(w => w.GetTalkDetailCommand(messageId, "1001")).data.receiverCount);
+                Assert.Equal("4", TestEnvironment.Run<AlimTalkWorker, AlimTalkDetailTO>(w => w.GetTalkDetailCommand(messageId, "1001")).data.receiverCount);
 
                 // another company's member: the next message is his own company's notice
-                SignIn("frank", "2002");
-                string betaNoticeId = Run<SendMessageTO>(w => w.SendPubsubCompanyCommand("2002", "Lab closed")).data.messageId;
+                TestEnvironment.SignIn("frank", "2002");
+                string betaNoticeId = TestEnvironment.Run<AlimTalkWorker, SendMessageTO>(w => w.SendPubsubCompanyCommand("2002", "Lab closed")).data.messageId;
                 Assert.Equal(betaNoticeId, frank.Next(ChatMessageTO.TYPE_CHAT).messageId);
             }
             finally
@@ -127,7 +105,7 @@ namespace GroupOffice.Tests
         [Fact]
         public void CircleResolvesSubDepartmentsDomainCodesAndUserGroups()
         {
-            UserGroupData group = Run<UserGroupListTO>(w => w.GetUserGroupListCommand()).data.Single(g => g.companyId == "1");
+            UserGroupData group = TestEnvironment.Run<AlimTalkWorker, UserGroupListTO>(w => w.GetUserGroupListCommand()).data.Single(g => g.companyId == "1");
             Assert.Equal("Launch Team", group.name);
 
             // Sales and below (alice, bob) + Launch Team (bob, dave) + managers (alice, carol), except juniors (bob, dave)
@@ -136,9 +114,9 @@ namespace GroupOffice.Tests
                 new CircleDomainCodeViewModel() { id = group.id, name = group.name, codeType = CircleData.CODETYPE_USERGROUP },
                 new CircleDomainCodeViewModel() { id = "11", name = "Manager", codeType = "POSITION" });
             CircleData exception = Circle(new CircleDomainCodeViewModel() { id = "14", name = "Junior", codeType = "GRADE" });
-            string messageId = Run<SendMessageTO>(w => w.SendPubsubCircleCommand("1001", "Quarterly numbers", access, exception)).data.messageId;
+            string messageId = TestEnvironment.Run<AlimTalkWorker, SendMessageTO>(w => w.SendPubsubCircleCommand("1001", "Quarterly numbers", access, exception)).data.messageId;
 
-            AlimTalkData detail = Run<AlimTalkDetailTO>(w => w.GetTalkDetailCommand(messageId, "1001")).data;
+            AlimTalkData detail = TestEnvironment.Run<AlimTalkWorker, AlimTalkDetailTO>(w => w.GetTalkDetailCommand(messageId, "1001")).data;
             Assert.Equal(new[] { "Alice Kim", "Carol Park" }, detail.receivers);
             Assert.Equal("Sales and below, Manager, Launch Team (except Junior)", detail.targetName);
         }

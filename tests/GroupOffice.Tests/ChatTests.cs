@@ -68,44 +68,22 @@ namespace GroupOffice.Tests
         public ChatTests()
         {
             server = TestEnvironment.StartServer();
-            SignIn("alice", "1001");
+            TestEnvironment.SignIn("alice", "1001");
         }
 
         public void Dispose()
         {
             server.Stop();
         }
-
-        private void SignIn(string loginId, string userSeq)
-        {
-            Assert.Equal(GOExCode.SUCCESS, TestEnvironment.Login(loginId, loginId + "-pw").code);
-            ApplicationCommonData.data.My.UserId = userSeq;
-        }
-
-        /// <summary>
-        /// Runs one ChatWorker command; returns the answer TO after checking the result code.
-        /// </summary>
-        private static T Run<T>(Action<ChatWorker> start, string code = GOExCode.SUCCESS) where T : class
-        {
-            CommandResultTO result = TestEnvironment.Wait<CommandResultTO>(done =>
-            {
-                ChatWorker worker = new ChatWorker();
-                worker.CommandComplete += r => done(r);
-                start(worker);
-            });
-            Assert.Equal(code, result.code);
-            return result.obj as T;
-        }
-
         private string CreateRoom(params string[] members)
         {
             List<ChatMemberModelItem> items = members.Select(m => new ChatMemberModelItem() { memberSeq = m }).ToList();
-            return Run<CreateRoomTO>(w => w.CreateRoomCommand(items)).data.roomSeq;
+            return TestEnvironment.Run<ChatWorker, CreateRoomTO>(w => w.CreateRoomCommand(items)).data.roomSeq;
         }
 
         private List<string> Members(string roomSeq)
         {
-            return Run<ChatMembersTO>(w => w.GetChatMembersCommand(ChatType.room, roomSeq, "1001")).data.members.Select(m => m.userSeq).ToList();
+            return TestEnvironment.Run<ChatWorker, ChatMembersTO>(w => w.GetChatMembersCommand(ChatType.room, roomSeq, "1001")).data.members.Select(m => m.userSeq).ToList();
         }
 
         [Fact]
@@ -114,12 +92,12 @@ namespace GroupOffice.Tests
             string roomSeq = CreateRoom("1002", "1003");
             Assert.Equal(new[] { "1001", "1002", "1003" }, Members(roomSeq));
 
-            Assert.IsType<RoomReNameTo>(Run<RoomReNameTo>(w => w.SetRoomReNameCommand(roomSeq, "Launch plans", "1001", ChatType.room)));
-            Assert.Equal("Launch plans", Run<ChatMembersTO>(w => w.GetChatMembersCommand(ChatType.room, roomSeq, "1001")).data.roomName);
+            Assert.IsType<RoomReNameTo>(TestEnvironment.Run<ChatWorker, RoomReNameTo>(w => w.SetRoomReNameCommand(roomSeq, "Launch plans", "1001", ChatType.room)));
+            Assert.Equal("Launch plans", TestEnvironment.Run<ChatWorker, ChatMembersTO>(w => w.GetChatMembersCommand(ChatType.room, roomSeq, "1001")).data.roomName);
 
             using (ChatListener carol = new ChatListener(server, "1003"))
             {
-                Run<BaseTransObject>(w => w.RoomKickoutCommand(roomSeq, "1001", "1003"));
+                TestEnvironment.Run<ChatWorker, BaseTransObject>(w => w.RoomKickoutCommand(roomSeq, "1001", "1003"));
                 ChatMessageTO kickout = carol.Next(ChatMessageTO.TYPE_PRESENCE);
                 Assert.Equal(ChatMessageTO.SUBTYPE_ROOMKICKOUT, kickout.subtype.ToUpper());
                 Assert.Equal("1003", kickout.to);
@@ -127,19 +105,19 @@ namespace GroupOffice.Tests
             }
             Assert.Equal(new[] { "1001", "1002" }, Members(roomSeq));
 
-            Run<BaseTransObject>(w => w.RoomLeaveCommand(roomSeq, "1001"));
+            TestEnvironment.Run<ChatWorker, BaseTransObject>(w => w.RoomLeaveCommand(roomSeq, "1001"));
             Assert.Equal(new[] { "1002" }, server.Chats.Room(roomSeq).Members);
-            Run<ChatMembersTO>(w => w.GetChatMembersCommand(ChatType.room, roomSeq, "1001"), "404");
+            TestEnvironment.Run<ChatWorker, ChatMembersTO>(w => w.GetChatMembersCommand(ChatType.room, roomSeq, "1001"), "404");
         }
 
         [Fact]
         public void ChatRemoveClearsOnlyTheCallersHistory()
         {
-            Run<SendMessageTO>(w => w.SendMessageCommand(ChatType.single, "1002", "1001", "see you", "c1"));
-            Assert.Single(Run<ChatHistoryTO>(w => w.GetChatHistoryCommand(ChatType.single, "1002", "1001", null, null, 20)).data);
+            TestEnvironment.Run<ChatWorker, SendMessageTO>(w => w.SendMessageCommand(ChatType.single, "1002", "1001", "see you", "c1"));
+            Assert.Single(TestEnvironment.Run<ChatWorker, ChatHistoryTO>(w => w.GetChatHistoryCommand(ChatType.single, "1002", "1001", null, null, 20)).data);
 
-            Assert.IsType<RemoveChatHistoryTO>(Run<RemoveChatHistoryTO>(w => w.ChatRemoveCommand("1002", ChatType.single, "1001")));
-            Assert.Empty(Run<ChatHistoryTO>(w => w.GetChatHistoryCommand(ChatType.single, "1002", "1001", null, null, 20)).data);
+            Assert.IsType<RemoveChatHistoryTO>(TestEnvironment.Run<ChatWorker, RemoveChatHistoryTO>(w => w.ChatRemoveCommand("1002", ChatType.single, "1001")));
+            Assert.Empty(TestEnvironment.Run<ChatWorker, ChatHistoryTO>(w => w.GetChatHistoryCommand(ChatType.single, "1002", "1001", null, null, 20)).data);
             Assert.Single(server.Chats.Visible(server.Chats.Buddy("1001", "1002", false), "1002"));
         }
 
@@ -151,17 +129,17 @@ namespace GroupOffice.Tests
             using (ChatListener bob = new ChatListener(server, "1002"))
             {
                 for (int i = 1; i <= 3; i++)
-                    Run<SendMessageTO>(w => w.SendMessageCommand(ChatType.room, roomSeq, "1001", "note " + i, "c" + i));
-                string messageId = Run<SendMessageTO>(w => w.SendMessageCommand(ChatType.room, roomSeq, "1001", "hello room", "c4")).data.messageId;
+                    TestEnvironment.Run<ChatWorker, SendMessageTO>(w => w.SendMessageCommand(ChatType.room, roomSeq, "1001", "note " + i, "c" + i));
+                string messageId = TestEnvironment.Run<ChatWorker, SendMessageTO>(w => w.SendMessageCommand(ChatType.room, roomSeq, "1001", "hello room", "c4")).data.messageId;
 
-                ChatHistoryTO page = Run<ChatHistoryTO>(w => w.GetChatHistoryCommand(ChatType.room, roomSeq, "1001", null, null, 2));
+                ChatHistoryTO page = TestEnvironment.Run<ChatWorker, ChatHistoryTO>(w => w.GetChatHistoryCommand(ChatType.room, roomSeq, "1001", null, null, 2));
                 Assert.Equal(new[] { "note 3", "hello room" }, page.data.Select(m => m.message));
                 Assert.Equal(messageId, page.data[1].messageId);
                 Assert.Equal(PageData.LASTPAGE_TRUE, page.page.lastPage);
-                ChatHistoryTO older = Run<ChatHistoryTO>(w => w.GetChatHistoryCommand(ChatType.room, roomSeq, "1001", page.data[0].messageId, ChatWorker.ARROW_PREV, 2));
+                ChatHistoryTO older = TestEnvironment.Run<ChatWorker, ChatHistoryTO>(w => w.GetChatHistoryCommand(ChatType.room, roomSeq, "1001", page.data[0].messageId, ChatWorker.ARROW_PREV, 2));
                 Assert.Equal(new[] { "note 1", "note 2" }, older.data.Select(m => m.message));
                 Assert.Equal("0", older.page.page);
-                ChatHistoryTO found = Run<ChatHistoryTO>(w => w.SearchChatHistoryCommand(ChatType.room, roomSeq, "1001", "NOTE", 0, 2));
+                ChatHistoryTO found = TestEnvironment.Run<ChatWorker, ChatHistoryTO>(w => w.SearchChatHistoryCommand(ChatType.room, roomSeq, "1001", "NOTE", 0, 2));
                 Assert.Equal(new[] { "note 3", "note 2" }, found.data.Select(m => m.message));
                 Assert.Equal(PageData.LASTPAGE_FALSE, found.page.lastPage);
 
@@ -176,15 +154,15 @@ namespace GroupOffice.Tests
                 Assert.Equal(ApplicationCommonData.data.Xmpp.Resource, pushed.resource);
                 Assert.Equal("2", pushed.unreadCount);
 
-                SignIn("bob", "1002");
-                ChatUnreadData unread = Run<ChatUnreadTO>(w => w.GetUnreadCommand("1002")).data.Single();
+                TestEnvironment.SignIn("bob", "1002");
+                ChatUnreadData unread = TestEnvironment.Run<ChatWorker, ChatUnreadTO>(w => w.GetUnreadCommand("1002")).data.Single();
                 Assert.Equal("4", unread.unreadCount);
-                Run<BaseTransObject>(w => w.ConfirmCommand(ChatType.room, roomSeq, "1002", messageId));
+                TestEnvironment.Run<ChatWorker, BaseTransObject>(w => w.ConfirmCommand(ChatType.room, roomSeq, "1002", messageId));
                 ChatMessageTO confirm = alice.Next(ChatMessageTO.TYPE_CONFIRM);
                 Assert.Equal(messageId, confirm.messageId);
                 Assert.Equal("1002", confirm.from.userSeq);
                 Assert.Equal(roomSeq, confirm.toSeq);
-                Assert.Empty(Run<ChatUnreadTO>(w => w.GetUnreadCommand("1002")).data);
+                Assert.Empty(TestEnvironment.Run<ChatWorker, ChatUnreadTO>(w => w.GetUnreadCommand("1002")).data);
             }
         }
 
@@ -208,16 +186,16 @@ namespace GroupOffice.Tests
             // progress comes through the thread pool, possibly after the completion
             Assert.True(SpinWait.SpinUntil(() => statuses.Any(s => s is DownUploadStatusInfo), 5000));
 
-            ChatHistoryTO files = Run<ChatHistoryTO>(w => w.GetAttachListCommand(ChatType.single, "1002", "1001", ChatWorker.FILETYPE_FILE, 0, 20));
+            ChatHistoryTO files = TestEnvironment.Run<ChatWorker, ChatHistoryTO>(w => w.GetAttachListCommand(ChatType.single, "1002", "1001", ChatWorker.FILETYPE_FILE, 0, 20));
             ChatMessageAttach attach = files.data.Single().attach;
             Assert.Equal("minutes.bin", attach.attName);
             Assert.Equal("30000", attach.attSize);
-            Assert.Empty(Run<ChatHistoryTO>(w => w.GetAttachListCommand(ChatType.single, "1002", "1001", ChatWorker.FILETYPE_IMAGE, 0, 20)).data);
+            Assert.Empty(TestEnvironment.Run<ChatWorker, ChatHistoryTO>(w => w.GetAttachListCommand(ChatType.single, "1002", "1001", ChatWorker.FILETYPE_IMAGE, 0, 20)).data);
 
             string target = Path.Combine(TestEnvironment.DataHome, "minutes-copy.bin");
-            Run<DownloadFileTO>(w => w.DownloadFileCommand(attach.attId, attach.attName, target));
+            TestEnvironment.Run<ChatWorker, DownloadFileTO>(w => w.DownloadFileCommand(attach.attId, attach.attName, target));
             Assert.Equal(bytes, File.ReadAllBytes(target));
-            Run<DownloadFileTO>(w => w.DownloadFileCommand("999", "none.bin", target + ".none"), "404");
+            TestEnvironment.Run<ChatWorker, DownloadFileTO>(w => w.DownloadFileCommand("999", "none.bin", target + ".none"), "404");
         }
 
         [Fact]

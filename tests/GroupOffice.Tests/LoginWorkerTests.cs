@@ -47,9 +47,9 @@ namespace GroupOffice.Tests
             Assert.Equal(new[] { "1", "2" }, ApplicationConfigData.GetConfig().GetCompanyConfigs().Select(c => c.CompanyId).OrderBy(id => id));
             Assert.StartsWith("127.0.0.1:", ApplicationCommonData.data.Xmpp.XmppHost);
 
-            Assert.Equal(7, Column("SELECT mem_id FROM member").Count);
-            Assert.Equal(6, Column("SELECT id FROM department").Count);
-            Assert.Equal(new[] { "1001", "2002" }, Column("SELECT id FROM favorite_user ORDER BY id"));
+            Assert.Equal(7, TestEnvironment.Column("SELECT mem_id FROM member").Count);
+            Assert.Equal(6, TestEnvironment.Column("SELECT id FROM department").Count);
+            Assert.Equal(new[] { "1001", "2002" }, TestEnvironment.Column("SELECT id FROM favorite_user ORDER BY id"));
 
             Assert.Equal(7, UsersInfoMap.Instance().usersInfoMap.Count);
             Assert.True(((UserInfoModel)UsersInfoMap.Instance().usersInfoMap["1002"]).ApnsFlag);   // bob has the mobile app
@@ -61,15 +61,15 @@ namespace GroupOffice.Tests
         public void MemberSyncRunsItsWholeChainWithTheOrganisationInSqlite()
         {
             Run(worker => worker.loginCommand(new LoginReqTO() { username = "alice" }, Secure("alice-pw")));
-            Execute("DELETE FROM member");
+            TestEnvironment.Execute("DELETE FROM member");
             UsersInfoMap.Instance().usersInfoMap.Clear();
 
             CommandResultTO result = Run(worker => worker.MemberSyncCommand());
 
             Assert.Equal(GOExCode.SUCCESS, result.code);
             Assert.IsType<ApnsUsersTO>(result.obj);
-            Assert.Equal(new[] { "1001", "1002", "1003", "1004" }, Column("SELECT mem_id FROM member WHERE companyid=1 ORDER BY mem_id"));
-            Assert.Equal(new[] { "1002", "1003" }, Column("SELECT id FROM favorite_user ORDER BY id"));
+            Assert.Equal(new[] { "1001", "1002", "1003", "1004" }, TestEnvironment.Column("SELECT mem_id FROM member WHERE companyid=1 ORDER BY mem_id"));
+            Assert.Equal(new[] { "1002", "1003" }, TestEnvironment.Column("SELECT id FROM favorite_user ORDER BY id"));
             Assert.True(((UserInfoModel)UsersInfoMap.Instance().usersInfoMap["1002"]).ApnsFlag);
         }
 
@@ -105,29 +105,6 @@ namespace GroupOffice.Tests
             SecureString secure = new SecureString();
             foreach (char c in text) secure.AppendChar(c);
             return secure;
-        }
-
-        static List<string> Column(string sql)
-        {
-            List<string> values = new List<string>();
-            using (SQLiteConnection connection = new SQLiteConnection("Data Source=" + SqliteData.GetDatabasePath()))
-            {
-                connection.Open();
-                using (SQLiteDataReader reader = new SQLiteCommand(sql, connection).ExecuteReader())
-                {
-                    while (reader.Read()) values.Add(reader.GetValue(0).ToString());
-                }
-            }
-            return values;
-        }
-
-        static void Execute(string sql)
-        {
-            using (SQLiteConnection connection = new SQLiteConnection("Data Source=" + SqliteData.GetDatabasePath()))
-            {
-                connection.Open();
-                new SQLiteCommand(sql, connection).ExecuteNonQuery();
-            }
         }
     }
 }

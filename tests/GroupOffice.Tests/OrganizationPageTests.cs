@@ -47,7 +47,7 @@ namespace GroupOffice.Tests
             CommandResultTO result = Favorite(worker => worker.AddFavoriteCommand("1004"));
             Assert.Equal(GOExCode.SUCCESS, result.code);
             Assert.Equal(new[] { "1001", "2002", "1004" }, server.State.Favorites["1003"]);
-            Assert.Equal(new[] { "1004" }, OrganizationTests.Column("SELECT id FROM favorite_user"));
+            Assert.Equal(new[] { "1004" }, TestEnvironment.Column("SELECT id FROM favorite_user"));
             Assert.Equal(FavoriteStatusType.On, User("1004").FavoriteFlag);
 
             User("1001").FavoriteFlag = FavoriteStatusType.On;
@@ -57,7 +57,7 @@ namespace GroupOffice.Tests
 
             // the server does not know the user: nothing changes here
             Assert.Equal("404", Favorite(worker => worker.AddFavoriteCommand("9999")).code);
-            Assert.Equal(new[] { "1004" }, OrganizationTests.Column("SELECT id FROM favorite_user"));
+            Assert.Equal(new[] { "1004" }, TestEnvironment.Column("SELECT id FROM favorite_user"));
         }
 
         [Fact]

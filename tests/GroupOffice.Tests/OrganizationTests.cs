@@ -65,27 +65,27 @@ namespace GroupOffice.Tests
             Assert.Equal(revision, config.GetOrgUsersRevnum());
             Assert.Equal(revision, config.GetOrgRelationRevnum());
 
-            Assert.Equal(new[] { "100", "110", "111", "120", "200", "210" }, Column("SELECT id FROM department ORDER BY id"));
-            Assert.Equal(new[] { "1001", "1002", "1003", "1004", "2001", "2002", "2003" }, Column("SELECT mem_id FROM member ORDER BY mem_id"));
-            Assert.Equal(new[] { "Bob Lee|Junior|1" }, Column("SELECT name || '|' || grade || '|' || companyid FROM member WHERE mem_id=1002"));
+            Assert.Equal(new[] { "100", "110", "111", "120", "200", "210" }, TestEnvironment.Column("SELECT id FROM department ORDER BY id"));
+            Assert.Equal(new[] { "1001", "1002", "1003", "1004", "2001", "2002", "2003" }, TestEnvironment.Column("SELECT mem_id FROM member ORDER BY mem_id"));
+            Assert.Equal(new[] { "Bob Lee|Junior|1" }, TestEnvironment.Column("SELECT name || '|' || grade || '|' || companyid FROM member WHERE mem_id=1002"));
             // a row per child department and per member, under its department
             Assert.Equal(new[] { "100>110", "100>120", "110>111", "200>210" },
-                Column("SELECT parent_id || '>' || child_depts_id FROM relation WHERE child_depts_id IS NOT NULL ORDER BY 1"));
+                TestEnvironment.Column("SELECT parent_id || '>' || child_depts_id FROM relation WHERE child_depts_id IS NOT NULL ORDER BY 1"));
             Assert.Equal(new[] { "110>1001:1", "111>1002:1", "120>1003:1", "120>1004:2", "200>2001:1", "210>2002:1", "210>2003:2" },
-                Column("SELECT parent_id || '>' || child_member_id || ':' || child_mem_sort FROM relation WHERE child_member_id IS NOT NULL ORDER BY 1"));
-            Assert.Equal(12, Column("SELECT id FROM domain_codes").Count);
+                TestEnvironment.Column("SELECT parent_id || '>' || child_member_id || ':' || child_mem_sort FROM relation WHERE child_member_id IS NOT NULL ORDER BY 1"));
+            Assert.Equal(12, TestEnvironment.Column("SELECT id FROM domain_codes").Count);
 
             // the local row of another user is left alone by the next sync: only changes since the revision come
-            Execute("UPDATE member SET name='kept' WHERE mem_id=1001");
+            TestEnvironment.Execute("UPDATE member SET name='kept' WHERE mem_id=1001");
             server.State.RenameUser("1002", "Robert Lee");
             Sync();
 
-            Assert.Equal(new[] { "Robert Lee" }, Column("SELECT name FROM member WHERE mem_id=1002"));
-            Assert.Equal(new[] { "kept" }, Column("SELECT name FROM member WHERE mem_id=1001"));
+            Assert.Equal(new[] { "Robert Lee" }, TestEnvironment.Column("SELECT name FROM member WHERE mem_id=1002"));
+            Assert.Equal(new[] { "kept" }, TestEnvironment.Column("SELECT name FROM member WHERE mem_id=1001"));
             Assert.Equal(State.Format(server.State.Revision), config.GetOrgUsersRevnum());
             Assert.Equal(revision, config.GetOrgDeptsRevnum());
             Assert.Equal(revision, config.GetOrgRelationRevnum());
-            Assert.Equal(7, Column("SELECT mem_id FROM member").Count);
+            Assert.Equal(7, TestEnvironment.Column("SELECT mem_id FROM member").Count);
         }
 
         [Fact]
@@ -153,7 +153,7 @@ namespace GroupOffice.Tests
             {
                 Run(task => task.MakeSiteRootOrg(company.CompanyId, ApplicationCommonData.data.GroupCompany.GetCompanyInfo(company.CompanyId).CompanyName));
             }
-            Assert.Equal(new[] { "100|1", "200|2" }, Column("SELECT id || '|' || companyid FROM department WHERE isCompany=1 ORDER BY id"));
+            Assert.Equal(new[] { "100|1", "200|2" }, TestEnvironment.Column("SELECT id || '|' || companyid FROM department WHERE isCompany=1 ORDER BY id"));
 
             // carol's account in company 2 is gone: the next session has company 1 only
             server.State.DeleteUser("2003");
@@ -161,11 +161,11 @@ namespace GroupOffice.Tests
             Assert.Equal(new[] { "2" }, removed.Select(c => c.CompanyId));
 
             Run(task => task.DeleteExistOrgCompanyData(removed));
-            Assert.Empty(Column("SELECT id FROM department WHERE companyid=2 OR isCompany=1"));
-            Assert.Empty(Column("SELECT parent_id FROM relation WHERE companyid=2"));
-            Assert.Empty(Column("SELECT mem_id FROM member WHERE companyid=2"));
-            Assert.Equal(new[] { "100", "110", "111", "120" }, Column("SELECT id FROM department ORDER BY id"));
-            Assert.Equal(4, Column("SELECT mem_id FROM member").Count);
+            Assert.Empty(TestEnvironment.Column("SELECT id FROM department WHERE companyid=2 OR isCompany=1"));
+            Assert.Empty(TestEnvironment.Column("SELECT parent_id FROM relation WHERE companyid=2"));
+            Assert.Empty(TestEnvironment.Column("SELECT mem_id FROM member WHERE companyid=2"));
+            Assert.Equal(new[] { "100", "110", "111", "120" }, TestEnvironment.Column("SELECT id FROM department ORDER BY id"));
+            Assert.Equal(4, TestEnvironment.Column("SELECT mem_id FROM member").Count);
         }
 
         /// <summary>
@@ -234,30 +234,7 @@ namespace GroupOffice.Tests
 
         static List<string> Favorites()
         {
-            return Column("SELECT id || '|' || name || '|' || companyid FROM favorite_user ORDER BY id");
-        }
-
-        internal static List<string> Column(string sql)
-        {
-            List<string> values = new List<string>();
-            using (SQLiteConnection connection = new SQLiteConnection("Data Source=" + SqliteData.GetDatabasePath()))
-            {
-                connection.Open();
-                using (SQLiteDataReader reader = new SQLiteCommand(sql, connection).ExecuteReader())
-                {
-                    while (reader.Read()) values.Add(reader.GetValue(0).ToString());
-                }
-            }
-            return values;
-        }
-
-        static void Execute(string sql)
-        {
-            using (SQLiteConnection connection = new SQLiteConnection("Data Source=" + SqliteData.GetDatabasePath()))
-            {
-                connection.Open();
-                new SQLiteCommand(sql, connection).ExecuteNonQuery();
-            }
+            return TestEnvironment.Column("SELECT id || '|' || name || '|' || companyid FROM favorite_user ORDER BY id");
         }
     }
 }

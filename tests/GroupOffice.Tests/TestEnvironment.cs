@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
+using System.Data.SQLite;
 using System.IO;
 using System.Threading;
 using GroupOffice.Common;
 using GroupOffice.Common.Server;
+using GroupOffice.Common.Sqlite;
 using GroupOffice.Login.TransObject;
 using GroupOfficeServer;
 using Xunit;
@@ -57,6 +60,56 @@ namespace GroupOffice.Tests
         {
             LoginReqTO request = new LoginReqTO() { username = id, password = password, IsQueryString = false };
             return new ServerData().PostSyncCommand<LoginTO>(UrlManager.GetServerContext() + UrlManager.URL_LOGIN, request);
+        }
+
+        /// <summary>
+        /// Signs in and keeps the account's user seq as GetUserSessionData does.
+        /// </summary>
+        public static void SignIn(string loginId, string userSeq)
+        {
+            Assert.Equal(GOExCode.SUCCESS, Login(loginId, loginId + "-pw").code);
+            ApplicationCommonData.data.My.UserId = userSeq;
+        }
+
+        /// <summary>
+        /// Runs one worker command; returns the answer object after checking the result code.
+        /// </summary>
+        public static T Run<TWorker, T>(Action<TWorker> start, string code = GOExCode.SUCCESS) where TWorker : WorkerBase, new() where T : class
+        {
+            CommandResultTO result = Wait<CommandResultTO>(done =>
+            {
+                TWorker worker = new TWorker();
+                worker.CommandComplete += r => done(r);
+                start(worker);
+            });
+            Assert.Equal(code, result.code);
+            return result.obj as T;
+        }
+
+        /// <summary>
+        /// The first column of a query on the program's database.
+        /// </summary>
+        public static List<string> Column(string sql)
+        {
+            List<string> values = new List<string>();
+            using (SQLiteConnection connection = new SQLiteConnection("Data Source=" + SqliteData.GetDatabasePath()))
+            {
+                connection.Open();
+                using (SQLiteDataReader reader = new SQLiteCommand(sql, connection).ExecuteReader())
+                {
+                    while (reader.Read()) values.Add(reader.GetValue(0).ToString());
+                }
+            }
+            return values;
+        }
+
+        public static void Execute(string sql)
+        {
+            using (SQLiteConnection connection = new SQLiteConnection("Data Source=" + SqliteData.GetDatabasePath()))
+            {
+                connection.Open();
+                new SQLiteCommand(sql, connection).ExecuteNonQuery();
+            }
         }
 
         public static T Wait<T>(Action<Action<T>> start) where T : class
