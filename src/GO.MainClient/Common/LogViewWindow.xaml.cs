@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
@@ -23,10 +22,6 @@ namespace GroupOffice.Common
 
         private static LogViewWindow mLogViewWindow;
         private static String LOG_PATH = FileUtil.GetApplicationLogPath() + "\\" + "groupoffice.log";
-        // 이미 보여준 곳까지의 로그 파일 위치 (창을 연 뒤 쓰인 줄만 보인다)
-        private static long mLogPosition = 0;
-        private static readonly Object mLogLock = new Object();
-        private FileSystemWatcher watcher;
        
 
         public LogViewWindow()
@@ -39,20 +34,13 @@ namespace GroupOffice.Common
         {
             Logger.TurnOnLogging(log4net.Core.Level.Debug);
 
-            mLogPosition = File.Exists(LOG_PATH) ? new FileInfo(LOG_PATH).Length : 0;
-
-            watcher = new FileSystemWatcher();
+            FileSystemWatcher watcher = new FileSystemWatcher();
             watcher.Path = FileUtil.GetApplicationLogPath();
             watcher.Filter = "groupoffice.log";
             watcher.NotifyFilter = NotifyFilters.Size | NotifyFilters.LastWrite;
 
             watcher.Changed += new FileSystemEventHandler(OnChanged);
             watcher.EnableRaisingEvents = true;
-        }
-        private void Window_Closed(object sender, EventArgs e)
-        {
-            watcher.Dispose();
-            Logger.TurnOnLogging(log4net.Core.Level.Info);
         }
         private static void OnChanged(object source, FileSystemEventArgs e)
         {
@@ -90,25 +78,18 @@ namespace GroupOffice.Common
         }
         private static void addLog(Boolean useAutoScroll)
         {
-            // log4net (MinimalLock) 이 쓰는 중에도 읽는다: 지난 위치부터 새 줄을 모두, 파일이 새로 시작했으면 처음부터
-            lock (mLogLock)
-            using (FileStream file = new FileStream(LOG_PATH, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
-            using (StreamReader stream = new StreamReader(file, Encoding.Default))
+            using (StreamReader stream = new StreamReader(new FileStream(LOG_PATH, FileMode.Open, FileAccess.Read, FileShare.ReadWrite), Encoding.Default))
             {
-                if (file.Length < mLogPosition) mLogPosition = 0;
-                file.Seek(mLogPosition, SeekOrigin.Begin);
-                List<String> lines = new List<String>();
+                String lastText = "";
                 while (!stream.EndOfStream)
                 {
-                    lines.Add(stream.ReadLine());
+                    lastText = stream.ReadLine();
                 }
-                mLogPosition = file.Position;
-                if (lines.Count == 0) return;
 
                 mLogViewWindow.Dispatcher.Invoke((Action)(() =>
                 {
                     System.Windows.Controls.ListView _LogView = mLogViewWindow._Logs;
-                    foreach (String line in lines) _LogView.Items.Add(line);
+                    _LogView.Items.Add(lastText);
 
                     if (useAutoScroll == true)
                     {
