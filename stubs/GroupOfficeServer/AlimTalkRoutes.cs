@@ -30,8 +30,23 @@ namespace GroupOfficeServer
         {
             foreach (string method in new[] { "GET", "POST", "DELETE" })
                 Map(method, UrlPubsubCircle, PubsubCircle);
+            // a received notice in the receiver's chat window: read confirm (POST .../{id}/confirm) and remove (DELETE .../{id})
+            Map("POST", UrlPubsubs, ReceivedNotice);
+            Map("DELETE", UrlPubsubs, ReceivedNotice);
             Map("GET", UrlUserGroups, c => Ok(State.UserGroups.Where(g => State.CompanyIds(c.Session).Contains(g.companyId))
                 .Select(g => (object)new Dictionary<string, object> { { "id", g.id }, { "name", g.name }, { "companyId", g.companyId } }).ToList()));
+        }
+
+        public const string UrlPubsubs = "/api/chat/pubsubs";
+
+        object ReceivedNotice(Call c)
+        {
+            Notice notice = AlimTalks.Find((c.Sub ?? "").Trim('/').Split('/')[0]);
+            User me = ChatActor(c);
+            if (notice == null || me == null || !notice.Receivers.Contains(me.userId))
+                return c.Fail(404, "404", "no such notice for this user");
+            if (c.Method == "DELETE") notice.Receivers.Remove(me.userId);
+            return Ok();
         }
 
         object PubsubCircle(Call c)

@@ -127,7 +127,7 @@ namespace GroupOffice.Tests
         {
             TestEnvironment.Login("alice", "alice-pw");
             ApplicationConfigData.GetConfig().SetUserID("alice");
-            ApplicationConfigData.GetConfig().SetPassword("alice-pw");
+            ApplicationConfigData.GetConfig().SetPassword("alice-pw", false);
             string firstSession = CookieManager.getCurrentCookieSessionID();
 
             server.State.DropSessions();
@@ -140,7 +140,7 @@ namespace GroupOffice.Tests
             LoginTO same = TestEnvironment.Wait<LoginTO>(done => ReloginService.GetInstance().CheckConflictSessionCommand(CookieManager.getCurrentCookieSessionID(), result => done(result)));
             Assert.Equal(GOExCode.SUCCESS, same.code);
 
-            ApplicationConfigData.GetConfig().SetPassword("wrong");
+            ApplicationConfigData.GetConfig().SetPassword("wrong", false);
             server.State.DropSessions();
             Assert.Throws<WebException>(() => new RestfulService().GET<AliveTO>(UrlManager.URL_ALIVE));
         }

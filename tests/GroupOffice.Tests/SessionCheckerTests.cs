@@ -19,7 +19,7 @@ namespace GroupOffice.Tests
             TestEnvironment.Login("alice", "alice-pw");
             // relogin signs in with the stored ID and password
             ApplicationConfigData.GetConfig().SetUserID("alice");
-            ApplicationConfigData.GetConfig().SetPassword("alice-pw");
+            ApplicationConfigData.GetConfig().SetPassword("alice-pw", false);
         }
 
         public void Dispose()

@@ -59,7 +59,7 @@ namespace GroupOffice.Tests
             Assert.Equal("1", data.CurruntCompany.CompanyId);
             Assert.Equal("Alpha Corporation", data.CurruntCompany.CompanyName);
             Assert.Equal("1003", data.My.UserId);
-            Assert.Equal(2, data.LegacyLinkMenu.GetLinkMenuCollection().Count);
+            Assert.Equal(3, data.LegacyLinkMenu.GetLinkMenuCollection().Count);
             Assert.True(data.functionPolicy.UseNoteMail);
         }
 

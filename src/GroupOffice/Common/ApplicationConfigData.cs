@@ -17,6 +17,7 @@ namespace GroupOffice.Common
         private static readonly object lockThis = new object();
 
         private readonly ApplicationConfigXml mConfigXml;
+        private string mSessionPassword;
 
         private ApplicationConfigData()
         {
@@ -50,13 +51,21 @@ namespace GroupOffice.Common
         public void SetHost(string host) { mConfigXml.SetHost(host); }
         public string GetHostContext() { return mConfigXml.GetHostContext(); }
         public string GetCompanyId() { return mConfigXml.GetCompanyID(); }
+        /// <summary>
+        /// 세션의 회사 (재로그인이 같은 회사로 로그인하도록)
+        /// </summary>
+        public void SetCompanyId(string companyId) { mConfigXml.SetCompanyID(companyId); }
         public string GetUserID() { return mConfigXml.GetUserID(); }
         public void SetUserID(string userId) { mConfigXml.SetUserID(userId); }
-        public string GetPassword() { return mConfigXml.GetPassword(); }
+        public string GetPassword() { return mSessionPassword ?? mConfigXml.GetPassword(); }
         /// <summary>
-        /// 재로그인 (ReloginService) 에 쓰는 비밀번호
+        /// 재로그인 (ReloginService) 에 쓰는 비밀번호: 비밀번호 저장이면 config.xml 에, 아니면 실행 중에만 둔다
         /// </summary>
-        public void SetPassword(string password) { mConfigXml.SetPassword(password); }
+        public void SetPassword(string password, bool save)
+        {
+            mSessionPassword = password;
+            mConfigXml.SetPassword(save ? password : string.Empty);
+        }
         public bool GetSavePass() { return ToFlag(mConfigXml.GetSavePass()); }
         public void SetSavePass(bool value) { mConfigXml.SetSavePass(FromFlag(value)); }
         public bool GetAutoLoginFlag() { return ToFlag(mConfigXml.GetAutoLogin()); }

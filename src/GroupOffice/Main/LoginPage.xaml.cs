@@ -163,15 +163,16 @@ namespace GroupOffice.Main
             }
         }
 
-        // 로그인 ID 와 비밀번호 (세션 만료 시 재로그인용) 를 설정에 저장하고 메인 화면으로.
-        // 비밀번호 저장은 다음 실행 때 입력란을 채울지만 정한다.
+        // 로그인 ID, 회사와 비밀번호 (세션 만료 시 재로그인용) 를 설정에 두고 메인 화면으로.
+        // 비밀번호 저장이 아니면 비밀번호는 실행 중에만 둔다.
         private void LoginSuccess()
         {
             _StatusText.Text = string.Empty;
             if (!BuildConfig.GetConfig().isSSOLoginMode())
             {
                 ApplicationConfigData.GetConfig().SetUserID(mLoginReqTO.username);
-                ApplicationConfigData.GetConfig().SetPassword(_PasswordBox.Password);
+                ApplicationConfigData.GetConfig().SetCompanyId(ApplicationCommonData.data.CurruntCompany.CompanyId);
+                ApplicationConfigData.GetConfig().SetPassword(_PasswordBox.Password, _SavePassCheckBox.IsChecked == true);
             }
             parent.ShowMainPage();
         }

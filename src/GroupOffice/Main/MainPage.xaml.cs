@@ -91,6 +91,11 @@ namespace GroupOffice.Main
         // 메시지가 오간 대화를 맨 위로
         private void ChatEvent_ChatNotify(ChatType chatType, string chatSeq, string message, bool isNew)
         {
+            // 알림톡 (pubsub) 은 대화 번호 없이 알린다: 대화 목록에 넣지 않는다
+            if (chatSeq == null)
+            {
+                return;
+            }
             RecentChatItem item = GetRecentChat(chatType, chatSeq);
             item.Message = message;
             recentChats.Move(recentChats.IndexOf(item), 0);
@@ -244,6 +249,7 @@ namespace GroupOffice.Main
                         GOMsgBox.Show(result, Window.GetWindow(this));
                         return;
                     }
+                    ApplicationConfigData.GetConfig().SetCompanyId(ApplicationCommonData.data.CurruntCompany.CompanyId);
                     SetMyInfo();
                     SetLinkMenuButton();
                     mOrganizationPage.LoadOrganization();
@@ -383,6 +389,19 @@ namespace GroupOffice.Main
         private void _NoteButton_Click(object sender, RoutedEventArgs e)
         {
             NoteMail.NoteWindowCallManager.GetInstance().callNoteList(Common.Server.UrlManager.APP_NOTEMAIL);
+        }
+
+        /// <summary>
+        /// 구성원 동기화 뒤 조직도를 다시 읽는다
+        /// </summary>
+        public void ReloadOrganization()
+        {
+            mOrganizationPage.LoadOrganization();
+        }
+
+        private void _NoteWriteButton_Click(object sender, RoutedEventArgs e)
+        {
+            NoteMail.NoteWindowCallManager.GetInstance().callNoteWrite(Common.Server.UrlManager.APP_NOTEMAIL_WRITE);
         }
 
         private void _AlimTalkButton_Click(object sender, RoutedEventArgs e)

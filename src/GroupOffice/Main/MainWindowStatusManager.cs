@@ -427,6 +427,7 @@ namespace GroupOffice.Main
 
                     trayIconController.ContextMenu.MenuItems[0].Enabled = true;
                     trayIconController.ContextMenu.MenuItems[1].Enabled = true;
+                    trayIconController.ContextMenu.MenuItems[2].Enabled = true;
                     trayIconController.ContextMenu.MenuItems[3].Enabled = true;
                     trayIconController.ContextMenu.MenuItems[4].Text = Resources.MENU_LOCK;
                     trayIconController.ContextMenu.MenuItems[4].Enabled = true;

@@ -8,6 +8,7 @@ using GroupOffice.Common.BaseWindow;
 using GroupOffice.Config;
 using GroupOffice.Member.Worker;
 using GroupOffice.Organization.Model;
+using GroupOffice.Util;
 
 namespace GroupOffice.Member
 {
@@ -46,7 +47,9 @@ namespace GroupOffice.Member
                 return;
             }
             mUserId = data[0];
-            _ChatButton.Visibility = ApplicationCommonData.data.GroupCompany.ExistGroupInUser(mUserId) ? Visibility.Collapsed : Visibility.Visible;
+            _ActionPanel.Visibility = ApplicationCommonData.data.GroupCompany.ExistGroupInUser(mUserId) ? Visibility.Collapsed : Visibility.Visible;
+            _NoteButton.Visibility = ApplicationCommonData.data.functionPolicy.UseNoteMail ? Visibility.Visible : Visibility.Collapsed;
+            _AlimTalkButton.Visibility = ApplicationCommonData.data.functionPolicy.UsePubsubCircle ? Visibility.Visible : Visibility.Collapsed;
             UserProfileWorker worker = new UserProfileWorker();
             worker.CommandComplete += delegate (CommandResultTO result)
             {
@@ -65,10 +68,44 @@ namespace GroupOffice.Member
             worker.GetUserProfileCommand(data[0]);
         }
 
+        private UserInfoModel GetUser()
+        {
+            return UsersInfoMap.Instance().usersInfoMap[mUserId] as UserInfoModel ?? new UserInfoModel() { UserId = mUserId };
+        }
+
         private void _ChatButton_Click(object sender, RoutedEventArgs e)
         {
-            UserInfoModel user = UsersInfoMap.Instance().usersInfoMap[mUserId] as UserInfoModel ?? new UserInfoModel() { UserId = mUserId };
-            ChatWindowManager.ShowChatWindow(this, new List<UserInfoModel>() { user });
+            ChatWindowManager.ShowChatWindow(this, new List<UserInfoModel>() { GetUser() });
+        }
+
+        // 쪽지 쓰기 (받는 사람: 이 사람)
+        private void _NoteButton_Click(object sender, RoutedEventArgs e)
+        {
+            UserInfoModel user = GetUser();
+            NoteMail.NoteWindowCallManager.GetInstance().callNoteWrite(Common.Server.UrlManager.APP_NOTEMAIL_WRITE, user.Email, user.Name);
+        }
+
+        // 알림톡 쓰기 (대상: 이 사람)
+        private void _AlimTalkButton_Click(object sender, RoutedEventArgs e)
+        {
+            AlimTalk.AlimTalkWriteWindow window = new AlimTalk.AlimTalkWriteWindow(null);
+            if (window.AddCircleFromModel(new List<OrgaPersonViewModel>() { new OrgaPersonViewModel() { UserInfo = GetUser() } }))
+            {
+                window.Show();
+            }
+            else
+            {
+                GOMsgBox.Show(Properties.Resources.PUBSUB_CROSS_COMPANY_MSG, this);
+            }
+        }
+
+        // 메일 쓰기 (그룹웨어 메일, ProfileWindow 의 메일 쓰기와 같은 gate 주소)
+        private void _EmailButton_Click(object sender, RoutedEventArgs e)
+        {
+            UserInfoModel user = GetUser();
+            string toAddr = StringUtil.isEmpty(user.Name) ? user.Email : "\"" + user.Name + "\" <" + user.Email + ">";
+            string url = Common.Server.UrlManager.MAIL_BASIC_URL + "?work=write&toAddr=" + StringUtil.UrlEncode(toAddr);
+            ControlUtil.OpenGOGate(StringUtil.UrlEncode(url), ApplicationCommonData.data.CurruntCompany.CompanyId);
         }
 
         protected override void EscCloseEvent(object sender, KeyEventArgs e)

@@ -137,10 +137,13 @@ namespace GroupOffice.Common.Server
                     Logger.writeError("WorkerBase/RunWorkerCompleted command=" + mCommand + ", Exception " + e.Error.Message);
                     result = MakeResult(GOExCode.ERR_C_SYSTEM, Properties.Resources.MSG_ERR_SYSTEM, e.Error);
                 }
+                else if (isWorkerCancel)
+                {
+                    result = MakeResult(GOExCode.ERR_C_WORK_CANCEL, string.Empty, null);
+                }
                 else if (result == null)
                 {
-                    result = isWorkerCancel ? MakeResult(GOExCode.ERR_C_WORK_CANCEL, string.Empty, null)
-                        : MakeResult(GOExCode.ERR_C_SYSTEM, Properties.Resources.MSG_ERR_SYSTEM, null);
+                    result = MakeResult(GOExCode.ERR_C_SYSTEM, Properties.Resources.MSG_ERR_SYSTEM, null);
                 }
                 if (CommandComplete != null)
                     CommandComplete(result);

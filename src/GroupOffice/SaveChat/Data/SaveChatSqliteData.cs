@@ -25,7 +25,7 @@ namespace GroupOffice.SaveChat.Data
             using (SQLiteCommand command = mConnection.CreateCommand())
             {
                 command.CommandText = "INSERT INTO " + TABLE_SAVE_CHAT + " (title, saveAt, content) VALUES (?, ?, ?)";
-                command.Parameters.AddWithValue("title", title);
+                command.Parameters.AddWithValue("title", title ?? string.Empty);
                 command.Parameters.AddWithValue("saveAt", saveAt);
                 command.Parameters.AddWithValue("content", content);
                 command.ExecuteNonQuery();
