@@ -348,10 +348,15 @@ namespace GroupOfficeServer
                 { "resource", "" }, { "usePush", "true" }, { "regDate", State.Format(DateTime.Now) } };
         }
 
-        /// <summary>To every chat-port connection of the user; nothing when the chat port is not running.</summary>
+        /// <summary>To every chat-port connection of the person (any of their accounts: the program connects as the account it
+        /// signed in with); nothing when the chat port is not running.</summary>
         void Push(string userSeq, Dictionary<string, object> message)
         {
-            if (Chat != null && Chat.IsRunning) Chat.PushToUser(userSeq, ChatJson.Serialize(message));
+            if (Chat == null || !Chat.IsRunning) return;
+            User user = State.UserById(userSeq);
+            string json = ChatJson.Serialize(message);
+            foreach (string account in user == null ? new List<string> { userSeq } : State.Accounts(user.repId).Select(u => u.userId).ToList())
+                Chat.PushToUser(account, json);
         }
 
         static bool IsImage(string name)

@@ -38,6 +38,7 @@ namespace GroupOfficeServer
         /// <summary>The latest stamp handed out: the revision (`date`) the organisation answers carry.</summary>
         [ScriptIgnore] public DateTime Revision;
         private int fileSeq;
+        private static readonly string RunStamp = DateTime.Now.ToString("HHmmss");
 
         public static State Load(string path)
         {
@@ -149,7 +150,8 @@ namespace GroupOfficeServer
 
         public StoredFile AddFile(string name, string contentType, byte[] bytes, Dictionary<string, string> fields, string userId)
         {
-            var f = new StoredFile { Id = (++fileSeq).ToString(), Name = name, ContentType = contentType, Bytes = bytes, Fields = fields, UserId = userId };
+            // ids differ from one run to the next: the program caches thumbnails by id
+            var f = new StoredFile { Id = RunStamp + (++fileSeq).ToString(), Name = name, ContentType = contentType, Bytes = bytes, Fields = fields, UserId = userId };
             Files[f.Id] = f;
             return f;
         }

@@ -276,6 +276,7 @@ namespace GroupOffice.Main
 
         #region 내 상태, 잠금
         private List<MyStatus> myStatusItems;
+        private MyStatus lockStatusItem;
         // 보여주기만 할 때 (ShowMyStatus) 선택 이벤트가 상태를 다시 보내지 않도록
         private bool isShowingMyStatus = false;
 
@@ -289,6 +290,9 @@ namespace GroupOffice.Main
             myStatusItems = new List<MyStatus>();
             myStatusItems.Add(new MyStatus(Properties.Resources.LAB_STATUS_ONLINE, XmppPresenceType.Online));
             myStatusItems.Add(new MyStatus(Properties.Resources.LAB_STATUS_AWAY, XmppPresenceType.Away));
+            // 잠금: 자리비움을 보내고 메신저를 잠근다
+            lockStatusItem = new MyStatus(Properties.Resources.MENU_LOCK, XmppPresenceType.Away);
+            myStatusItems.Add(lockStatusItem);
             _MyStatusComboBox.ItemsSource = myStatusItems;
             ShowMyStatus(XmppPresenceType.Online);
         }
@@ -323,6 +327,10 @@ namespace GroupOffice.Main
                 MyStatusManager.getInstance().sendOnlinePresence();
             }
             MyStatusChangeEventHandler.getInstance().statusChange(status.value);
+            if (status == lockStatusItem)
+            {
+                MyStatusChangeEventHandler.getInstance().lockMessenger();
+            }
         }
 
         /// <summary>
