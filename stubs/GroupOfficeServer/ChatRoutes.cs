@@ -14,7 +14,7 @@
 //                                POST   /{room}/confirm      read up to {messageId}
 //   1:1     (/api/chat/buddies)  the same on /{buddySeq} (a 1:1 chat is made by its first message), DELETE clears the
 //                                caller's history, PUT /{buddy}/name keeps the caller's own name for it,
-//                                PUT /{buddy}/push {push:"true"|"false"} the caller's push setting
+//                                PUT /{buddy}/push {push:"true"|"false"} the caller's push setting (rooms too)
 //   history: ?size&messageId&arrow (prev|next|center): without messageId the newest `size`; data oldest first;
 //            page {page: position of the first one (oldest = 0), offset: size, total, lastPage: newest reached}
 //   search  (/api/chat/buddies/search) ?chatType(single|room)&chatSeq&keyword&page&size -> newest first, paged
@@ -106,6 +106,10 @@ namespace GroupOfficeServer
                     RemoveMember(room, me, member);
                     return Ok();
                 case "POST confirm": return Confirm(c, room, me);
+                case "PUT push":
+                    if (c.Param("push") == "false") room.PushOff.Add(me.userId);
+                    else room.PushOff.Remove(me.userId);
+                    return Ok();
             }
             return c.Fail(404, "404", "unknown path " + c.Method + " " + c.Path);
         }

@@ -174,6 +174,32 @@ namespace GroupOffice.Main
             }
         }
 
+        // 대화 지우기 (DeleteChatAlert): 방은 나가고, 1:1 은 목록에서 지우며 "대화 내용 삭제" 면 서버의 내 대화 내용도 지운다
+        private void RecentChatDelete_Click(object sender, RoutedEventArgs e)
+        {
+            RecentChatItem item = ((FrameworkElement)sender).DataContext as RecentChatItem;
+            if (item == null)
+            {
+                return;
+            }
+            DeleteChatAlert alert = new DeleteChatAlert() { Owner = Window.GetWindow(this), mParentWindow = Window.GetWindow(this) };
+            if (alert.ShowDialog() != true)
+            {
+                return;
+            }
+            string me = ApplicationCommonData.data.My.UserId;
+            if (item.chatType == ChatType.room)
+            {
+                new Chat.Worker.ChatWorker().RoomLeaveCommand(item.chatSeq, me);
+            }
+            else if (alert.GetDeleteChecked())
+            {
+                new Chat.Worker.ChatWorker().ChatRemoveCommand(item.chatSeq, item.chatType, me);
+            }
+            recentChats.Remove(item);
+            RaiseUnreadChanged();
+        }
+
         private void RecentChat_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             RecentChatItem item = ((FrameworkElement)sender).DataContext as RecentChatItem;

@@ -663,7 +663,7 @@ namespace GroupOffice.Chat.Controller
                 else
                     GOMsgBox.Show(result, window);
             };
-            worker.SetPushSettingCommand(window.mDataCtx.ChatSeq, chatUserSeq, pushSetting);
+            worker.SetPushSettingCommand(window.mDataCtx.mChatType, window.mDataCtx.ChatSeq, chatUserSeq, pushSetting);
         }
 
         /// <summary>

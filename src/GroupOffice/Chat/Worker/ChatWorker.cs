@@ -166,12 +166,12 @@ namespace GroupOffice.Chat.Worker
         }
 
         /// <summary>
-        /// 1:1 대화의 알림 사용
+        /// 대화 (1:1, 방) 의 알림 사용
         /// </summary>
-        public void SetPushSettingCommand(string chatSeq, string chatUserSeq, bool pushSetting)
+        public void SetPushSettingCommand(ChatType chatType, string chatSeq, string chatUserSeq, bool pushSetting)
         {
             ChatReqTO param = new ChatReqTO() { userSeq = chatUserSeq, push = pushSetting ? "true" : "false" };
-            command(CMD_PUSH_SETTING, ChatUrl(ChatType.single, chatSeq) + "/push", param);
+            command(CMD_PUSH_SETTING, ChatUrl(chatType, chatSeq) + "/push", param);
         }
 
         public void GetUnreadCommand(string userSeq)
