@@ -1,5 +1,6 @@
 using System.Collections;
 using System.ComponentModel;
+using System.Threading;
 
 namespace GroupOffice.Common.Sqlite
 {
@@ -41,6 +42,7 @@ namespace GroupOffice.Common.Sqlite
         public event DelegateTaskComplete CompleteDelegate;
 
         private readonly object mCompleteLock = new object();
+        private readonly SynchronizationContext mCallerContext = SynchronizationContext.Current;
         private DelegateTaskComplete mTaskComplete;
         private bool mCompleted;
 
@@ -84,7 +86,14 @@ namespace GroupOffice.Common.Sqlite
                     taskComplete = mTaskComplete;
                 }
                 if (taskComplete != null)
-                    taskComplete(mResultObject);
+                {
+                    // 작업을 만든 스레드 (화면이면 UI 스레드) 로 결과를 돌려준다: 앞 작업이 다른 스레드에서 끝나 이어 실행되었어도
+                    object result = mResultObject;
+                    if (mCallerContext != null && SynchronizationContext.Current != mCallerContext)
+                        mCallerContext.Post(state => taskComplete(result), null);
+                    else
+                        taskComplete(result);
+                }
                 if (CompleteDelegate != null)
                     CompleteDelegate(mResultObject);
             };
