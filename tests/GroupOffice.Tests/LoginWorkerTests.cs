@@ -74,7 +74,7 @@ namespace GroupOffice.Tests
         }
 
         [Fact]
-        public void OtpUserGivesTheNumberAndCertificateUserTheCertificate()
+        public void OtpCertificateAndSsoSignInSteps()
         {
             LoginReqTO dave = new LoginReqTO() { username = "dave" };
             Assert.Equal(GOExCode.ERR_C_OTP, Run(worker => worker.loginCommand(dave, Secure("dave-pw"))).code);
@@ -88,6 +88,23 @@ namespace GroupOffice.Tests
             Assert.NotEqual(GOExCode.SUCCESS, Run(worker => worker.CheckCertCommand(new CheckCertReqTO() { sn = "CERT-9999" })).code);
             Run(worker => worker.CheckCertCommand(new CheckCertReqTO() { sn = "CERT-2001", dn = "CN=Erin Jung" }));
             Assert.Equal("2001", ApplicationCommonData.data.My.UserId);
+
+            // SSO: the key from the start arguments (--sso-key), the signed-in login id kept in the settings
+            ApplicationCommonData.data.functionPolicy.UseSSOLogin = true;
+            try
+            {
+                ApplicationCommonData.data.StartArgument.ArgumentDictionary["--sso-key"] = "sso-nobody";
+                Assert.Equal(GOExCode.ERR_C_SSO_FAIL, Run(worker => worker.ssoLoginCommand()).code);
+                ApplicationCommonData.data.StartArgument.ArgumentDictionary["--sso-key"] = "sso-bob";
+                Run(worker => worker.ssoLoginCommand());
+                Assert.Equal("1002", ApplicationCommonData.data.My.UserId);
+                Assert.Equal("bob", ApplicationConfigData.GetConfig().GetUserID());
+            }
+            finally
+            {
+                ApplicationCommonData.data.functionPolicy.UseSSOLogin = false;
+                ApplicationCommonData.data.StartArgument.ArgumentDictionary.Remove("--sso-key");
+            }
         }
 
         static CommandResultTO Run(Action<LoginWorker> start)
