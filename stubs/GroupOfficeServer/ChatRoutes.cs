@@ -2,8 +2,10 @@
 // search, read confirm, push setting, attachment lists and unread counts, computed from ChatState. Every call acts as
 // `userSeq` (query or JSON body; one of the session person's accounts), else as the session's current account.
 // Each sent message is stored and pushed to every member's chat-port connections as a ChatMessageTO JSON (type chat,
-// subtype single/group); a read confirm is pushed as type confirm, room joins/leaves/kick-outs as type presence with
-// subtype roomjoin/roomleave/roomkickout. Types and subtypes go out in lower case (the client compares them upper-cased).
+// subtype single/group; unreadCount: the members other than its sender who have not read it); a read confirm is pushed
+// as type confirm (to the sender of each message it newly reads: messageId and its unreadCount now), room joins/leaves/
+// kick-outs as type presence with subtype roomjoin/roomleave/roomkickout. Types and subtypes go out in lower case (the
+// client compares them upper-cased).
 //   rooms   (/api/chat/rooms)    POST                        create {userSeq, members:[userSeq]} -> {roomSeq}
 //                                GET    /{room}              history (below)
 //                                POST   /{room}              send {userSeq, message, cid, resource, attId?} -> {messageId, regDate}
@@ -198,7 +200,8 @@ namespace GroupOfficeServer
             return Ok(new Dictionary<string, object> { { "messageId", m.Id.ToString() }, { "regDate", State.Format(m.At) } });
         }
 
-        // read up to messageId; the senders of the messages this newly reads (and the reader's other devices) get it
+        // read up to messageId: each message this newly reads goes to its sender as a confirm with that messageId and its
+        // unreadCount now (the sender's window shows it); the reader's devices get one confirm for messageId
         object Confirm(Call c, ChatRoom room, User me)
         {
             long id;
@@ -207,19 +210,28 @@ namespace GroupOfficeServer
             if (id <= before) return Ok();
             room.ReadUpTo[me.userId] = id;
 
-            var targets = Chats.Messages.Where(m => m.Room == room && m.Id > before && m.Id <= id && m.SenderSeq != me.userId)
-                .Select(m => m.SenderSeq).Distinct().ToList();
-            targets.Add(me.userId);
-            foreach (string target in targets)
-            {
-                Push(target, new Dictionary<string, object> {
-                    { "type", "confirm" }, { "subtype", room.Single ? "single" : "group" }, { "messageId", id.ToString() },
-                    { "message", "" }, { "from", UserShape(me.userId) },
-                    { "senderSeq", room.Single ? room.Other(me.userId) : target },
-                    { "to", room.Single ? room.Other(me.userId) : room.Seq }, { "toSeq", room.Single ? room.Other(me.userId) : room.Seq },
-                    { "resource", c.Param("resource") ?? "" }, { "usePush", "true" }, { "regDate", State.Format(DateTime.Now) } });
-            }
+            var read = Chats.Messages.Where(m => m.Room == room && m.Id > before && m.Id <= id && m.SenderSeq != me.userId)
+                .OrderByDescending(m => m.Id).ToList();
+            foreach (ChatMessage m in read) Push(m.SenderSeq, ConfirmShape(c, room, me, m.SenderSeq, m.Id));
+            Push(me.userId, ConfirmShape(c, room, me, me.userId, id));
             return Ok();
+        }
+
+        Dictionary<string, object> ConfirmShape(Call c, ChatRoom room, User me, string target, long messageId)
+        {
+            ChatMessage m = Chats.Messages.FirstOrDefault(x => x.Room == room && x.Id == messageId);
+            return new Dictionary<string, object> {
+                { "type", "confirm" }, { "subtype", room.Single ? "single" : "group" }, { "messageId", messageId.ToString() },
+                { "message", "" }, { "from", UserShape(me.userId) },
+                { "senderSeq", room.Single ? room.Other(me.userId) : target },
+                { "to", room.Single ? room.Other(me.userId) : room.Seq }, { "toSeq", room.Single ? room.Other(me.userId) : room.Seq },
+                { "unreadCount", m == null ? "0" : Unread(m).ToString() },
+                { "resource", c.Param("resource") ?? "" }, { "usePush", "true" }, { "regDate", State.Format(DateTime.Now) } };
+        }
+
+        static int Unread(ChatMessage m)
+        {
+            return m.Room.Members.Count(u => u != m.SenderSeq && m.Room.Mark(m.Room.ReadUpTo, u) < m.Id);
         }
 
         object History(Call c, ChatRoom room, User me)
@@ -340,7 +352,7 @@ namespace GroupOfficeServer
                 { "message", m.Text }, { "from", UserShape(m.SenderSeq) }, { "senderSeq", m.SenderSeq },
                 { "to", toSeq }, { "toSeq", toSeq }, { "resource", m.Resource ?? "" }, { "cid", m.Cid ?? "" },
                 { "regDate", State.Format(m.At) },
-                { "unreadCount", r.Members.Count(u => u != m.SenderSeq && r.Mark(r.ReadUpTo, u) < m.Id).ToString() },
+                { "unreadCount", Unread(m).ToString() },
                 { "usePush", Bool(!r.PushOff.Contains(viewer)) }, { "attach", attach } };
         }
 

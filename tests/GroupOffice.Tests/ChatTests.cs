@@ -162,6 +162,7 @@ namespace GroupOffice.Tests
                 Assert.Equal(messageId, confirm.messageId);
                 Assert.Equal("1002", confirm.from.userSeq);
                 Assert.Equal(roomSeq, confirm.toSeq);
+                Assert.Equal("1", confirm.unreadCount);
                 Assert.Empty(TestEnvironment.Run<ChatWorker, ChatUnreadTO>(w => w.GetUnreadCommand("1002")).data);
             }
         }

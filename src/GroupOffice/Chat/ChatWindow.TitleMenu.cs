@@ -1,3 +1,4 @@
+using System;
 using System.Windows.Controls;
 
 namespace GroupOffice.Chat
@@ -8,14 +9,31 @@ namespace GroupOffice.Chat
     /// </summary>
     public partial class ChatWindow
     {
+        /// <summary>
+        /// InitializeComponent 끝: 메뉴를 붙이고 ChatContextMenuManager 를 미리 둔다. InitTopMost 의 SQLite 완료가
+        /// Loaded (SetOnTitleButton 이 이벤트를 단 관리자로 바꾼다) 보다 먼저 와도 같은 메뉴 항목에 체크한다
+        /// </summary>
+        protected override void OnInitialized(EventArgs e)
+        {
+            base.OnInitialized(e);
+            _ChatContextMenuButton = AttachTitleMenu();
+            ChatContextMenuManager = new ChatContextMenuMgt(this);
+        }
+
         public override void OnApplyTemplate()
         {
             base.OnApplyTemplate();
+            AttachTitleMenu();
+        }
+
+        private Button AttachTitleMenu()
+        {
             Button titleButton = (Button)FindResource("TitleButton");
             if (titleButton.ContextMenu == null)
             {
                 titleButton.ContextMenu = (ContextMenu)FindResource("TitleButtonContextMenu");
             }
+            return titleButton;
         }
     }
 }

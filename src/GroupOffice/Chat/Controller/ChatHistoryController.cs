@@ -237,11 +237,18 @@ namespace GroupOffice.Chat.Controller
         #region 메시지 넣기
 
         /// <summary>
-        /// 받은 메시지 (다른 기기에서 내가 보낸 것 포함). 읽음 알림 (confirm) 은 넣지 않는다.
+        /// 받은 메시지 (다른 기기에서 내가 보낸 것 포함). 읽음 알림 (confirm) 은 넣지 않고, 그 메시지 (내 것) 의 안 읽은 수를 맞춘다.
         /// 검색 모드이거나 스크롤이 위에 있으면 새 메시지 표시 (_HiddenChatGrid)
         /// </summary>
         public void AddChatMessage(ChatMessageTO cmto)
         {
+            if (ChatMessageTO.TYPE_CONFIRM.Equals(Upper(cmto.type)))
+            {
+                RightTextSpeech read = FindMyMessage(cmto.messageId);
+                if (read != null && StringUtil.isNotEmpty(cmto.unreadCount))
+                    read.UnreadCount = ToCount(cmto.unreadCount);
+                return;
+            }
             if (!ChatMessageTO.TYPE_CHAT.Equals(Upper(cmto.type)))
                 return;
             if (searchMode)
@@ -286,6 +293,7 @@ namespace GroupOffice.Chat.Controller
 
             speech.messageId = cmto.messageId;
             speech.regDate = ToTime(cmto.regDate);
+            speech.UnreadCount = ToCount(cmto.unreadCount);
             speech.SendState = SendMessageStatus.Success;
             if (speech.uploadFile != null && cmto.attach != null)
             {
@@ -453,6 +461,7 @@ namespace GroupOffice.Chat.Controller
             SetRight(speech, cmto.cid, cmto.message, chatUserSeq);
             speech.messageId = cmto.messageId;
             speech.regDate = ToTime(cmto.regDate);
+            speech.UnreadCount = ToCount(cmto.unreadCount);
             speech.SendState = SendMessageStatus.Success;
         }
 
@@ -511,6 +520,23 @@ namespace GroupOffice.Chat.Controller
             if (regDate != null && DateTime.TryParse(regDate, CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
                 return date.ToString(date.Date == DateTime.Today ? "HH:mm" : "yyyy-MM-dd HH:mm");
             return regDate;
+        }
+
+        private static int ToCount(string value)
+        {
+            int count;
+            return int.TryParse(value, out count) && count > 0 ? count : 0;
+        }
+
+        private RightTextSpeech FindMyMessage(string messageId)
+        {
+            foreach (object item in items)
+            {
+                RightTextSpeech speech = item as RightTextSpeech;
+                if (speech != null && StringUtil.isNotEmpty(messageId) && messageId.Equals(speech.messageId))
+                    return speech;
+            }
+            return null;
         }
 
         private static string Upper(string value)

@@ -23,5 +23,15 @@ namespace GroupOffice.Chat.Model
         public OGMeta ogMetaData { get; set; }
         public AttachFileFileEntity uploadFile { get; set; }
         public string regDate { get; set; }
+
+        private int unreadCount;
+        /// <summary>
+        /// 아직 읽지 않은 멤버 수 (0 이면 표시 안 함): 보낸/내역 메시지의 unreadCount, 읽음 알림 (CONFIRM) 이 낮춘다
+        /// </summary>
+        public int UnreadCount
+        {
+            get { return unreadCount; }
+            set { unreadCount = value; OnPropertyChanged("UnreadCount"); }
+        }
     }
 }
