@@ -1,3 +1,5 @@
+using agsXMPP.protocol.client;
+using GroupOffice.Chat.TransObject;
 using GroupOffice.Common;
 using GroupOffice.Common.Sqlite;
 using GroupOffice.Main;
@@ -305,23 +307,19 @@ namespace GroupOffice
 			if (this.xmppService == null)
 			{
 				this.xmppService = new XmppService(username);
-				// XmppService 는 수신 스레드에서 알린다: UI 스레드에서 ChatMessageDispatcher 로
-				this.xmppService.OnChatMessage += cmto => System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(() => this.DispatchChat(() => this.mChatMessageDispatcher.dispatchChatMessageTO(cmto))));
-				this.xmppService.OnPresence += pre => System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(() => this.DispatchChat(() => this.mChatMessageDispatcher.dispatchPresence(pre))));
+				this.xmppService.OnChatMessage += new Action<ChatMessageTO>(this.XmppChatMessageHandler);
+				this.xmppService.OnPresence += new Action<Presence>(this.XmppPresenceHandler);
 			}
 			return this.xmppService;
 		}
-		// 메시지 하나의 처리 실패가 프로그램 예외 창이 되지 않도록
-		private void DispatchChat(Action dispatch)
+		// XmppService 는 수신 스레드에서 알린다: UI 스레드에서 ChatMessageDispatcher 로
+		private void XmppChatMessageHandler(ChatMessageTO cmto)
 		{
-			try
-			{
-				dispatch();
-			}
-			catch (Exception e)
-			{
-				Logger.writeError("App/DispatchChat Exception " + e);
-			}
+			base.Dispatcher.BeginInvoke(new Action<ChatMessageTO>(this.mChatMessageDispatcher.dispatchChatMessageTO), cmto);
+		}
+		private void XmppPresenceHandler(Presence pre)
+		{
+			base.Dispatcher.BeginInvoke(new Action<Presence>(this.mChatMessageDispatcher.dispatchPresence), pre);
 		}
 		public XmppService GetXmppService()
 		{

@@ -44,12 +44,14 @@ namespace GroupOfficeServer
             return since == null ? deletedAt == null : stamp > since.Value;
         }
 
-        // ?page&size&rdate -> DepartmentTO {code, data:[DepartmentData], page, date}
+        // ?page&size&rdate -> DepartmentTO {code, data:[DepartmentData], page, date}. A company's root department is the
+        // company itself: it comes only as the parent in relations, and the program makes its row (MakeSiteRootOrg).
         object Departments(Call c)
         {
             var companies = State.CompanyIds(c.Session);
             DateTime? since = State.ParseStamp(c.Param("rdate"));
-            var list = State.Departments.Where(d => companies.Contains(d.companyId) && Changed(d.Stamp, d.DeletedAt, since)).ToList();
+            var list = State.Departments.Where(d => companies.Contains(d.companyId) && !string.IsNullOrEmpty(d.parentId)
+                && Changed(d.Stamp, d.DeletedAt, since)).ToList();
             return Paged(list, c.IntParam("page", 0), PageSize(c), State.Format(State.Revision), d => new Dictionary<string, object> {
                 { "id", d.id }, { "name", d.name }, { "searchName", (d.name ?? "").Replace(" ", "") },
                 { "sortOrder", d.sortOrder }, { "email", d.email ?? "" }, { "companyId", d.companyId },

@@ -49,16 +49,18 @@ namespace GroupOfficeServer
             if (user == null || user.password != password)
                 return new Dictionary<string, object> { { "code", "E100" }, { "message", "Invalid user ID or password." } };
 
+            // GO-Keep: Authentication is the program's relogin of a signed-in user: no OTP or certificate step again
+            bool keep = c.Request.Headers["GO-Keep"] == "Authentication";
             var s = new Session { Id = Guid.NewGuid().ToString("N"), RepId = user.repId, CompanyId = user.companyId, Created = DateTime.Now };
-            if (user.otp) s.Pending = "otp";
-            else if (!string.IsNullOrEmpty(user.certType)) s.Pending = "cert";
+            if (!keep && user.otp) s.Pending = "otp";
+            else if (!keep && !string.IsNullOrEmpty(user.certType)) s.Pending = "cert";
             State.Sessions[s.Id] = s;
             c.SetCookies.Add(SessionCookie(s.Id));
             return Ok(new Dictionary<string, object> {
                 { "xmppDomain", State.XmppDomain },
                 { "xmppHost", Host + ":" + ChatPortNumber },
-                { "redirect", user.otp ? "/otpLogin" : null },
-                { "certType", string.IsNullOrEmpty(user.certType) ? null : user.certType } });
+                { "redirect", s.Pending == "otp" ? "/otpLogin" : null },
+                { "certType", s.Pending == "cert" ? user.certType : null } });
         }
 
         // token=<session id>&companyId=<id> (query or form body) -> SessionSwitchTO {code, data:{companyId}}
@@ -100,7 +102,7 @@ namespace GroupOfficeServer
             var companies = State.Accounts(s.RepId).Select(u => (object)new Dictionary<string, object> {
                 { "id", u.companyId },
                 { "companyName", State.CompanyOf(u.companyId).name },
-                { "siteUrl", Host },
+                { "siteUrl", Host + ":" + Port },
                 { "userId", u.userId },
                 { "userLoginId", u.loginId },
                 { "userUseOrg", "true" },

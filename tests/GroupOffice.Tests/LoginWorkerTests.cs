@@ -8,6 +8,8 @@ using GroupOffice.Common.Server;
 using GroupOffice.Common.Sqlite;
 using GroupOffice.Login.TransObject;
 using GroupOffice.Login.Worker;
+using GroupOffice.Member.Model;
+using GroupOffice.Member.Worker;
 using GroupOffice.Organization.Model;
 using GroupOfficeServer;
 using Xunit;
@@ -48,7 +50,7 @@ namespace GroupOffice.Tests
             Assert.StartsWith("127.0.0.1:", ApplicationCommonData.data.Xmpp.XmppHost);
 
             Assert.Equal(7, TestEnvironment.Column("SELECT mem_id FROM member").Count);
-            Assert.Equal(6, TestEnvironment.Column("SELECT id FROM department").Count);
+            Assert.Equal(4, TestEnvironment.Column("SELECT id FROM department").Count);
             Assert.Equal(new[] { "1001", "2002" }, TestEnvironment.Column("SELECT id FROM favorite_user ORDER BY id"));
 
             Assert.Equal(7, UsersInfoMap.Instance().usersInfoMap.Count);
@@ -105,6 +107,22 @@ namespace GroupOffice.Tests
                 ApplicationCommonData.data.functionPolicy.UseSSOLogin = false;
                 ApplicationCommonData.data.StartArgument.ArgumentDictionary.Remove("--sso-key");
             }
+        }
+
+        [Fact]
+        public void OtpAccountsExpiredSessionIsAnsweredByAReloginThatWorks()
+        {
+            LoginReqTO dave = new LoginReqTO() { username = "dave" };
+            Run(worker => worker.loginCommand(dave, Secure("dave-pw")));
+            Run(worker => worker.otpLoginCommand(new OTPLoginReqTO() { otp = "246810" }, dave));
+            // as the login page after sign-in
+            ApplicationConfigData.GetConfig().SetUserID("dave");
+            ApplicationConfigData.GetConfig().SetPassword("dave-pw", false);
+
+            // a worker that meets the 401 has ReloginService sign in again (no OTP step) and asks once more
+            server.State.DropSessions();
+            IndividualProfileModel alice = TestEnvironment.Run<UserProfileWorker, IndividualProfileModel>(worker => worker.GetUserProfileCommand("1001"));
+            Assert.Equal("Alice Kim", alice.name);
         }
 
         static CommandResultTO Run(Action<LoginWorker> start)

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
 using System.Linq;
-using System.Net;
 using System.Web;
 using GroupOffice.Common;
 using GroupOffice.Common.Server;
@@ -22,21 +21,17 @@ namespace GroupOffice.Tests
     /// <summary>
     /// Organisation chart sync (issue 4) against the server stand-in, signed in as carol: one person with an
     /// account in each of the seed's two companies (1003 in company 1, 2003 in company 2; repId 1003). The seed's
-    /// page size limit is 3, so departments (6), users (7) and relations (6) come in more than one page.
+    /// page size limit is 3, so departments (4), users (7) and relations (6) come in more than one page.
     /// SelectOrganization, SelectFavorite and SearchOrganization build WPF collections (CompositeCollection), which
     /// do not exist under Mono; they are not called here.
     /// </summary>
     [Collection("program")]
     public class OrganizationTests : IDisposable
     {
-        readonly StandInServer server = new StandInServer();
+        readonly StandInServer server = TestEnvironment.StartServer();
 
         public OrganizationTests()
         {
-            server.Start("127.0.0.1", 0);
-            ApplicationCommonData.data.WasHost = "127.0.0.1";
-            ApplicationCommonData.data.WasPort = server.Port.ToString();
-            ApplicationCommonData.data.CookieContainer = new CookieContainer();
             new SqliteData().CheckDatabaseVersion();
 
             // as LoginWorker.initAppAccountInfo: no revision, empty tables
@@ -65,7 +60,7 @@ namespace GroupOffice.Tests
             Assert.Equal(revision, config.GetOrgUsersRevnum());
             Assert.Equal(revision, config.GetOrgRelationRevnum());
 
-            Assert.Equal(new[] { "100", "110", "111", "120", "200", "210" }, TestEnvironment.Column("SELECT id FROM department ORDER BY id"));
+            Assert.Equal(new[] { "110", "111", "120", "210" }, TestEnvironment.Column("SELECT id FROM department ORDER BY id"));
             Assert.Equal(new[] { "1001", "1002", "1003", "1004", "2001", "2002", "2003" }, TestEnvironment.Column("SELECT mem_id FROM member ORDER BY mem_id"));
             Assert.Equal(new[] { "Bob Lee|Junior|1" }, TestEnvironment.Column("SELECT name || '|' || grade || '|' || companyid FROM member WHERE mem_id=1002"));
             // a row per child department and per member, under its department
@@ -146,6 +141,20 @@ namespace GroupOffice.Tests
         }
 
         [Fact]
+        public void TwoCompanySyncListsEachDepartmentOnce()
+        {
+            // as LoginWorker after the sync: a row for each company (MakeSiteRootOrg), under the companies' top (-1)
+            Sync();
+            foreach (CompanyConfigInfo company in ApplicationConfigData.GetConfig().GetCompanyConfigs())
+            {
+                Run(task => task.MakeSiteRootOrg(company.CompanyId, ApplicationCommonData.data.GroupCompany.GetCompanyInfo(company.CompanyId).CompanyName));
+            }
+            Assert.Equal(new[] { "100|1|Alpha Corporation", "110|0|Sales", "111|0|Sales Team A", "120|0|Development", "200|1|Beta Industries", "210|0|Research" },
+                TestEnvironment.Column("SELECT id || '|' || isCompany || '|' || name FROM department ORDER BY id"));
+            Assert.Equal(new[] { "100", "200" }, TestEnvironment.Column("SELECT child_depts_id FROM relation WHERE parent_id=-1 ORDER BY 1"));
+        }
+
+        [Fact]
         public void CompanyThatLeftTheSessionIsDeleted()
         {
             Sync();
@@ -164,7 +173,7 @@ namespace GroupOffice.Tests
             Assert.Empty(TestEnvironment.Column("SELECT id FROM department WHERE companyid=2 OR isCompany=1"));
             Assert.Empty(TestEnvironment.Column("SELECT parent_id FROM relation WHERE companyid=2"));
             Assert.Empty(TestEnvironment.Column("SELECT mem_id FROM member WHERE companyid=2"));
-            Assert.Equal(new[] { "100", "110", "111", "120" }, TestEnvironment.Column("SELECT id FROM department ORDER BY id"));
+            Assert.Equal(new[] { "110", "111", "120" }, TestEnvironment.Column("SELECT id FROM department ORDER BY id"));
             Assert.Equal(4, TestEnvironment.Column("SELECT mem_id FROM member").Count);
         }
 

@@ -76,7 +76,7 @@ namespace GroupOffice.Tests
             Assert.Equal("1", data.CurruntCompany.CompanyId);
             Assert.Equal("Alpha Corporation", data.CurruntCompany.CompanyName);
             Assert.Equal("1003", data.My.UserId);
-            Assert.Equal("127.0.0.1", data.WasHost);
+            Assert.Equal("127.0.0.1:" + server.Port, data.WasHost);
             Assert.Same(companyOneMenu, data.LegacyLinkMenu);
             Assert.Equal("1", server.State.Sessions.Values.Single().CompanyId);
         }

@@ -47,9 +47,8 @@ namespace GroupOffice.Tests
             StandInServer server = new StandInServer();
             server.Start("127.0.0.1", 0);
             ApplicationCommonData.data.CookieContainer = new System.Net.CookieContainer();
-            ApplicationCommonData.data.WasHost = "127.0.0.1";
-            ApplicationCommonData.data.WasPort = server.Port.ToString();
-            ApplicationConfigData.GetConfig().SetHost("127.0.0.1");
+            ApplicationCommonData.data.WasHost = "127.0.0.1:" + server.Port;
+            ApplicationConfigData.GetConfig().SetHost(ApplicationCommonData.data.WasHost);
             return server;
         }
 

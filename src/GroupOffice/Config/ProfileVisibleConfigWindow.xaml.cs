@@ -27,7 +27,7 @@ namespace GroupOffice.Config
             {
                 mVisibleItems.items.Add(new ProfileVisibleTargetItem() { name = ProfileVisibleItemManager.GetItemName(item), value = item });
             }
-            foreach (string item in ProfileVisibleItemManager.POSSBLE_VISIBLE_ITEMS)
+            foreach (string item in ProfileVisibleItemManager.GetPossibleItems(ApplicationCommonData.data.CurruntCompany.CompanyId))
             {
                 if (!visibleItems.Contains(item))
                 {

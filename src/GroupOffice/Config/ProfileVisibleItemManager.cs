@@ -24,11 +24,29 @@ namespace GroupOffice.Config
         }
 
         /// <summary>
-        /// 회사가 고른 항목 (고른 순서)
+        /// 회사 정책 (로그인 때 받은 profileVisiblePolicy) 이 허락하는 항목. 허락하지 않는 회사는 없다
+        /// </summary>
+        public static List<string> GetPossibleItems(string companyId)
+        {
+            List<string> items = new List<string>();
+            ProfileVisiblePolicy policy = ApplicationCommonData.data.GroupCompany.GetCompanyInfo(companyId).profileVisiblePolicy;
+            foreach (string item in POSSBLE_VISIBLE_ITEMS)
+            {
+                if (policy.allowed && policy.visibleProfileItems.Contains(item))
+                {
+                    items.Add(item);
+                }
+            }
+            return items;
+        }
+
+        /// <summary>
+        /// 회사가 고른 항목 중 정책이 허락하는 것 (고른 순서)
         /// </summary>
         public static List<string> GetVisibleItems(string companyId)
         {
             List<string> items = new List<string>();
+            List<string> possibleItems = GetPossibleItems(companyId);
             CompanyConfigInfo info = ApplicationConfigData.GetConfig().GetCompanyConfig(companyId);
             if (info == null || info.ProfileVisibleItems == null || info.ProfileVisibleItems.Equals(""))
             {
@@ -36,7 +54,7 @@ namespace GroupOffice.Config
             }
             foreach (string item in info.ProfileVisibleItems.Split(','))
             {
-                if (Array.IndexOf(POSSBLE_VISIBLE_ITEMS, item) > -1)
+                if (possibleItems.Contains(item))
                 {
                     items.Add(item);
                 }

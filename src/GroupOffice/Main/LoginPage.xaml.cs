@@ -55,12 +55,7 @@ namespace GroupOffice.Main
         private void LoadConfig()
         {
             ApplicationConfigData config = ApplicationConfigData.GetConfig();
-            string host = config.GetHost();
-            if (StringUtil.isNotEmpty(host) && StringUtil.isNotEmpty(ApplicationCommonData.data.WasPort))
-            {
-                host += ":" + ApplicationCommonData.data.WasPort;
-            }
-            _HostTextBox.Text = host;
+            _HostTextBox.Text = config.GetHost();
             _IdTextBox.Text = config.GetUserID();
             _SavePassCheckBox.IsChecked = config.GetSavePass();
             _AutoLoginCheckBox.IsChecked = config.GetAutoLoginFlag();
@@ -107,20 +102,12 @@ namespace GroupOffice.Main
             NewLoginWorker().loginCommand(mLoginReqTO, _PasswordBox.SecurePassword);
         }
 
-        // "host:port" -> 설정의 서버, WasHost, WasPort
+        // 입력한 서버 ("host:port") 를 그대로 설정의 서버와 WasHost 로: 다시 시작해도 같은 서버, 재로그인과 회사 전환도 같은 꼴을 비교한다
         private void SetHost(string text)
         {
             string host = StringUtil.getRemoveProtocalFromUrl(text);
-            string port = string.Empty;
-            int colon = host.LastIndexOf(':');
-            if (colon > 0)
-            {
-                port = host.Substring(colon + 1);
-                host = host.Substring(0, colon);
-            }
             ApplicationConfigData.GetConfig().SetHost(host);
             ApplicationCommonData.data.WasHost = host;
-            ApplicationCommonData.data.WasPort = port;
         }
 
         private LoginWorker NewLoginWorker()

@@ -205,7 +205,16 @@ namespace GroupOffice.Main
             RecentChatItem item = ((FrameworkElement)sender).DataContext as RecentChatItem;
             if (e.ClickCount == 2 && item != null)
             {
-                ChatWindowManager.ShowChatWindow(Window.GetWindow(this), item.chatType, item.chatSeq, item.chatType == ChatType.room ? null : ApplicationCommonData.data.My.UserId);
+                // 1:1 대화는 상대 회사의 내 계정으로 (두 회사에 계정이 있는 사람)
+                UserInfoModel user = item.chatType == ChatType.single ? UsersInfoMap.Instance().usersInfoMap[item.chatSeq] as UserInfoModel : null;
+                if (user != null)
+                {
+                    ChatWindowManager.ShowChatWindow(Window.GetWindow(this), new List<UserInfoModel>() { user });
+                }
+                else
+                {
+                    ChatWindowManager.ShowChatWindow(Window.GetWindow(this), item.chatType, item.chatSeq, item.chatType == ChatType.room ? null : ApplicationCommonData.data.My.UserId);
+                }
             }
         }
 

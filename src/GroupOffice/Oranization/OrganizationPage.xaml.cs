@@ -217,7 +217,8 @@ namespace GroupOffice.Oranization
 
         private void TreeItem_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            if (e.Handled)
+            // 상위 항목마다 올라오는 MouseDoubleClick 은 두 번 누른 항목에서만 처리
+            if (e.Handled || FindTreeViewItem(e.OriginalSource) != sender)
             {
                 return;
             }

@@ -10,7 +10,7 @@ using GroupOffice.Define;
 namespace GroupOffice.attchFile
 {
     /// <summary>
-    /// 이미지 함께 보기 목록: 최근 이미지부터 한 페이지씩, 끝에 "더 보기" 항목. 선택한 이미지를 다운로드 폴더에 받는다.
+    /// 이미지 함께 보기 목록: 최근 이미지부터 한 페이지씩, 맨 앞에 "더 보기" 항목 (AttachImageWindow 가 선택 순번에서 뺀다). 선택한 이미지를 다운로드 폴더에 받는다.
     /// 페이지 읽기는 AttachListPager, 받기는 AttachDownloadQueue
     /// </summary>
     public class AttachImageMgt
@@ -68,7 +68,7 @@ namespace GroupOffice.attchFile
             }
             if (!pager.IsLastPage)
             {
-                _attachtImageListData.Add(moreItem);
+                _attachtImageListData.Insert(0, moreItem);
             }
             window.setSelectedTitleText();
         }

@@ -110,7 +110,7 @@ namespace GroupOffice.Service
                 ChatWindowArg cwa = GetChatWindowArg(cmto);
                 ChatWindow cw = ChatWindowManager.GetChatWindow(cwa.chatType, cwa.chatSeq, cwa.userId);
 
-                if ((cw == null) && (ApplicationCommonData.data.GroupCompany.ExistGroupInUser(cmto.from.userSeq)))
+                if ((cw == null) || (ApplicationCommonData.data.GroupCompany.ExistGroupInUser(cmto.from.userSeq)))
                 {   // 자신이 보낸 메시지는 처리 하지 않음
                     return;
                 }
