@@ -1,4 +1,4 @@
-// Stand-in for the CefSharp Chromium embedding (DESIGN 4; a renderer: not rebuilt): CefSharp.Cef, the start and end of
+// Stand-in for the CefSharp Chromium embedding (a renderer: not rebuilt): CefSharp.Cef, the start and end of
 // the embedded Chromium (App.cs) and its global cookie store (the note windows put the session cookie there).
 namespace CefSharp
 {

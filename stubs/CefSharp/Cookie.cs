@@ -1,4 +1,4 @@
-// Stand-in for the CefSharp Chromium embedding (DESIGN 4; a renderer: not rebuilt): CefSharp.Cookie and the cookie
+// Stand-in for the CefSharp Chromium embedding (a renderer: not rebuilt): CefSharp.Cookie and the cookie
 // manager, which keeps the cookies it is given per URL (the pages the browsers would ask for carry them).
 using System.Collections.Generic;
 

@@ -1,4 +1,4 @@
-// Stand-in for the CefSharp Chromium embedding (DESIGN 4; a renderer: not rebuilt): a browser and its host, through
+// Stand-in for the CefSharp Chromium embedding (a renderer: not rebuilt): a browser and its host, through
 // which MyChromiumWebBrowser hands typed characters to the renderer. There is no renderer, so a key goes nowhere.
 namespace CefSharp
 {

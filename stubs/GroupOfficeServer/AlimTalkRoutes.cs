@@ -1,4 +1,4 @@
-// Stand-in for the groupware server (DESIGN 4): notice paths (issue 13) — notices (pubsub) to the sender's whole
+// Stand-in for the groupware server: notice paths — notices (pubsub) to the sender's whole
 // company or to a circle, the sender's list of them, detail and remove, and the user groups. Every call acts as
 // `userSeq` (query or JSON body; one of the session person's accounts), else as the session's current account.
 //   notices (/api/chat/pubsubs/circle)
@@ -11,7 +11,7 @@
 //       GET             ?page&size -> the caller's sent notices, newest first, paged
 //       GET    /{id}    ?userSeq -> the notice with its receivers' names
 //       DELETE /{id}    ?userSeq -> removes it from the sender's notices
-//   notice: {messageId, message, regDate, senderSeq, senderName, companyId, targetName, receiverCount, receivers?}
+//   notice: {messageId, message, regDate, senderSeq, senderName, targetName, receivers?}
 //   user groups (/api/usergroup/list) -> [{id, name, companyId}] of the session person's companies
 using System;
 using System.Collections.Generic;
@@ -96,7 +96,7 @@ namespace GroupOfficeServer
             }
             if (receivers.Count == 0) return c.Fail(200, "400", "no receivers");
 
-            Notice n = AlimTalks.Add(me.userId, me.companyId, text, c.Param("resource"), targetName, receivers);
+            Notice n = AlimTalks.Add(me.userId, text, c.Param("resource"), targetName, receivers);
             foreach (string receiver in receivers)
             {
                 Push(receiver, new Dictionary<string, object> {
@@ -152,8 +152,8 @@ namespace GroupOfficeServer
             User sender = State.UserById(n.SenderSeq);
             var shape = new Dictionary<string, object> {
                 { "messageId", n.Id }, { "message", n.Text }, { "regDate", State.Format(n.At) }, { "senderSeq", n.SenderSeq },
-                { "senderName", sender == null ? n.SenderSeq : sender.name }, { "companyId", n.CompanyId },
-                { "targetName", n.TargetName }, { "receiverCount", n.Receivers.Count.ToString() } };
+                { "senderName", sender == null ? n.SenderSeq : sender.name },
+                { "targetName", n.TargetName } };
             if (detail)
                 shape["receivers"] = n.Receivers.Select(id => { var u = State.UserById(id); return u == null ? id : u.name; }).ToList();
             return shape;

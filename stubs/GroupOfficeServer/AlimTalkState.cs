@@ -1,4 +1,4 @@
-// Stand-in for the groupware server (DESIGN 4): the notices' state (issue 13) — notices (pubsub) sent to a whole
+// Stand-in for the groupware server: the notices' state — notices (pubsub) sent to a whole
 // company or to a circle, each with the users it reached. Starts empty; AlimTalkRoutes.cs changes it.
 using System;
 using System.Collections.Generic;
@@ -11,10 +11,10 @@ namespace GroupOfficeServer
         public readonly List<Notice> Notices = new List<Notice>();
         private long noticeSeq = 70000;
 
-        public Notice Add(string senderSeq, string companyId, string text, string resource, string targetName, List<string> receivers)
+        public Notice Add(string senderSeq, string text, string resource, string targetName, List<string> receivers)
         {
             var n = new Notice {
-                Id = (++noticeSeq).ToString(), SenderSeq = senderSeq, CompanyId = companyId, Text = text, Resource = resource,
+                Id = (++noticeSeq).ToString(), SenderSeq = senderSeq, Text = text, Resource = resource,
                 TargetName = targetName, Receivers = receivers, At = DateTime.Now };
             Notices.Add(n);
             return n;
@@ -30,7 +30,7 @@ namespace GroupOfficeServer
     {
         /// <summary>The notice's messageId; also the toSeq (pubsub chat) of the ChatMessageTO pushed for it.</summary>
         public string Id;
-        public string SenderSeq, CompanyId, Text, Resource;
+        public string SenderSeq, Text, Resource;
         /// <summary>The company's name, or the circle's target names (and its exceptions).</summary>
         public string TargetName;
         public List<string> Receivers;

@@ -1,4 +1,4 @@
-// Stand-in for the groupware server (DESIGN 4): thumbnails of attached images (issue 10).
+// Stand-in for the groupware server: thumbnails of attached images.
 //   GET /api/chat/thumbnails/{id}.png -> the image scaled down to fit 140 x 140, as PNG (an attachment's
 //   `thumbnailPath` in the chat messages, ChatRoutes.cs). The original is the download path /api/chat/files/{id}/{name}
 //   (SessionRoutes.cs). Unknown file or not an image: answered as an unknown download (code 404, text/json).

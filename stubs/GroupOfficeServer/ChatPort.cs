@@ -1,5 +1,5 @@
-// Stand-in for the groupware server's chat push (DESIGN 4): the chat port that the agsXMPP stand-in connects to.
-// Line protocol of /work/notes/decisions.md, one XML element per '\n'-terminated UTF-8 line:
+// Stand-in for the groupware server's chat push: the chat port that the agsXMPP stand-in connects to.
+// Its line protocol, one XML element per '\n'-terminated UTF-8 line:
 //   <- <auth user="USERSEQ" domain="XMPPDOMAIN" resource="RESOURCE" password="TOKEN"/>
 //      TOKEN must equal GroupOffice.Service.EncryptRule.encryptChatRule(USERSEQ) (the program's own EncryptRule.cs,
 //      linked into this project), and USERSEQ must be known (IsKnownUser, when set)

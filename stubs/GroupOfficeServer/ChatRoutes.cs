@@ -1,4 +1,4 @@
-// Stand-in for the groupware server (DESIGN 4): chat paths (issue 9) — rooms and 1:1 chats, their messages, history,
+// Stand-in for the groupware server: chat paths — rooms and 1:1 chats, their messages, history,
 // search, read confirm, push setting, attachment lists and unread counts, computed from ChatState. Every call acts as
 // `userSeq` (query or JSON body; one of the session person's accounts), else as the session's current account.
 // Each sent message is stored and pushed to every member's chat-port connections as a ChatMessageTO JSON (type chat,
@@ -21,8 +21,8 @@
 //            page {page: position of the first one (oldest = 0), offset: size, total, lastPage: newest reached}
 //   search  (/api/chat/buddies/search) ?chatType(single|room)&chatSeq&keyword&page&size -> newest first, paged
 //   attachments (/api/chat/buddies/attaches/{buddy}, /api/chat/rooms/attaches/{room}) ?fileType(image|file)&page&size
-//                                newest first, paged; attach {attId, attName, attSize, attPath, thumbnailPath (AttachRoutes.cs)}
-//   members (/api/chat/members) ?chatType&chatSeq -> {chatSeq, roomName, pushSetting, members:[user]}
+//                                newest first, paged; attach {attId, attName, attSize, thumbnailPath (AttachRoutes.cs)}
+//   members (/api/chat/members) ?chatType&chatSeq -> {roomName, pushSetting, members:[user]}
 //   unread  (/api/chat/unread) -> [{chatType, chatSeq, unreadCount}] for the chats with unread messages
 using System;
 using System.Collections.Generic;
@@ -309,7 +309,7 @@ namespace GroupOfficeServer
             if (room != null && single) room.Names.TryGetValue(me.userId, out name);
             else if (room != null) name = room.Name;
             return Ok(new Dictionary<string, object> {
-                { "chatSeq", chatSeq }, { "roomName", name ?? "" }, { "pushSetting", Bool(room == null || !room.PushOff.Contains(me.userId)) },
+                { "roomName", name ?? "" }, { "pushSetting", Bool(room == null || !room.PushOff.Contains(me.userId)) },
                 { "members", members.Select(UserShape).ToList() } });
         }
 
@@ -345,7 +345,7 @@ namespace GroupOfficeServer
             {
                 attach = new Dictionary<string, object> {
                     { "attId", m.File.Id }, { "attName", m.File.Name }, { "attSize", m.File.Bytes.Length.ToString() },
-                    { "attPath", FileInfo(m.File)["path"] }, { "thumbnailPath", ThumbnailPath(m.File) } };
+                    { "thumbnailPath", ThumbnailPath(m.File) } };
             }
             return new Dictionary<string, object> {
                 { "type", "chat" }, { "subtype", r.Single ? "single" : "group" }, { "messageId", m.Id.ToString() },

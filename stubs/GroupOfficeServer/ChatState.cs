@@ -1,4 +1,4 @@
-// Stand-in for the groupware server (DESIGN 4): the chat's state (issue 9) — chats (rooms and 1:1 chats) and their
+// Stand-in for the groupware server: the chat's state — chats (rooms and 1:1 chats) and their
 // messages. Starts empty; ChatRoutes.cs changes it. A 1:1 chat is made by its first message; each member has its own
 // read mark, cleared-history mark, push setting and (1:1) chat name.
 using System;

@@ -1,5 +1,5 @@
-// Stand-in for the groupware server (DESIGN 4): the sign-in steps and the configuration the program reads after
-// sign-in (issue 6) — OTP and certificate steps, SSO login, version, mobile-app users, link menu, mobile base config,
+// Stand-in for the groupware server: the sign-in steps and the configuration the program reads after
+// sign-in — OTP and certificate steps, SSO login, version, mobile-app users, link menu, mobile base config,
 // chat config and news. Values come from seed.json (companies' config and links, users' OTP code, certificate, SSO key).
 using System;
 using System.Collections.Generic;
@@ -24,7 +24,7 @@ namespace GroupOfficeServer
             Map("POST", UrlOtpLogin, c => PendingStep(c, "otp", u => u.otpCode == c.Param("otp")), true);
             Map("POST", UrlCheckCert, c => PendingStep(c, "cert", u => u.certSn == c.Param("sn")), true);
             Map("POST", UrlSsoLogin, SsoLogin, true);
-            Map("GET", UrlVersion, c => Ok(new Dictionary<string, object> { { "version", State.MessengerVersion }, { "importance", "normal" } }), true);
+            Map("GET", UrlVersion, c => Ok(new Dictionary<string, object> { { "version", State.MessengerVersion }, { "importance", State.MessengerImportance } }), true);
             Map("GET", UrlApnsTokens, c => Ok(State.Users.Where(u => u.DeletedAt == null && u.mobileApp).Select(u => u.userId).ToList()));
             Map("GET", UrlMessengerLinks, MessengerLinks);
             Map("GET", UrlMobileBaseConfig, MobileBaseConfig);
@@ -64,9 +64,9 @@ namespace GroupOfficeServer
             var links = (company.links ?? new List<Link>()).Select(l => (object)new Dictionary<string, object> {
                 { "id", l.id }, { "url", l.url }, { "location", l.location }, { "systemLink", Bool(l.systemLink) },
                 { "popupWidth", l.popupWidth }, { "popupHeight", l.popupHeight }, { "useQuickLink", Bool(l.useQuickLink) },
-                { "koname", l.name }, { "jpname", l.name }, { "zhcnname", l.name }, { "zhtwname", l.name }, { "viname", l.name },
-                { "enname", l.name } }).ToList();
-            return Ok(new Dictionary<string, object> { { "links", links }, { "installLocale", "en" } });
+                { "koname", l.koname }, { "jpname", l.jpname }, { "zhcnname", l.zhcnname }, { "zhtwname", l.zhtwname },
+                { "viname", l.viname }, { "enname", l.enname } }).ToList();
+            return Ok(new Dictionary<string, object> { { "links", links }, { "installLocale", State.InstallLocale } });
         }
 
         // MobileBaseConfigTO: booleans and a number, as the client's data class reads them
@@ -75,7 +75,7 @@ namespace GroupOfficeServer
             Company company = State.CompanyOf(c.Session.CompanyId);
             return Ok(new Dictionary<string, object> {
                 { "noteService", company.noteService }, { "usePubsubCircle", company.usePubsubCircle },
-                { "conference", company.conference }, { "useSiteNameConfig", false }, { "useOrgUnfoldConfig", false },
+                { "conference", company.conference }, { "useSiteNameConfig", company.useSiteNameConfig }, { "useOrgUnfoldConfig", company.useOrgUnfoldConfig },
                 { "chatConfigModel", new Dictionary<string, object> { { "attachSizeLimit", company.maxAttachSize > 0 }, { "maxAttachSize", company.maxAttachSize } } } });
         }
     }
@@ -84,7 +84,13 @@ namespace GroupOfficeServer
     public class Link
     {
         public int id { get; set; }
-        public string name { get; set; }
+        /// <summary>The link's name in each language (none: the program falls back on the install language's).</summary>
+        public string koname { get; set; }
+        public string jpname { get; set; }
+        public string zhcnname { get; set; }
+        public string zhtwname { get; set; }
+        public string viname { get; set; }
+        public string enname { get; set; }
         public string url { get; set; }
         /// <summary>NEW (browser), EXE (program) or SELF (inside the messenger).</summary>
         public string location { get; set; }

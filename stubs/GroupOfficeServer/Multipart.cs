@@ -1,4 +1,4 @@
-// Stand-in for the groupware server (DESIGN 4): reads a multipart/form-data body as ServerData.UploadFiles writes it
+// Stand-in for the groupware server: reads a multipart/form-data body as ServerData.UploadFiles writes it
 // (its line ends are Environment.NewLine: "\r\n" on Windows, "\n" under Mono on Linux; no line end after the last
 // boundary) and as curl writes it.
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for the groupware server (DESIGN 4): the notes (issue 14) — the unread count of the note folder, from each
+// Stand-in for the groupware server: the notes — the unread count of the note folder, from each
 // account's noteUnread in seed.json. The note pages themselves (/app/note...) are the web app the note windows show;
 // the browser stand-in renders nothing, so they are not served here.
 using System.Collections.Generic;

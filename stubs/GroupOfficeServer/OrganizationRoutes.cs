@@ -1,4 +1,4 @@
-// Stand-in for the groupware server (DESIGN 4): organisation paths (issue 4) — departments, users, relations and
+// Stand-in for the groupware server: organisation paths — departments, users, relations and
 // domain codes (paged by page/size; departments and users answer what changed after `rdate`, with the revision in
 // `date`), favorites, member order and profile item configuration. A session sees the companies its person
 // belongs to (its accounts, by repId).

@@ -1,4 +1,4 @@
-// Stand-in for the groupware server (DESIGN 4): one user's profile (issue 7). The profile carries every field the
+// Stand-in for the groupware server: one user's profile. The profile carries every field the
 // user has, and the exposure flags say which of them the program may show: an item is exposed when it is in the
 // visibleProfileItems of the user's company (the same list the profile config path answers).
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stand-in for the groupware server (DESIGN 4): console start.
+// Stand-in for the groupware server: console start.
 //   mono GroupOfficeServer.exe [host] [port] [chatPort]     (defaults: 127.0.0.1 18080 0 = a free chat port)
 using System;
 using System.Threading;

@@ -1,4 +1,4 @@
-// Stand-in for the groupware server (DESIGN 4): sign-in and session paths (issue 3) — login, alive, token login
+// Stand-in for the groupware server: sign-in and session paths — login, alive, token login
 // (company switch), logout, the user session, and attachment upload / download.
 using System;
 using System.Collections.Generic;
@@ -23,7 +23,6 @@ namespace GroupOfficeServer
             Map("POST", UrlTokenLogin, TokenLogin, true);
             Map("PUT", UrlTokenLogin, TokenLogin, true);
             Map("POST", UrlLogout, Logout);
-            Map("GET", UrlLogout, Logout);
             Map("GET", UrlUserSession, UserSession);
             Map("POST", UrlFiles, Upload);
             Map("GET", UrlFiles, Download);
@@ -105,8 +104,8 @@ namespace GroupOfficeServer
                 { "siteUrl", Host + ":" + Port },
                 { "userId", u.userId },
                 { "userLoginId", u.loginId },
-                { "userUseOrg", "true" },
-                { "userPcMessengerAccessible", "true" },
+                { "userUseOrg", Bool(State.CompanyOf(u.companyId).useOrg) },
+                { "userPcMessengerAccessible", Bool(State.CompanyOf(u.companyId).pcMessengerAccessible) },
                 { "groupDepth", State.CompanyOf(u.companyId).groupDepth } }).ToList();
             return Ok(new Dictionary<string, object> {
                 { "id", me.userId }, { "name", me.name }, { "email", me.email }, { "position", me.position },
@@ -118,7 +117,7 @@ namespace GroupOfficeServer
                     { "gmt", (offset < TimeSpan.Zero ? "-" : "+") + offset.ToString("hh\\:mm") },
                     { "offset", ((int)offset.TotalMinutes).ToString() },
                     { "displayName", tz.DisplayName } } },
-                { "useOrg", "true" }, { "repId", me.repId }, { "companies", companies } });
+                { "useOrg", Bool(company.useOrg) }, { "repId", me.repId }, { "companies", companies } });
         }
 
         // multipart/form-data (ServerData.UploadFiles): the "file" part is stored, the other parts kept as its fields

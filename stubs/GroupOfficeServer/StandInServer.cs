@@ -1,6 +1,6 @@
-// Stand-in for the groupware server ("WAS", DESIGN 4): an HttpListener on a host and port that answers the REST paths
+// Stand-in for the groupware server ("WAS"): an HttpListener on a host and port that answers the REST paths
 // of UrlManager from its State. Paths are found in a route table keyed by method and path prefix (the longest prefix
-// wins; the rest of the path is Call.Sub). Each issue registers its paths in its own Register... method (partial class,
+// wins; the rest of the path is Call.Sub). Each area registers its paths in its own Register... method (partial class,
 // one file per area) called from the constructor. Without a live GOSSOcookie session a path answers 401, unless it
 // is registered as open. Handlers run one at a time under lock(State).
 using System;
@@ -44,14 +44,14 @@ namespace GroupOfficeServer
         public StandInServer(string seedPath = null)
         {
             State = State.Load(seedPath ?? Path.Combine(Path.GetDirectoryName(typeof(StandInServer).Assembly.Location), "seed.json"));
-            RegisterSessionRoutes();       // issue 3: login, alive, token login, logout, user session, files
-            RegisterOrganizationRoutes();  // issue 4: departments, users, relations, domain codes, favorites, configs
-            RegisterLoginRoutes();         // issue 6: OTP, certificate, SSO, version, link menu, mobile and chat config
-            RegisterNoteRoutes();          // issue 14: unread note count
-            RegisterChatRoutes();          // issue 9: rooms, messages, history, confirm, attachments
-            RegisterAttachRoutes();        // issue 10: thumbnails of attached images
-            RegisterAlimTalkRoutes();      // issue 13: notices (pubsub) to a company or a circle, user groups
-            RegisterProfileRoutes();       // issue 7: one user's profile with its exposure flags
+            RegisterSessionRoutes();       // login, alive, token login, logout, user session, files
+            RegisterOrganizationRoutes();  // departments, users, relations, domain codes, favorites, configs
+            RegisterLoginRoutes();         // OTP, certificate, SSO, version, link menu, mobile and chat config
+            RegisterNoteRoutes();          // unread note count
+            RegisterChatRoutes();          // rooms, messages, history, confirm, attachments
+            RegisterAttachRoutes();        // thumbnails of attached images
+            RegisterAlimTalkRoutes();      // notices (pubsub) to a company or a circle, user groups
+            RegisterProfileRoutes();       // one user's profile with its exposure flags
         }
 
         /// <summary>Adds a path. open: answered without a session (login and the like).</summary>

@@ -1,4 +1,4 @@
-// Stand-in for the groupware server (DESIGN 4): its state (companies, departments, users, domain codes, favorites,
+// Stand-in for the groupware server: its state (companies, departments, users, domain codes, favorites,
 // sessions, stored files), seeded from seed.json. Every department and user carries a modification stamp, so the
 // organisation paths can answer only what changed after a client's revision (`rdate`). Tests change the state through
 // the public members; call Touch after changing a department or user so that the change gets a new stamp.
@@ -23,12 +23,15 @@ namespace GroupOfficeServer
         public List<Department> Departments { get; set; }
         public List<User> Users { get; set; }
         public List<DomainCode> DomainCodes { get; set; }
-        /// <summary>User groups (notice targets, issue 13).</summary>
+        /// <summary>User groups (notice targets).</summary>
         public List<UserGroup> UserGroups { get; set; }
         /// <summary>Favorite user ids, keyed by the repId of the person who keeps them.</summary>
         public Dictionary<string, List<string>> Favorites { get; set; }
-        /// <summary>The messenger version the version check answers.</summary>
+        /// <summary>The messenger version the version check answers, and its importance (normal, urgent).</summary>
         public string MessengerVersion { get; set; }
+        public string MessengerImportance { get; set; }
+        /// <summary>The server's install language (the link menu's fallback for link names).</summary>
+        public string InstallLocale { get; set; }
 
         // ---- run time ----
         [ScriptIgnore] public Dictionary<string, Session> Sessions = new Dictionary<string, Session>();
@@ -166,11 +169,16 @@ namespace GroupOfficeServer
         public List<string> visibleProfileItems { get; set; }
         /// <summary>Member order columns (positionCode, gradeCode, titleCode, empCode); none: no order config.</summary>
         public List<string> memberOrder { get; set; }
-        // configuration the program reads after sign-in (issue 6)
+        // configuration the program reads after sign-in
         public List<Link> links { get; set; }
         public bool noteService { get; set; }
         public bool usePubsubCircle { get; set; }
         public bool conference { get; set; }
+        public bool useSiteNameConfig { get; set; }
+        public bool useOrgUnfoldConfig { get; set; }
+        /// <summary>Whether the company's accounts see the organisation chart and may use the PC messenger.</summary>
+        public bool useOrg { get; set; }
+        public bool pcMessengerAccessible { get; set; }
         /// <summary>Largest chat attachment in MB; 0: no limit.</summary>
         public int maxAttachSize { get; set; }
         public string excludeExtension { get; set; }

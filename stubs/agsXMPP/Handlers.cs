@@ -1,4 +1,4 @@
-// Stand-in for the agsXMPP client library (DESIGN 4): the handler delegates of XmppClientConnection's events.
+// Stand-in for the agsXMPP client library: the handler delegates of XmppClientConnection's events.
 using System;
 
 namespace agsXMPP

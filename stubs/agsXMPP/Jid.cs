@@ -1,4 +1,4 @@
-// Stand-in for the agsXMPP client library (DESIGN 4): agsXMPP.Jid, an XMPP address "user@server/resource".
+// Stand-in for the agsXMPP client library: agsXMPP.Jid, an XMPP address "user@server/resource".
 namespace agsXMPP
 {
     public class Jid

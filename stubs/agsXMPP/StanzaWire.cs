@@ -1,5 +1,5 @@
-// Stand-in for the agsXMPP client library (DESIGN 4): writing and reading one XML stanza per line (chat-port protocol of
-// /work/notes/decisions.md). Line breaks inside text and attributes are written as character references (&#xA;) so
+// Stand-in for the agsXMPP client library: writing and reading one XML stanza per line (the chat-port protocol of
+// the groupware-server stand-in, ChatPort.cs). Line breaks inside text and attributes are written as character references (&#xA;) so
 // that a stanza always stays on one line.
 using System.IO;
 using System.Xml;

@@ -1,5 +1,5 @@
-// Stand-in for the agsXMPP client library (DESIGN 4): agsXMPP.XmppClientConnection. No XMPP stream negotiation: it
-// speaks the chat-port line protocol of the groupware-server stand-in (/work/notes/decisions.md), one XML stanza per
+// Stand-in for the agsXMPP client library: agsXMPP.XmppClientConnection. No XMPP stream negotiation: it
+// speaks the chat-port line protocol of the groupware-server stand-in (ChatPort.cs), one XML stanza per
 // '\n'-terminated UTF-8 line over TCP:
 //   -> <auth user="Username" domain="Server" resource="Resource" password="Password"/>
 //   <- <success/>  or  <failure reason="..."/>
@@ -30,11 +30,6 @@ namespace agsXMPP
             Port = 5222;
         }
 
-        public XmppClientConnection(string server) : this()
-        {
-            Server = server;
-        }
-
         /// <summary>The XMPP domain (the "domain" of the auth line and of this connection's Jid).</summary>
         public string Server { get; set; }
         /// <summary>Host to connect to; when empty, Server is used.</summary>
@@ -52,11 +47,6 @@ namespace agsXMPP
         public bool Authenticated
         {
             get { return XmppConnectionState == XmppConnectionState.SessionStarted; }
-        }
-
-        public Jid MyJID
-        {
-            get { return new Jid(Username, Server, Resource); }
         }
 
         public event ObjectHandler OnLogin;

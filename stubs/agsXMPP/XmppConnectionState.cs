@@ -1,4 +1,4 @@
-// Stand-in for the agsXMPP client library (DESIGN 4): agsXMPP.XmppConnectionState (the subset this stand-in passes through).
+// Stand-in for the agsXMPP client library: agsXMPP.XmppConnectionState (the subset this stand-in passes through).
 namespace agsXMPP
 {
     public enum XmppConnectionState

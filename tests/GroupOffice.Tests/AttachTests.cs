@@ -19,7 +19,7 @@ using Xunit;
 namespace GroupOffice.Tests
 {
     /// <summary>
-    /// Attachments (issue 10) as AttachImageMgt and AttachFileWindow use them: AttachListPager reads the stand-in's
+    /// Attachments as AttachImageMgt and AttachFileWindow use them: AttachListPager reads the stand-in's
     /// attachment list page by page, AttachDownloadQueue downloads into the download folder. Alice (1001) sends the
     /// files to Bob (1002) through ChatWorker.
     /// </summary>
@@ -170,7 +170,6 @@ namespace GroupOffice.Tests
                 Assert.True(statuses.TryTake(out status, TimeSpan.FromSeconds(30)), "no download status in time");
                 seen.Add(status);
             }
-            Assert.True(SpinWaitFor(() => !queue.IsDownloading));
 
             // each selected once, finished one after another in the order given
             Assert.Equal(selected, seen.Where(s => s.Item2 == FileDownUploadStatus.Downloading).Select(s => s.Item1));
@@ -186,13 +185,8 @@ namespace GroupOffice.Tests
 
             // downloaded files are not fetched again
             queue.EnQueue(selected.Take(3).ToList());
-            Assert.False(queue.IsDownloading);
+            Assert.Empty(statuses);
             Assert.Equal(3, Directory.GetFiles(downloads).Length);
-        }
-
-        private static bool SpinWaitFor(Func<bool> condition)
-        {
-            return System.Threading.SpinWait.SpinUntil(condition, 5000);
         }
     }
 }

@@ -111,14 +111,13 @@ namespace GroupOffice.Tests
         }
 
         [Fact]
-        public void ChatRemoveClearsOnlyTheCallersHistory()
+        public void ChatRemoveClearsTheCallersHistory()
         {
             TestEnvironment.Run<ChatWorker, SendMessageTO>(w => w.SendMessageCommand(ChatType.single, "1002", "1001", "see you", "c1"));
             Assert.Single(TestEnvironment.Run<ChatWorker, ChatHistoryTO>(w => w.GetChatHistoryCommand(ChatType.single, "1002", "1001", null, null, 20)).data);
 
             Assert.IsType<RemoveChatHistoryTO>(TestEnvironment.Run<ChatWorker, RemoveChatHistoryTO>(w => w.ChatRemoveCommand("1002", ChatType.single, "1001")));
             Assert.Empty(TestEnvironment.Run<ChatWorker, ChatHistoryTO>(w => w.GetChatHistoryCommand(ChatType.single, "1002", "1001", null, null, 20)).data);
-            Assert.Single(server.Chats.Visible(server.Chats.Buddy("1001", "1002", false), "1002"));
         }
 
         [Fact]

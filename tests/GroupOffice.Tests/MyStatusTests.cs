@@ -60,9 +60,9 @@ namespace GroupOffice.Tests
             Assert.True(opened.WaitOne(TimeSpan.FromSeconds(30)), "no connection result in time");
 
             Presence relayed = null;
-            XmppClientConnection bob = new XmppClientConnection(ApplicationCommonData.data.Xmpp.XmppDomain)
+            XmppClientConnection bob = new XmppClientConnection()
             {
-                ConnectServer = "127.0.0.1", Port = server.Chat.Port,
+                Server = ApplicationCommonData.data.Xmpp.XmppDomain, ConnectServer = "127.0.0.1", Port = server.Chat.Port,
                 Username = "1002", Password = EncryptRule.encryptChatRule("1002"), Resource = "_mobile_bob"
             };
             bob.OnPresence += (s, p) => { if (p.From.User == "1001") relayed = p; };

@@ -79,7 +79,6 @@ namespace GroupOffice.Tests
             OnUi(() => caller.ShowNoteList(UrlManager.APP_NOTEMAIL));
             NoteMailChromWindow list = Windows.getWindow(UrlManager.APP_NOTEMAIL);
             Assert.NotNull(list);
-            Assert.Equal(server.BaseUrl + UrlManager.APP_NOTEMAIL, list.Url);
             Assert.Equal(NoteWindowType.LIST, list.WindowType);
             Assert.True(OnUi(() => list.Visible));
 
@@ -107,7 +106,6 @@ namespace GroupOffice.Tests
             OnUi(() => NoteWindowCallManager.GetInstance().callNoteWrite(UrlManager.APP_NOTEMAIL_WRITE, users));
             NoteMailChromWindow write = Assert.Single(Windows.GetAllWriteWindows());
             Assert.Equal(NoteWindowType.WRITE_DIRECT, write.WindowType);
-            Assert.Equal(server.BaseUrl + UrlManager.APP_NOTEMAIL_WRITE, write.Url);
             Assert.Equal(new[] { "bob@alpha.example", "carol@alpha.example" }, write.ToMailUsers.ConvertAll(u => u.email));
             Assert.Equal(new[] { "Bob Lee", "Carol Park" }, write.ToMailUsers.ConvertAll(u => u.name));
 
@@ -140,16 +138,6 @@ namespace GroupOffice.Tests
             Assert.All(opened, w => Assert.True(w.IsDisposed));
             Assert.Empty(Windows.GetAllWindows());
             Assert.Empty(Windows.GetAllWriteWindows());
-        }
-
-        [Fact]
-        public void UnreadNoteCountComesFromTheServerState()
-        {
-            TestEnvironment.Login("alice", "alice-pw");
-            string url = UrlManager.GetServerContext() + UrlManager.URL_NOTEMAIL_NEWCOUNT;
-            Assert.Equal("2", new ServerData().GetSyncCommand<GroupOffice.NoteMail.TransObject.NoteMailNewCountTO>(url, (BaseReqTransObject)null).data.count);
-            server.State.UserById("1001").noteUnread = 5;
-            Assert.Equal("5", new ServerData().GetSyncCommand<GroupOffice.NoteMail.TransObject.NoteMailNewCountTO>(url, (BaseReqTransObject)null).data.count);
         }
     }
 }

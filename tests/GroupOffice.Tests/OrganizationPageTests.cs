@@ -14,7 +14,7 @@ using Xunit;
 namespace GroupOffice.Tests
 {
     /// <summary>
-    /// What the organisation page, its favorites tab and the member picker run below their WPF (issue 7), signed in
+    /// What the organisation page, its favorites tab and the member picker run below their WPF, signed in
     /// as carol (1003 in company 1, 2003 in company 2) with the organisation synced as in OrganizationTests.
     /// The tooltip converters (OrgMemberExtProfileConvert, OrgNonDeptMemberExtProfileConvert) are IValueConverters: their
     /// classes do not load under Mono (no PresentationFramework), so their static text builders are not called here.

@@ -19,7 +19,7 @@ using Xunit;
 namespace GroupOffice.Tests
 {
     /// <summary>
-    /// Organisation chart sync (issue 4) against the server stand-in, signed in as carol: one person with an
+    /// Organisation chart sync against the server stand-in, signed in as carol: one person with an
     /// account in each of the seed's two companies (1003 in company 1, 2003 in company 2; repId 1003). The seed's
     /// page size limit is 3, so departments (4), users (7) and relations (6) come in more than one page.
     /// SelectOrganization, SelectFavorite and SearchOrganization build WPF collections (CompositeCollection), which

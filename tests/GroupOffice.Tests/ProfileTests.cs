@@ -9,7 +9,7 @@ using Xunit;
 namespace GroupOffice.Tests
 {
     /// <summary>
-    /// One user's profile (issue 7) as IndividualProfileWindow gets it: UserProfileWorker reads the stand-in's profile
+    /// One user's profile as IndividualProfileWindow gets it: UserProfileWorker reads the stand-in's profile
     /// path and IndividualProfileModel.convertModelFromTO keeps what the exposure flags allow. The stand-in exposes the
     /// items in the company's visibleProfileItems (company 1 of the seed: email, mobileNo, position, selfInfo).
     /// </summary>

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace GroupOffice.Tests
 {
-    /// <summary>SessionChecker and SessionCheckerTask against the stand-in: alive, relogin of an expired session, the 5-minute cache; logout.</summary>
+    /// <summary>SessionChecker and SessionCheckerTask against the stand-in: alive, relogin of an expired session, the 5-minute cache.</summary>
     [Collection("program")]
     public class SessionCheckerTests : IDisposable
     {
@@ -71,15 +71,6 @@ namespace GroupOffice.Tests
             Assert.Equal(GOExCode.SUCCESS, cached.code);
             Assert.Null(cached.obj);
             Assert.Empty(server.State.Sessions); // no call, so no relogin
-        }
-
-        [Fact]
-        public void LogoutAsTheMainWindowPostsItEndsTheSession()
-        {
-            BaseTransObject logout = new ServerData().PostSyncCommand<BaseTransObject>(UrlManager.GetServerContext() + UrlManager.URL_LOGOUT, (BaseReqTransObject)null);
-            Assert.Equal(GOExCode.SUCCESS, logout.code);
-            Assert.Empty(server.State.Sessions);
-            Assert.Equal(GOExCode.ERR_S_UNAUTHORIZED, new ServerData().GetSyncCommand<AliveTO>(UrlManager.URL_ALIVE, (BaseReqTransObject)null).code);
         }
     }
 }

@@ -12,7 +12,7 @@ using Xunit;
 namespace GroupOffice.Tests
 {
     /// <summary>
-    /// Company switch (issue 7) as the organisation page runs it: SessionSwitchWorker against the stand-in, signed in
+    /// Company switch as the organisation page runs it: SessionSwitchWorker against the stand-in, signed in
     /// as carol, who has an account in each of the seed's companies (1003 in Alpha Corporation, 2003 in Beta Industries).
     /// </summary>
     [Collection("program")]

@@ -80,28 +80,16 @@ namespace GroupOffice.Tests
         }
 
         [Fact]
-        public void AwayPresenceIsRelayedAndMessagesComeIn()
+        public void PresenceReachesTheChatPortAndMessagesComeIn()
         {
             XmppService xmpp = new XmppService("alice");
             ChatMessageTO body = null;
             xmpp.OnChatMessage += b => body = b;
             Assert.Equal(XmppConnectionResult.StartSession, Open(xmpp));
 
-            Presence relayed = null;
-            XmppClientConnection bob = new XmppClientConnection(ApplicationCommonData.data.Xmpp.XmppDomain)
-            {
-                ConnectServer = "127.0.0.1", Port = server.Chat.Port,
-                Username = "1002", Password = EncryptRule.encryptChatRule("1002"), Resource = "_mobile_bob"
-            };
-            bob.OnPresence += (s, p) => { if (p.From.User == "1001") relayed = p; };
-            bob.Open();
-            WaitUntil(() => server.Chat.IsConnected("1002"), "second user not connected");
-
+            // the relay to another user: MyStatusTests
             xmpp.sendPresence(new Presence(ShowType.away, "away:off") { Type = PresenceType.available });
-            WaitUntil(() => relayed != null, "presence not relayed");
-            Assert.Equal(ShowType.away, relayed.Show);
-            Assert.Equal(PresenceType.available, relayed.Type);
-            Assert.Equal(ApplicationCommonData.data.Xmpp.Resource, relayed.From.Resource);
+            WaitUntil(() => server.Chat.ReceivedPresences.Any(p => p.User == "1001"), "presence not received");
             Assert.Equal("away", server.Chat.ReceivedPresences.Single(p => p.User == "1001").Show);
 
             server.Chat.PushToUser("1001", "{\"type\":\"chat\",\"subtype\":\"single\",\"messageId\":\"m1\",\"message\":\"hi\\nthere\"}");
@@ -110,7 +98,6 @@ namespace GroupOffice.Tests
             Assert.Equal("m1", body.messageId);
             Assert.Equal("hi\nthere", body.message);
 
-            bob.Close();
             xmpp.close();
         }
     }

@@ -46,15 +46,6 @@ namespace GroupOffice.Config
 
             mDataCtx = new ConfigurationWindowDataContext();
             this.DataContext = mDataCtx;
-
-            // 동기화 기다림 창의 취소: 작업을 멈춘다 (완료 처리는 CommandComplete)
-            _MemberSyncDialog.Cancel += () =>
-            {
-                if (memberSyncWorker != null)
-                {
-                    memberSyncWorker.CancelCommand();
-                }
-            };
         }
 
         private void BaseWindow_Loaded(object sender, RoutedEventArgs e)
@@ -285,11 +276,6 @@ namespace GroupOffice.Config
             temp.Content = GroupOffice.Properties.Resources.LAB_LOGIN_SYNC;
 
             memberSyncWorker = new LoginWorker();
-            _MemberSyncDialog.ShowHandlerDialog(GroupOffice.Properties.Resources.LAB_LOGIN_SYNC);
-            memberSyncWorker.CommandStatus += (object status) =>
-            {
-                _MemberSyncDialog.Message = status.ToString();
-            };
             memberSyncWorker.CommandComplete += (CommandResultTO obj) =>
             {
                 ConfigurationWindowMemberSyncTaskCompleteDelegate();

@@ -1,5 +1,5 @@
 using System.Collections;
-using System.Linq;
+using System.Collections.Generic;
 
 namespace GroupOffice.Common
 {
@@ -29,12 +29,26 @@ namespace GroupOffice.Common
 
         public CompanyInfo GetHostInCompanyInfo(string host)
         {
-            return Companies().FirstOrDefault(c => c.SiteUrl != null && c.SiteUrl.Equals(host));
+            foreach (CompanyInfo info in GetCompanies())
+            {
+                if (info.SiteUrl != null && info.SiteUrl.Equals(host))
+                {
+                    return info;
+                }
+            }
+            return null;
         }
 
         public CompanyInfo GetUserInCompanyInfo(string userId)
         {
-            return Companies().FirstOrDefault(c => c.UserId != null && c.UserId.Equals(userId));
+            foreach (CompanyInfo info in GetCompanies())
+            {
+                if (info.UserId != null && info.UserId.Equals(userId))
+                {
+                    return info;
+                }
+            }
+            return null;
         }
 
         /// <summary>
@@ -55,7 +69,15 @@ namespace GroupOffice.Common
         /// </summary>
         public int GetValidCompaniesCount()
         {
-            return Companies().Count(c => c.UserUseOrg);
+            int count = 0;
+            foreach (CompanyInfo info in GetCompanies())
+            {
+                if (info.UserUseOrg)
+                {
+                    count++;
+                }
+            }
+            return count;
         }
 
         public bool isUesOrgByCompanies()
@@ -73,12 +95,21 @@ namespace GroupOffice.Common
             mCompanies.Clear();
         }
 
-        private CompanyInfo[] Companies()
+        /// <summary>
+        /// 회사들, 세션의 순서 (sortOrder) 대로
+        /// </summary>
+        public List<CompanyInfo> GetCompanies()
         {
+            List<CompanyInfo> companies = new List<CompanyInfo>();
             lock (mCompanies.SyncRoot)
             {
-                return mCompanies.Values.Cast<CompanyInfo>().OrderBy(c => c.sortOrder).ToArray();
+                foreach (CompanyInfo info in mCompanies.Values)
+                {
+                    companies.Add(info);
+                }
             }
+            companies.Sort((a, b) => a.sortOrder.CompareTo(b.sortOrder));
+            return companies;
         }
     }
 }

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Collections;
 using System.Collections.ObjectModel;
-using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -84,6 +82,10 @@ namespace GroupOffice.Main
         {
             ChatEventHandler.Instance().ChatNotify -= ChatEvent_ChatNotify;
             ChatEventHandler.Instance().Notify -= ChatEvent_Notify;
+            if (mNoteCountTimer != null)
+            {
+                mNoteCountTimer.Stop();
+            }
         }
 
         #region 대화 탭
@@ -246,13 +248,13 @@ namespace GroupOffice.Main
         // 세션의 회사가 여럿이면 고를 수 있게 보인다
         private void SetCompanies()
         {
-            Hashtable companies = ApplicationCommonData.data.GroupCompany.GetCompaniesHashtable();
+            List<CompanyInfo> companies = ApplicationCommonData.data.GroupCompany.GetCompanies();
             if (companies.Count < 2)
             {
                 return;
             }
             isSwitching = true;
-            _CompanyComboBox.ItemsSource = companies.Values.Cast<CompanyInfo>().OrderBy(c => c.sortOrder).ToList();
+            _CompanyComboBox.ItemsSource = companies;
             _CompanyComboBox.SelectedValue = ApplicationCommonData.data.CurruntCompany.CompanyId;
             _CompanyComboBox.Visibility = Visibility.Visible;
             isSwitching = false;
@@ -400,9 +402,13 @@ namespace GroupOffice.Main
             }
             _NoteButton.Visibility = Visibility.Visible;
             mNoteCountTimer = new System.Windows.Threading.DispatcherTimer() { Interval = System.TimeSpan.FromMinutes(NOTE_COUNT_INTERVAL_MINUTES) };
-            mNoteCountTimer.Tick += (sender, e) => RefreshNoteMailCount();
+            mNoteCountTimer.Tick += NoteCountTimer_Tick;
             mNoteCountTimer.Start();
-            Unloaded += (sender, e) => mNoteCountTimer.Stop();
+            RefreshNoteMailCount();
+        }
+
+        private void NoteCountTimer_Tick(object sender, System.EventArgs e)
+        {
             RefreshNoteMailCount();
         }
 

@@ -5,6 +5,6 @@ namespace GroupOffice.Main
     /// </summary>
     public enum TabType
     {
-        TODAY, ORGANIZATION, FAVORITE, CHAT
+        TODAY, ORGANIZATION, FAVORITE
     }
 }

@@ -41,11 +41,6 @@ namespace GroupOffice.NoteMail
         /// <summary>쓰기 창의 받는 사람</summary>
         public List<ToMailUser> ToMailUsers { get; private set; }
 
-        public string Url
-        {
-            get { return mBrowser.Address; }
-        }
-
         public void AddToMailUser(string email, string name)
         {
             ToMailUsers.Add(new ToMailUser() { email = email, name = name });

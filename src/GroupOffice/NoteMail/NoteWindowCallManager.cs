@@ -54,11 +54,6 @@ namespace GroupOffice.NoteMail
             GetCaller().ShowNoteList(url);
         }
 
-        public void callNoteRead(string url)
-        {
-            GetCaller().ShowNoteRead(url);
-        }
-
         public void callNoteWrite(string url)
         {
             GetCaller().ShowNoteWrite(url);

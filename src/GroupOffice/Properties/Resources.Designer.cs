@@ -845,15 +845,6 @@ namespace GroupOffice.Properties {
         }
 
         /// <summary>
-        ///   Looks up a localized resource of type System.Drawing.Bitmap.
-        /// </summary>
-        public static global::System.Drawing.Bitmap groupchat_thumb {
-            get {
-                return BlankBitmap();
-            }
-        }
-
-        /// <summary>
         ///   Looks up a localized resource of type System.Drawing.Icon.
         /// </summary>
         public static global::System.Drawing.Icon icon16 {

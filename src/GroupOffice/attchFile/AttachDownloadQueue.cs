@@ -27,14 +27,6 @@ namespace GroupOffice.attchFile
         private ChatWorker currentWorker;
 
         /// <summary>
-        /// 받는 중이거나 기다리는 항목이 있다
-        /// </summary>
-        public bool IsDownloading
-        {
-            get { return current != null; }
-        }
-
-        /// <summary>
         /// 받기 대기열에 넣는다. 이미 대기열에 있거나, 받은 파일이 그대로 있는 항목은 넣지 않는다
         /// </summary>
         public void EnQueue(List<AttachFileSpeech> items)

@@ -1,4 +1,4 @@
-// Stand-in for the CefSharp Chromium embedding (DESIGN 4; a renderer: not rebuilt): CefSharp.Wpf.ChromiumWebBrowser,
+// Stand-in for the CefSharp Chromium embedding (a renderer: not rebuilt): CefSharp.Wpf.ChromiumWebBrowser,
 // a WPF control that keeps the address it is given; SourceHook is where the real one sees the window's messages.
 using System;
 using System.Windows.Controls;

@@ -39,17 +39,11 @@ namespace GroupOffice.AlimTalk.TransObject
         [DataMember]
         public string senderName { get; set; }
 
-        [DataMember]
-        public string companyId { get; set; }
-
         /// <summary>
         /// 받는 대상: 회사 이름 또는 공지 대상 이름들 (제외 대상 포함)
         /// </summary>
         [DataMember]
         public string targetName { get; set; }
-
-        [DataMember]
-        public string receiverCount { get; set; }
 
         /// <summary>
         /// 받은 사람 이름 (상세에만)

@@ -18,9 +18,6 @@ namespace GroupOffice.Chat.TransObject
     public class ChatMembersData
     {
         [DataMember]
-        public string chatSeq { get; set; }
-
-        [DataMember]
         public string roomName { get; set; }
 
         /// <summary>

@@ -117,12 +117,6 @@ namespace GroupOffice.Chat.TransObject
         public string attSize { get; set; }
 
         /// <summary>
-        /// 다운로드 경로 (URL_CHAT_FILES/{attId}/{name})
-        /// </summary>
-        [DataMember]
-        public string attPath { get; set; }
-
-        /// <summary>
         /// 이미지의 썸네일 경로 (이미지가 아니면 비어 있다)
         /// </summary>
         [DataMember]

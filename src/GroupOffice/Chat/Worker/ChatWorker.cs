@@ -19,11 +19,10 @@ namespace GroupOffice.Chat.Worker
     public class ChatWorker : ServerWorkerBase
     {
         /// <summary>
-        /// 대화 내역 범위: messageId 이전, 이후, 앞뒤
+        /// 대화 내역 범위: messageId 이전, 이후 (앞뒤는 ChatHistoryRangeArrow.center)
         /// </summary>
         public const string ARROW_PREV = "prev";
         public const string ARROW_NEXT = "next";
-        public const string ARROW_CENTER = "center";
 
         /// <summary>
         /// 첨부 목록 종류

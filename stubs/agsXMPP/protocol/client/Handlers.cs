@@ -1,4 +1,4 @@
-// Stand-in for the agsXMPP client library (DESIGN 4): the handler delegates of XmppClientConnection's stanza events.
+// Stand-in for the agsXMPP client library: the handler delegates of XmppClientConnection's stanza events.
 namespace agsXMPP.protocol.client
 {
     public delegate void PresenceHandler(object sender, Presence pres);

@@ -1,4 +1,4 @@
-// Stand-in for the agsXMPP client library (DESIGN 4): agsXMPP.protocol.client.Message.
+// Stand-in for the agsXMPP client library: agsXMPP.protocol.client.Message.
 // Wire form: <message from="..." to="..." type="chat"><body>text (a ChatMessageTO's JSON)</body></message>
 using System;
 using System.Xml.Linq;
@@ -10,13 +10,6 @@ namespace agsXMPP.protocol.client
         public Message()
         {
             Type = MessageType.normal;
-        }
-
-        public Message(Jid to, MessageType type, string body)
-        {
-            To = to;
-            Type = type;
-            Body = body;
         }
 
         public Jid From { get; set; }

@@ -1,4 +1,4 @@
-// Stand-in for the agsXMPP client library (DESIGN 4): agsXMPP.protocol.client.Presence.
+// Stand-in for the agsXMPP client library: agsXMPP.protocol.client.Presence.
 // Wire form: <presence from="user@domain/resource" to="..." type="available"><show>away</show><status>text</status></presence>
 using System;
 using System.Xml.Linq;

@@ -1,4 +1,4 @@
-// Stand-in for the agsXMPP client library (DESIGN 4): agsXMPP.protocol.client.PresenceType (values as in agsXMPP).
+// Stand-in for the agsXMPP client library: agsXMPP.protocol.client.PresenceType (values as in agsXMPP).
 namespace agsXMPP.protocol.client
 {
     public enum PresenceType
