@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
+using System.Net.Sockets;
 using System.Runtime.Serialization;
+using System.Threading;
 using GroupOffice.Common;
 using GroupOffice.Common.Server;
 using GroupOffice.Common.Server.Restful;
@@ -34,6 +36,16 @@ namespace GroupOffice.Tests
         {
             public string token { get; set; }
             public string companyId { get; set; }
+        }
+
+        // several files in one upload request (ServerData.UploadFile sends one)
+        class FilesUpload : ServerData
+        {
+            public void Upload(List<UploadFile> files)
+            {
+                SetContentType(CONTENTTYPE_MULTIPARTFORM);
+                UploadFilesCommand(UrlManager.URL_CHAT_FILES, files, null);
+            }
         }
 
         private readonly StandInServer server;
@@ -117,6 +129,15 @@ namespace GroupOffice.Tests
             Assert.Contains(DownUploadStatus.Doing, statuses);
             Assert.Contains(DownUploadStatus.Finish, statuses);
 
+            // two files: the declared length counts the line end after each of them
+            CommandResultTO both = TestEnvironment.Wait<CommandResultTO>(done =>
+            {
+                FilesUpload upload = new FilesUpload();
+                upload.CommandComplete += result => done(result);
+                upload.Upload(new List<UploadFile> { new UploadFile() { Name = "file", Filename = source }, new UploadFile() { Name = "file", Filename = target } });
+            });
+            Assert.Equal(GOExCode.SUCCESS, both.code);
+
             BaseTransObject unknown = new ServerData().DownloadFileSync(UrlManager.URL_CHAT_FILES + "/nothing/none.txt",
                 Path.Combine(TestEnvironment.DataHome, "none.txt"), new BaseTransObject());
             Assert.Equal("404", unknown.code);
@@ -143,6 +164,55 @@ namespace GroupOffice.Tests
             ApplicationConfigData.GetConfig().SetPassword("wrong", false);
             server.State.DropSessions();
             Assert.Throws<WebException>(() => new RestfulService().GET<AliveTO>(UrlManager.URL_ALIVE));
+
+            // a server that answers the relogin itself with 401: the waiting caller gets a failure, not a wait on the relogin
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            string refusingHost = "127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            HttpListener refusing = new HttpListener();
+            refusing.Prefixes.Add("http://" + refusingHost + "/");
+            refusing.Start();
+            new Thread(() =>
+            {
+                try { while (true) { HttpListenerContext call = refusing.GetContext(); call.Response.StatusCode = 401; call.Response.Close(); } }
+                catch (Exception) { }
+            }) { IsBackground = true }.Start();
+            ApplicationCommonData.data.WasHost = refusingHost;
+            ApplicationConfigData.GetConfig().SetHost(refusingHost);
+            LoginTO refused = TestEnvironment.Wait<LoginTO>(done => ReloginService.GetInstance().ReLoginCommand(result => done(result)));
+            refusing.Close();
+            Assert.NotEqual(GOExCode.SUCCESS, refused.code);
+        }
+
+        [Fact]
+        public void ReloginAnswersEveryWaitingCaller()
+        {
+            TestEnvironment.Login("alice", "alice-pw");
+            ApplicationConfigData.GetConfig().SetUserID("alice");
+            ApplicationConfigData.GetConfig().SetPassword("alice-pw", false);
+            int sessions = server.State.Sessions.Count;
+            List<LoginTO> answers = new List<LoginTO>();
+            CountdownEvent answered = new CountdownEvent(9);
+            ReloginService.DelegateReLoginTask answer = result => { lock (answers) answers.Add(result); answered.Signal(); };
+
+            // requests that meet the 401 together wait for one relogin
+            Barrier together = new Barrier(8);
+            for (int i = 0; i < 8; i++)
+            {
+                new Thread(() => { together.SignalAndWait(); ReloginService.GetInstance().ReLoginCommand(answer); }).Start();
+            }
+            Assert.True(SpinWait.SpinUntil(() => answered.CurrentCount == 1, TimeSpan.FromSeconds(30)), "not every caller was answered");
+            Assert.Equal(sessions + 1, server.State.Sessions.Count);
+
+            // one that comes while a relogin hands out its answers gets the next relogin
+            ReloginService.GetInstance().ReLoginCommand(result =>
+            {
+                new Thread(() => ReloginService.GetInstance().ReLoginCommand(answer)).Start();
+                Thread.Sleep(500);
+            });
+            Assert.True(answered.Wait(TimeSpan.FromSeconds(30)), "a caller was left waiting");
+            Assert.All(answers, result => Assert.Equal(GOExCode.SUCCESS, result.code));
         }
 
         [Fact]

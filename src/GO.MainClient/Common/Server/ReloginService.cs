@@ -37,23 +37,33 @@ namespace GroupOffice.Common.Server
 
         public void ReLoginCommand(DelegateReLoginTask delegateLogin)
         {
-            mQueue.Enqueue(delegateLogin);
-
-            if (Logger.isDebug())
+            // 재로그인 요청 자체가 인증 실패 (401) 면 다시 재로그인을 기다리지 않는다: worker 가 자신을 기다리게 된다
+            if (Monitor.IsEntered(Lock))
             {
-                Logger.writeDebug("ReloginService/ReLoginCommand EnqueueCount=" + mQueue.Count);
+                throw new System.Net.WebException(Properties.Resources.MSG_ERR_AUTH_FAIL);
             }
 
-            if (isRuning == false)
+            // 대기열과 isRuning 은 RunTask 의 결과 전달과 같은 lock 안에서만 바꾼다
+            lock (mQueue)
             {
-                isRuning = true;
-                mWorker = new BackgroundWorker();
-                mWorker.WorkerReportsProgress = true;
-                mWorker.DoWork += new DoWorkEventHandler(RunTask);
-                mWorker.ProgressChanged += progressChanged;
-                mWorker.RunWorkerCompleted += CommandTaskComplete;
-                
-                mWorker.RunWorkerAsync();
+                mQueue.Enqueue(delegateLogin);
+
+                if (Logger.isDebug())
+                {
+                    Logger.writeDebug("ReloginService/ReLoginCommand EnqueueCount=" + mQueue.Count);
+                }
+
+                if (isRuning == false)
+                {
+                    isRuning = true;
+                    mWorker = new BackgroundWorker();
+                    mWorker.WorkerReportsProgress = true;
+                    mWorker.DoWork += new DoWorkEventHandler(RunTask);
+                    mWorker.ProgressChanged += progressChanged;
+                    mWorker.RunWorkerCompleted += CommandTaskComplete;
+                    
+                    mWorker.RunWorkerAsync();
+                }
             }
         }
 
@@ -88,25 +98,28 @@ namespace GroupOffice.Common.Server
 
                 Thread.Sleep(1000);
 
-                int count = mQueue.Count;
+                lock (mQueue)
+                {
+                    int count = mQueue.Count;
 
-                if (Logger.isDebug())
-                {
-                    Logger.writeDebug("ReloginService/Runtask Complete Sleep with Delegate Count = " + count);
-                }
-                for (int i = 0; i < count; i++)
-                {
                     if (Logger.isDebug())
                     {
-                        Logger.writeDebug("ReloginService/Runtask Complete Delegate " + i);
+                        Logger.writeDebug("ReloginService/Runtask Complete Sleep with Delegate Count = " + count);
+                    }
+                    for (int i = 0; i < count; i++)
+                    {
+                        if (Logger.isDebug())
+                        {
+                            Logger.writeDebug("ReloginService/Runtask Complete Delegate " + i);
+                        }
+
+                        DelegateReLoginTask task = mQueue.Dequeue();
+
+                        task(result);
                     }
 
-                    DelegateReLoginTask task = mQueue.Dequeue();
-
-                    task(result);
+                    isRuning = false;
                 }
-
-                isRuning = false;
             }
         }
 

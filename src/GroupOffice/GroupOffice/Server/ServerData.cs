@@ -436,7 +436,7 @@ namespace GroupOffice.Common.Server
             }
 
             buffer = Encoding.ASCII.GetBytes(Environment.NewLine);
-            contentLength += buffer.Length;
+            contentLength += buffer.Length * files.Count;
 
             buffer = Encoding.ASCII.GetBytes(boundary + "--");
             contentLength += buffer.Length;
