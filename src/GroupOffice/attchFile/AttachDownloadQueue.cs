@@ -97,10 +97,11 @@ namespace GroupOffice.attchFile
         }
 
         /// <summary>
-        /// 다운로드 폴더의 attName, 있으면 "이름 (n).확장자"
+        /// 다운로드 폴더의 attName (폴더를 뺀 파일 이름), 있으면 "이름 (n).확장자"
         /// </summary>
         internal static string GetDownloadFilePath(string attName)
         {
+            attName = Path.GetFileName(attName);
             string folder = ApplicationConfigData.GetConfig().GetDownloadPath();
             Directory.CreateDirectory(folder);
             string filePath = Path.Combine(folder, attName);

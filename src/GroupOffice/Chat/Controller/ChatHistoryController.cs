@@ -66,6 +66,15 @@ namespace GroupOffice.Chat.Controller
             if (window.mDataCtx.mChatType == ChatType.single)
                 LoadChatSetting(chatUserSeq);
 
+            // 지금 보이는 말풍선 (보내는 중인 것은 빼고): 읽은 페이지로 바뀐다
+            List<object> shown = new List<object>();
+            foreach (object item in items)
+            {
+                RightTextSpeech right = item as RightTextSpeech;
+                if (right == null || right.SendState == SendMessageStatus.Success)
+                    shown.Add(item);
+            }
+
             Load(chatUserSeq, null, null, delegate (ChatHistoryTO to)
             {
                 List<object> loaded = ToSpeeches(to);
@@ -77,7 +86,7 @@ namespace GroupOffice.Chat.Controller
                 List<object> live = new List<object>();
                 foreach (object item in items)
                 {
-                    if (item == preItem || item == nextItem)
+                    if (item == preItem || item == nextItem || shown.Contains(item))
                         continue;
                     string id = MessageIdOf(item);
                     if (StringUtil.isEmpty(id) || !loadedIds.Contains(id))
