@@ -117,6 +117,9 @@ namespace GroupOffice.Tests
             Assert.Equal(new[] { "1002" }, found.Select(g => g.UserInfo.UserId));
             found = (List<GroupViewModel>)Run(task => task.SearchGroupViewModel("park")).obj;
             Assert.Equal(new[] { "1003", "2003" }, found.Select(g => g.UserInfo.UserId).OrderBy(id => id));
+            // a stopped member is not found, by name or by any other field
+            TestEnvironment.Execute("UPDATE member SET status='stop' WHERE mem_id=1004");
+            Assert.Empty((List<GroupViewModel>)Run(task => task.SearchGroupViewModel("dave@")).obj);
         }
 
         [Fact]

@@ -1212,7 +1212,7 @@ namespace GroupOffice.Oranization.Data {
                         " OR replace(replace(replace(replace(directTel,'-',''), '+' , ''), '.', ''), ' ','') LIKE '%' || @searchText || '%') " +
                         ") " +
                         "  UNION " +
-                        "  SELECT * FROM (SELECT child_member_id FROM " + TABLE_RELATION + " WHERE parent_id IN (SELECT id FROM " + TABLE_DEPARTMENT + " WHERE companyId=@companyId AND searchName LIKE '%' || @searchText || '%') OR duty_name LIKE '%' || @searchText || '%') " +
+                        "  SELECT * FROM (SELECT child_member_id FROM " + TABLE_RELATION + " WHERE parent_id IN (SELECT id FROM " + TABLE_DEPARTMENT + " WHERE companyId=@companyId AND searchName LIKE '%' || @searchText || '%') OR (companyid=@companyId AND duty_name LIKE '%' || @searchText || '%')) " +
                         ") LIMIT 100";
 
             var countQuery = "SELECT COUNT(*) FROM (" +
@@ -1223,7 +1223,7 @@ namespace GroupOffice.Oranization.Data {
                         " OR replace(replace(replace(replace(directTel,'-',''), '+' , ''), '.', ''), ' ','') LIKE '%' || @searchText || '%') " +
                         ") " +
                         "  UNION " +
-                        "  SELECT * FROM (SELECT child_member_id FROM " + TABLE_RELATION + " WHERE parent_id IN (SELECT id FROM " + TABLE_DEPARTMENT + " WHERE companyId=@companyId AND searchName LIKE '%' || @searchText || '%') OR duty_name LIKE '%' || @searchText || '%') " +
+                        "  SELECT * FROM (SELECT child_member_id FROM " + TABLE_RELATION + " WHERE parent_id IN (SELECT id FROM " + TABLE_DEPARTMENT + " WHERE companyId=@companyId AND searchName LIKE '%' || @searchText || '%') OR (companyid=@companyId AND duty_name LIKE '%' || @searchText || '%')) " +
                         "))";
 
             OrganizationModel result = new OrganizationModel();
@@ -1239,20 +1239,20 @@ namespace GroupOffice.Oranization.Data {
             // remove  - , + , blank
             searchText = searchText.Replace("-", "").Replace("+", "").Replace(" ", "");
             var query = "SELECT DISTINCT * FROM (" +
-                        "   SELECT * FROM (SELECT mem_id FROM " + TABLE_MEMBER + " WHERE status != 'stop' AND " +
+                        "   SELECT * FROM (SELECT mem_id FROM " + TABLE_MEMBER + " WHERE status != 'stop' AND (" +
                         "searchName LIKE '%' || @searchText || '%' OR email LIKE '%' || @searchText || '%' OR position LIKE '%' || @searchText || '%'" +
                         " OR replace(replace(replace(replace(mobileNo,'-',''), '+' , ''), '.', ''), ' ','') LIKE '%' || @searchText || '%'" +
-                        " OR replace(replace(replace(replace(directTel,'-',''), '+' , ''), '.', ''), ' ','') LIKE '%' || @searchText || '%') " +
+                        " OR replace(replace(replace(replace(directTel,'-',''), '+' , ''), '.', ''), ' ','') LIKE '%' || @searchText || '%')) " +
                         "  UNION " +
                         "  SELECT * FROM (SELECT child_member_id FROM " + TABLE_RELATION + " WHERE parent_id IN (SELECT id FROM " + TABLE_DEPARTMENT + " WHERE searchName LIKE '%' || @searchText || '%') OR duty_name LIKE '%' || @searchText || '%') " +
                         ") LIMIT 100";
 
             var countQuery = "SELECT COUNT(*) FROM (" +
                         "SELECT DISTINCT * FROM (" +
-                        "   SELECT * FROM (SELECT mem_id FROM " + TABLE_MEMBER + " WHERE status != 'stop' AND " +
+                        "   SELECT * FROM (SELECT mem_id FROM " + TABLE_MEMBER + " WHERE status != 'stop' AND (" +
                         "searchName LIKE '%' || @searchText || '%' OR email LIKE '%' || @searchText || '%' OR position LIKE '%' || @searchText || '%'" +
                         " OR replace(replace(replace(replace(mobileNo,'-',''), '+' , ''), '.', ''), ' ','') LIKE '%' || @searchText || '%'" +
-                        " OR replace(replace(replace(replace(directTel,'-',''), '+' , ''), '.', ''), ' ','') LIKE '%' || @searchText || '%') " +
+                        " OR replace(replace(replace(replace(directTel,'-',''), '+' , ''), '.', ''), ' ','') LIKE '%' || @searchText || '%')) " +
                         "  UNION " +
                         "  SELECT * FROM (SELECT child_member_id FROM " + TABLE_RELATION + " WHERE parent_id IN (SELECT id FROM " + TABLE_DEPARTMENT + " WHERE searchName LIKE '%' || @searchText || '%') OR duty_name LIKE '%' || @searchText || '%') " +
                         "))";
@@ -1270,17 +1270,17 @@ namespace GroupOffice.Oranization.Data {
             // remove  - , + , blank
             searchText = searchText.Replace("-", "").Replace("+", "").Replace(" ", "");
             var query = "SELECT DISTINCT * FROM (" +
-                        "   SELECT * FROM (SELECT mem_id FROM " + TABLE_MEMBER + " WHERE status != 'stop' AND " +
+                        "   SELECT * FROM (SELECT mem_id FROM " + TABLE_MEMBER + " WHERE status != 'stop' AND (" +
                         "searchName LIKE '%' || @searchText || '%' OR email LIKE '%' || @searchText || '%' OR position LIKE '%' || @searchText || '%'" +
                         " OR grade LIKE '%' || @searchText || '%' OR replace(replace(replace(replace(mobileNo,'-',''), '+' , ''), '.', ''), ' ','') LIKE '%' || @searchText || '%'" +
-                        " OR replace(replace(replace(replace(directTel,'-',''), '+' , ''), '.', ''), ' ','') LIKE '%' || @searchText || '%') " +
+                        " OR replace(replace(replace(replace(directTel,'-',''), '+' , ''), '.', ''), ' ','') LIKE '%' || @searchText || '%')) " +
                         ") LIMIT 100;";
 
             var countQuery = "SELECT COUNT(*) FROM (SELECT  DISTINCT * FROM (" +
-                        "   SELECT * FROM (SELECT mem_id FROM " + TABLE_MEMBER + " WHERE status != 'stop' AND " +
+                        "   SELECT * FROM (SELECT mem_id FROM " + TABLE_MEMBER + " WHERE status != 'stop' AND (" +
                         "searchName LIKE '%' || @searchText || '%' OR email LIKE '%' || @searchText || '%' OR position LIKE '%' || @searchText || '%'" +
                         " OR grade LIKE '%' || @searchText || '%' OR replace(replace(replace(replace(mobileNo,'-',''), '+' , ''), '.', ''), ' ','') LIKE '%' || @searchText || '%'" +
-                        " OR replace(replace(replace(replace(directTel,'-',''), '+' , ''), '.', ''), ' ','') LIKE '%' || @searchText || '%') " +
+                        " OR replace(replace(replace(replace(directTel,'-',''), '+' , ''), '.', ''), ' ','') LIKE '%' || @searchText || '%')) " +
                         "))";
 
             OrganizationModel result = new OrganizationModel();
@@ -1367,10 +1367,10 @@ namespace GroupOffice.Oranization.Data {
             // remove  - , + , blank
             searchText = searchText.Replace("-", "").Replace("+", "").Replace(" ", "");
             var query = "SELECT DISTINCT * FROM (" +
-                        "   SELECT * FROM (SELECT mem_id FROM " + TABLE_MEMBER + " WHERE status != 'stop' AND " +
+                        "   SELECT * FROM (SELECT mem_id FROM " + TABLE_MEMBER + " WHERE status != 'stop' AND (" +
                         "searchName LIKE '%' || @searchText || '%' OR email LIKE '%' || @searchText || '%' OR position LIKE '%' || @searchText || '%'" +
                         " OR grade LIKE '%' || @searchText || '%' OR replace(replace(replace(replace(mobileNo,'-',''), '+' , ''), '.', ''), ' ','') LIKE '%' || @searchText || '%'" +
-                        " OR replace(replace(replace(replace(directTel,'-',''), '+' , ''), '.', ''), ' ','') LIKE '%' || @searchText || '%') " +
+                        " OR replace(replace(replace(replace(directTel,'-',''), '+' , ''), '.', ''), ' ','') LIKE '%' || @searchText || '%')) " +
                         "  UNION " +
                         "  SELECT * FROM (SELECT child_member_id FROM " + TABLE_RELATION + " WHERE parent_id IN (SELECT id FROM " + TABLE_DEPARTMENT + " WHERE searchName LIKE '%' || @searchText || '%')) " +
                         ")";
@@ -1385,9 +1385,9 @@ namespace GroupOffice.Oranization.Data {
 
         public List<GroupViewModel> SearchGroupViewModelExcludeGroup(string searchText) {
             var query = "SELECT DISTINCT * FROM (" +
-                        "   SELECT * FROM (SELECT mem_id FROM " + TABLE_MEMBER + " WHERE status != 'stop' AND " +
+                        "   SELECT * FROM (SELECT mem_id FROM " + TABLE_MEMBER + " WHERE status != 'stop' AND (" +
                         "searchName LIKE '%' || @searchText || '%' OR email LIKE '%' || @searchText || '%' OR position LIKE '%' || @searchText || '%'" +
-                        " OR grade LIKE '%' || @searchText || '%') " +
+                        " OR grade LIKE '%' || @searchText || '%')) " +
                         ")";
 
             var list = new List<GroupViewModel>();
