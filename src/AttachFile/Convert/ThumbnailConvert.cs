@@ -25,14 +25,14 @@ namespace GroupOffice.AttachFile.Convert
 
             if (value == null || value.Count() < 2 || value[0] == null || value[0].ToString().Equals(""))
             {
-                return Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.img_photo_box.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                return ImageUtil.ResourceToBitmapImage(Properties.Resources.img_photo_box);
             }
 
             if (!value[0].ToString().ToLower().Contains("http://") && !value[0].ToString().ToLower().Contains("https://"))
             {
                 if(value[0].Equals("res:groupchat_thumb"))
                 {
-                    return Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.img_photo_box.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                    return ImageUtil.ResourceToBitmapImage(Properties.Resources.img_photo_box);
                 }
 
                 return value[0].ToString();
@@ -73,7 +73,7 @@ namespace GroupOffice.AttachFile.Convert
                             }
                             else
                             {
-                                imgButton.Source = Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.img_photo_box.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                                imgButton.Source = ImageUtil.ResourceToBitmapImage(Properties.Resources.img_photo_box);
                             }
                         };
                         servData.DownloadFile(requestKey, downfile, new DownloadFileTO());
@@ -86,7 +86,7 @@ namespace GroupOffice.AttachFile.Convert
             }
 
             /* RETURN WAITING IMAGE */
-            return Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.img_photo_box.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+            return ImageUtil.ResourceToBitmapImage(Properties.Resources.img_photo_box);
         }
 
         public Object[] ConvertBack(Object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)

@@ -108,7 +108,7 @@ namespace GroupOffice.Chat.Convert
                             }
                             else
                             {
-                                ib.Source = Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.img_photo_box.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                                ib.Source = ImageUtil.ResourceToBitmapImage(Properties.Resources.img_photo_box);
                             }
                         };
 
@@ -122,7 +122,7 @@ namespace GroupOffice.Chat.Convert
                     }
                 }
 
-                return Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.img_photo_box.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                return ImageUtil.ResourceToBitmapImage(Properties.Resources.img_photo_box);
             }
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
@@ -22,6 +23,8 @@ namespace GroupOffice.Common
 
         private static LogViewWindow mLogViewWindow;
         private static String LOG_PATH = FileUtil.GetApplicationLogPath() + "\\" + "groupoffice.log";
+        // 보여준 곳까지 (byte): 그 뒤에 쓰인 줄을 보인다
+        private static long mReadPosition;
        
 
         public LogViewWindow()
@@ -33,6 +36,7 @@ namespace GroupOffice.Common
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             Logger.TurnOnLogging(log4net.Core.Level.Debug);
+            mReadPosition = new FileInfo(LOG_PATH).Length;
 
             FileSystemWatcher watcher = new FileSystemWatcher();
             watcher.Path = FileUtil.GetApplicationLogPath();
@@ -80,16 +84,29 @@ namespace GroupOffice.Common
         {
             using (StreamReader stream = new StreamReader(new FileStream(LOG_PATH, FileMode.Open, FileAccess.Read, FileShare.ReadWrite), Encoding.Default))
             {
-                String lastText = "";
+                // 지난번 뒤로 쓰인 줄 모두 (파일이 새로 시작했으면 처음부터)
+                if (stream.BaseStream.Length >= mReadPosition)
+                {
+                    stream.BaseStream.Seek(mReadPosition, SeekOrigin.Begin);
+                }
+                List<String> newTexts = new List<String>();
                 while (!stream.EndOfStream)
                 {
-                    lastText = stream.ReadLine();
+                    newTexts.Add(stream.ReadLine());
+                }
+                mReadPosition = stream.BaseStream.Position;
+                if (newTexts.Count == 0)
+                {
+                    return;
                 }
 
                 mLogViewWindow.Dispatcher.Invoke((Action)(() =>
                 {
                     System.Windows.Controls.ListView _LogView = mLogViewWindow._Logs;
-                    _LogView.Items.Add(lastText);
+                    foreach (String newText in newTexts)
+                    {
+                        _LogView.Items.Add(newText);
+                    }
 
                     if (useAutoScroll == true)
                     {
