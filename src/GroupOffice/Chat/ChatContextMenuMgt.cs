@@ -1,7 +1,6 @@
 namespace GroupOffice.Chat
 {
     using GroupOffice;
-    using GroupOffice.Controls;
     using System.Windows;
     using System.Windows.Controls;
 

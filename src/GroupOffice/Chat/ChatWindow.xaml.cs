@@ -31,18 +31,14 @@ using GroupOffice.Chat.TransObject;
 using GroupOffice.Organization.Model;
 using GroupOffice.AttachFile;
 using GroupOffice.Common.BaseWindow;
-using GroupOffice.OpenSource;
 using System.Diagnostics;
 using System.Windows.Threading;
 using GroupOffice.attchFile;
 using GroupOffice.ImageViewer;
 using GroupOffice.ImageViewer.Entity;
-using GroupOffice.core.resource;
-using GroupOffice.Common.Contants;
 using GroupOffice.Chat.Data;
 using System.ComponentModel;
 using System.Data;
-using GroupOffice.Common.ETC;
 using Point = System.Windows.Point;
 
 namespace GroupOffice.Chat

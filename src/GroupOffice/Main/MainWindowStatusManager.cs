@@ -3,7 +3,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Windows.Controls;
 using System.Windows.Forms;
 using GroupOffice.Common;
-using GroupOffice.Json.Data;
 using GroupOffice.Properties;
 using MenuItem = System.Windows.Controls.MenuItem;
 using ContextMenu = System.Windows.Forms.ContextMenu;

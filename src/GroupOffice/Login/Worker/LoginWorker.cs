@@ -12,10 +12,8 @@ using GroupOffice.Common;
 using GroupOffice.Common.Server;
 using GroupOffice.Common.Sqlite;
 using GroupOffice.Common.Server.Restful;
-using GroupOffice.Common.Server.Upload;
 
 using GroupOffice.Util;
-using GroupOffice.Common.Server.Events;
 using GroupOffice.Organization.Model;
 using GroupOffice.Login.TransObject;
 using GroupOffice.Organization.Data;
@@ -26,7 +24,6 @@ using GroupOffice.Main.Model;
 
 using dbg = System.Diagnostics;
 using GroupOffice.LinkMenu.TransObject;
-using GroupOffice.Common.Server.WAS;
 using GroupOffice.Service;
 using GroupOffice.Notice.TransObject;
 using GroupOffice.Member.TransObject;

@@ -9,7 +9,6 @@ using System.Collections;
 using GroupOffice.Util;
 using GroupOffice.Common;
 using GroupOffice.Common.Server;
-using GroupOffice.Common.ErrorMessage;
 using GroupOffice.Login.TransObject;
 
 namespace GroupOffice.Login.Worker

@@ -6,10 +6,7 @@ using System.ComponentModel;
 using GroupOffice.Util;
 using GroupOffice.Common;
 using GroupOffice.Common.Server;
-using GroupOffice.Common.ErrorMessage;
 using GroupOffice.Login.TransObject;
-using GroupOffice.Login.Loader;
-using GroupOffice.Login.Model;
 
 namespace GroupOffice.Login.Worker
 {
