@@ -13,7 +13,7 @@ namespace GroupOffice.AttachFile{
             else
                 return "AIW-" + DefineString.GetDescription<ChatType>(chatType) + chatSeq + chatUserSeq;
         }
-        internal Boolean ShowImageViewerWindow(System.Windows.Window parent, Chat.Model.ChatWindowDataContext mDataCtx, string chatRoomName,string chatUserSeq)
+        internal Boolean ShowAttachImageWindow(System.Windows.Window parent, Chat.Model.ChatWindowDataContext mDataCtx, string chatRoomName,string chatUserSeq)
         {
             Boolean isNew = false;
             AttachImageWindow attImageWindow = GetAttachImageWindow(mDataCtx.mChatType, mDataCtx.ChatSeq, chatUserSeq);

@@ -1934,7 +1934,7 @@ namespace GroupOffice.Chat
             {
                 //File Attached window 띄움
                 AttachFileWindowManager attachFileWindowManager = new AttachFileWindowManager();
-                attachFileWindowManager.ShowImageViewerWindow(this, mDataCtx, Properties.Resources.LAB_ATTACH_FILE_TOGETHER, chatUserSeq);
+                attachFileWindowManager.ShowAttachFileWindow(this, mDataCtx, Properties.Resources.LAB_ATTACH_FILE_TOGETHER, chatUserSeq);
             }
         }
 
@@ -1944,7 +1944,7 @@ namespace GroupOffice.Chat
             {
                 //Image attach
                 AttachImageWindowManager attachImageWindowManager = new AttachImageWindowManager();
-                attachImageWindowManager.ShowImageViewerWindow(this, mDataCtx, Properties.Resources.LAB_ATTACH_IMAGE_TOGETHER, chatUserSeq);
+                attachImageWindowManager.ShowAttachImageWindow(this, mDataCtx, Properties.Resources.LAB_ATTACH_IMAGE_TOGETHER, chatUserSeq);
             }
         }
 

@@ -18,7 +18,7 @@ namespace GroupOffice.attchFile
         }
 
         /// <returns>새로 열었으면 true</returns>
-        public Boolean ShowImageViewerWindow(System.Windows.Window parent, Chat.Model.ChatWindowDataContext mDataCtx, string chatRoomName, string chatUserSeq)
+        public Boolean ShowAttachFileWindow(System.Windows.Window parent, Chat.Model.ChatWindowDataContext mDataCtx, string chatRoomName, string chatUserSeq)
         {
             Boolean isNew = false;
             AttachFileWindow attFileWindow = GetAttachFileWindow(mDataCtx.mChatType, mDataCtx.ChatSeq, chatUserSeq);
