@@ -28,7 +28,7 @@ namespace GroupOffice.Service
 
         public delegate void SystemTrayMessage( SystemTrayMessageTO stto );
 
-        private event SystemTrayMessage systemTrayMessageHandler = delegate( SystemTrayMessageTO params1 )
+        private event SystemTrayMessage systemTrayMessageHandler = delegate( SystemTrayMessageTO stto )
         {
         };
 

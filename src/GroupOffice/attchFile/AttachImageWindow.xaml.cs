@@ -93,7 +93,7 @@ namespace GroupOffice.attchFile
             {
                 attach.IsSelected = !attach.IsSelected;
                 IList selectedItems = getSelectedItems();
-                SaveImageButton.IsEnabled = selectedItems.Count > 0 ? true : false;
+                SaveImageButton.IsEnabled = selectedItems.Count > 0;
             }
             else
             {
@@ -182,7 +182,6 @@ namespace GroupOffice.attchFile
         {
             CompositeCollection totalDatas = AttachImageManager._attachtImageListData;
             List<AttachFileSpeech> resItems = new List<AttachFileSpeech>();
-            resItems.Clear();
             for (int i = 0; i < totalDatas.Count; i++)
             {
                 if (typeof(AttachFileSpeech) == totalDatas[i].GetType())

@@ -27,27 +27,27 @@ namespace GroupOffice.AlimTalk.Worker
 			AlimTalkListReqTO alimTalkListReqTO = new AlimTalkListReqTO();
 			alimTalkListReqTO.page = page.ToString();
 			alimTalkListReqTO.size = offset.ToString();
-			base.mParamMap.Add("F_ALIMTALKLISTREQ_TO", alimTalkListReqTO);
-			base.initCommand(1, false);
+			base.mParamMap.Add(F_ALIMTALKLISTREQ_TO, alimTalkListReqTO);
+			base.initCommand(CMD_TALK_LIST, false);
 		}
 
 		public void GetTalkDetailCommand(string messageId, string userSeq)
 		{
-			base.mParamMap.Add("F_MESSAGEID", messageId);
-			base.mParamMap.Add("F_USERSEQ", userSeq);
-			base.initCommand(3, false);
+			base.mParamMap.Add(F_MESSAGEID, messageId);
+			base.mParamMap.Add(F_USERSEQ, userSeq);
+			base.initCommand(CMD_TALK_DETAIL, false);
 		}
 
 		public void GetUserGroupListCommand()
 		{
-			base.initCommand(5, false);
+			base.initCommand(CMD_USERGROUP_LIST, false);
 		}
 
 		public void RemoveTalkCommand(string messageId, string userSeq)
 		{
-			base.mParamMap.Add("F_MESSAGEID", messageId);
-			base.mParamMap.Add("F_USERSEQ", userSeq);
-			base.initCommand(4, false);
+			base.mParamMap.Add(F_MESSAGEID, messageId);
+			base.mParamMap.Add(F_USERSEQ, userSeq);
+			base.initCommand(CMD_REMOVE_TALK, false);
 		}
 
 		public void SendPubsubCompanyCommand(string userSeq, string message)
@@ -56,8 +56,8 @@ namespace GroupOffice.AlimTalk.Worker
 			sendPubsubReqTO.userSeq = userSeq;
 			sendPubsubReqTO.message = message;
 			sendPubsubReqTO.resource = ApplicationCommonData.data.Xmpp.Resource;
-			base.mParamMap.Add("F_SENDPUBSUBCIRCLE_TO", sendPubsubReqTO);
-			base.initCommand(2, false);
+			base.mParamMap.Add(F_SENDPUBSUBCIRCLE_TO, sendPubsubReqTO);
+			base.initCommand(CMD_SEND_PUBSUB_CIRCLE, false);
 		}
 
 		public void SendPubsubCircleCommand(string userSeq, string message, CircleData accessTarget, CircleData exceptionTarget)
@@ -68,35 +68,35 @@ namespace GroupOffice.AlimTalk.Worker
 			sendPubsubReqTO.accessTarget = accessTarget;
 			sendPubsubReqTO.exceptionTarget = exceptionTarget;
 			sendPubsubReqTO.resource = ApplicationCommonData.data.Xmpp.Resource;
-			base.mParamMap.Add("F_SENDPUBSUBCIRCLE_TO", sendPubsubReqTO);
-			base.initCommand(2, false);
+			base.mParamMap.Add(F_SENDPUBSUBCIRCLE_TO, sendPubsubReqTO);
+			base.initCommand(CMD_SEND_PUBSUB_CIRCLE, false);
 		}
 
 		protected override void excuteCommand(object sender, DoWorkEventArgs e)
 		{
 			switch (base.mCommand)
 			{
-				case 1:
+				case CMD_TALK_LIST:
 					{
-						GetTalkListToServer((AlimTalkListReqTO)base.mParamMap["F_ALIMTALKLISTREQ_TO"]);
+						GetTalkListToServer((AlimTalkListReqTO)base.mParamMap[F_ALIMTALKLISTREQ_TO]);
 						break;
 					}
-				case 2:
+				case CMD_SEND_PUBSUB_CIRCLE:
 					{
-						sendPubsubMessageToServer((SendPubsubReqTO)base.mParamMap["F_SENDPUBSUBCIRCLE_TO"]);
+						sendPubsubMessageToServer((SendPubsubReqTO)base.mParamMap[F_SENDPUBSUBCIRCLE_TO]);
 						break;
 					}
-				case 3:
+				case CMD_TALK_DETAIL:
 					{
-						GetTalkDetailToServer(base.mParamMap["F_MESSAGEID"] as string, base.mParamMap["F_USERSEQ"] as string);
+						GetTalkDetailToServer(base.mParamMap[F_MESSAGEID] as string, base.mParamMap[F_USERSEQ] as string);
 						break;
 					}
-				case 4:
+				case CMD_REMOVE_TALK:
 					{
-						RemoveTalkMessage(base.mParamMap["F_MESSAGEID"] as string, base.mParamMap["F_USERSEQ"] as string);
+						RemoveTalkMessage(base.mParamMap[F_MESSAGEID] as string, base.mParamMap[F_USERSEQ] as string);
 						break;
 					}
-				case 5:
+				case CMD_USERGROUP_LIST:
 					{
 						GetUserGroupListToServer();
 						break;

@@ -49,8 +49,7 @@ namespace GroupOffice.AttchFile.Convert
                 System.IO.FileStream fs;
                 fs = new System.IO.FileStream(strUiPath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
     
-                Grid stack = new Grid();
-                stack = XamlReader.Load(fs) as Grid;
+                Grid stack = XamlReader.Load(fs) as Grid;
 
                 if(speech.uploadFile.uploadStatus == FileDownUploadStatus.DownloadReady)
                 {

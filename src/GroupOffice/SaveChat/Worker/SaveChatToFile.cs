@@ -36,7 +36,7 @@ namespace GroupOffice.SaveChat.Worker
 
         public void SaveChatFile( string content, string saveAt )
         {
-            DateTime dt = System.DateTime.ParseExact( saveAt, "yyyy-MM-ddTHH:mm:ss", null );
+            DateTime dt = System.DateTime.ParseExact( saveAt, SaveChatSqliteTask.SAVEAT_FORMAT, null );
             SaveFileDialog dialog = new SaveFileDialog();
             dialog.FileName = dt.ToString( "yyyyMMddHHmm" ) + ".txt";
             dialog.Filter = "Text Files(*.txt)|*.txt|All(*.*)|*";
