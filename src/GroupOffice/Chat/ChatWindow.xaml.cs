@@ -85,7 +85,7 @@ namespace GroupOffice.Chat
 
         public Button _ChatContextMenuButton;
 
-        public List<object> bubbleRichTextVeiwser = new List<object>();
+        public List<object> bubbleRichTextViewers = new List<object>();
 
         public bool IsLeaveRoom;
 
@@ -363,10 +363,10 @@ namespace GroupOffice.Chat
             {
                 if (baseArgs != null && baseArgs.GetType() == typeof(ChatPubsubRecvArg))
                 {
-                    ChatPubsubRecvArg objWrapper = ((ChatPubsubRecvArg)baseArgs);
-                    ChatMessageTO mObj = (ChatMessageTO)objWrapper.chatMessage;
-                    this.mRecvChatMessageId = mObj.messageId;
-                    chatHistoryController.AddPubsubMessageOnNew(mObj);
+                    ChatPubsubRecvArg pubsubArg = ((ChatPubsubRecvArg)baseArgs);
+                    ChatMessageTO cmto = (ChatMessageTO)pubsubArg.chatMessage;
+                    this.mRecvChatMessageId = cmto.messageId;
+                    chatHistoryController.AddPubsubMessageOnNew(cmto);
                 }
                 else
                 {
@@ -422,7 +422,7 @@ namespace GroupOffice.Chat
 
         private void ContentsGridSizeChanged(object sender, SizeChangedEventArgs e)
         {
-            foreach (RichTextViewer rtv in bubbleRichTextVeiwser)
+            foreach (RichTextViewer rtv in bubbleRichTextViewers)
             {
                 rtv.ReSetWidth(rtv, this);
             }
@@ -1018,63 +1018,63 @@ namespace GroupOffice.Chat
 
         public void AttachFileDownload_Click(object sender, RoutedEventArgs e)
         {
-            LeftFileSpeech object_wrapper = ((Button)sender).Tag as LeftFileSpeech;
-            this.SendMessageManager.DownloadFileEnQueue(object_wrapper.uploadFile.attId, object_wrapper.messageId, object_wrapper.uploadFile.attName, FileDownType.DOWNFILE);
+            LeftFileSpeech leftFileSpeech = ((Button)sender).Tag as LeftFileSpeech;
+            this.SendMessageManager.DownloadFileEnQueue(leftFileSpeech.uploadFile.attId, leftFileSpeech.messageId, leftFileSpeech.uploadFile.attName, FileDownType.DOWNFILE);
         }
 
         public void AttachFileDownloadAs_Click(object sender, RoutedEventArgs e)
         {
-            LeftFileSpeech object_wrapper = ((Button)sender).Tag as LeftFileSpeech;
+            LeftFileSpeech leftFileSpeech = ((Button)sender).Tag as LeftFileSpeech;
 
             Microsoft.Win32.SaveFileDialog save_file_dialog = new Microsoft.Win32.SaveFileDialog()
             {
                 Filter = "All(*.*)|*"
             };
 
-            save_file_dialog.FileName = object_wrapper.uploadFile.attName;
+            save_file_dialog.FileName = leftFileSpeech.uploadFile.attName;
 
             if (save_file_dialog.ShowDialog() == true)
             {
-                object_wrapper.uploadFile.attFilePath = save_file_dialog.FileName;
-                this.SendMessageManager.DownloadAsFileEnQueue(object_wrapper.uploadFile.attId, object_wrapper.messageId, save_file_dialog.FileName, FileDownType.DOWNFILE);
+                leftFileSpeech.uploadFile.attFilePath = save_file_dialog.FileName;
+                this.SendMessageManager.DownloadAsFileEnQueue(leftFileSpeech.uploadFile.attId, leftFileSpeech.messageId, save_file_dialog.FileName, FileDownType.DOWNFILE);
             }
         }
 
         public void FileUploaeRetry_Click(object sender, RoutedEventArgs e)
         {
-            RightFileSpeech object_wrapper = ((Button)sender).Tag as RightFileSpeech;
+            RightFileSpeech rightFileSpeech = ((Button)sender).Tag as RightFileSpeech;
 
-            if (object_wrapper.uploadFile.uploadStatus == FileDownUploadStatus.UploadCancel || object_wrapper.uploadFile.uploadStatus == FileDownUploadStatus.UploadFail)
+            if (rightFileSpeech.uploadFile.uploadStatus == FileDownUploadStatus.UploadCancel || rightFileSpeech.uploadFile.uploadStatus == FileDownUploadStatus.UploadFail)
             {
-                this.SendMessageManager.RetrySendFileEnQueue(object_wrapper.cid, object_wrapper.uploadFile.attFilePath, chatUserSeq);
+                this.SendMessageManager.RetrySendFileEnQueue(rightFileSpeech.cid, rightFileSpeech.uploadFile.attFilePath, chatUserSeq);
             }
-            else if (object_wrapper.uploadFile.uploadStatus == FileDownUploadStatus.UploadFileDownCancel || object_wrapper.uploadFile.uploadStatus == FileDownUploadStatus.UploadFileDownFail)
+            else if (rightFileSpeech.uploadFile.uploadStatus == FileDownUploadStatus.UploadFileDownCancel || rightFileSpeech.uploadFile.uploadStatus == FileDownUploadStatus.UploadFileDownFail)
             {
-                this.SendMessageManager.DownloadFileEnQueue(object_wrapper.uploadFile.attId, object_wrapper.messageId, object_wrapper.uploadFile.attName, FileDownType.UPFILE);
+                this.SendMessageManager.DownloadFileEnQueue(rightFileSpeech.uploadFile.attId, rightFileSpeech.messageId, rightFileSpeech.uploadFile.attName, FileDownType.UPFILE);
             }
         }
 
         public void FileUploaeDelete_Click(object sender, RoutedEventArgs e)
         {
-            RightFileSpeech object_wrapper = ((Button)sender).Tag as RightFileSpeech;
+            RightFileSpeech rightFileSpeech = ((Button)sender).Tag as RightFileSpeech;
 
-            if (object_wrapper.uploadFile.uploadStatus == FileDownUploadStatus.UploadCancel || object_wrapper.uploadFile.uploadStatus == FileDownUploadStatus.UploadFail)
+            if (rightFileSpeech.uploadFile.uploadStatus == FileDownUploadStatus.UploadCancel || rightFileSpeech.uploadFile.uploadStatus == FileDownUploadStatus.UploadFail)
             {
-                this.chatHistoryController.RemoveSendFailMessage(object_wrapper.cid);
+                this.chatHistoryController.RemoveSendFailMessage(rightFileSpeech.cid);
             }
         }
 
         public void FileUploadCancel_Click(object sender, RoutedEventArgs e)
         {
-            RightFileSpeech object_wrapper = ((Button)sender).Tag as RightFileSpeech;
+            RightFileSpeech rightFileSpeech = ((Button)sender).Tag as RightFileSpeech;
 
-            if (object_wrapper.uploadFile.uploadStatus == FileDownUploadStatus.UploadFileUploading)
+            if (rightFileSpeech.uploadFile.uploadStatus == FileDownUploadStatus.UploadFileUploading)
             {
-                this.SendMessageManager.SendFileCancel(object_wrapper.cid);
+                this.SendMessageManager.SendFileCancel(rightFileSpeech.cid);
             }
-            else if (object_wrapper.uploadFile.uploadStatus == FileDownUploadStatus.UploadFileDowning)
+            else if (rightFileSpeech.uploadFile.uploadStatus == FileDownUploadStatus.UploadFileDowning)
             {
-                this.SendMessageManager.DownFileCancel(object_wrapper.messageId);
+                this.SendMessageManager.DownFileCancel(rightFileSpeech.messageId);
             }
         }
 
@@ -1087,25 +1087,25 @@ namespace GroupOffice.Chat
 
         public void UploadFileDown_Click(object sender, RoutedEventArgs e)
         {
-            RightFileSpeech object_wrapper = ((Button)sender).Tag as RightFileSpeech;
+            RightFileSpeech rightFileSpeech = ((Button)sender).Tag as RightFileSpeech;
 
-            this.SendMessageManager.DownloadFileEnQueue(object_wrapper.uploadFile.attId, object_wrapper.messageId, object_wrapper.uploadFile.attName, FileDownType.UPFILE);
+            this.SendMessageManager.DownloadFileEnQueue(rightFileSpeech.uploadFile.attId, rightFileSpeech.messageId, rightFileSpeech.uploadFile.attName, FileDownType.UPFILE);
         }
 
         public void UploadFileDownAs_Click(object sender, RoutedEventArgs e)
         {
-            RightFileSpeech object_wrapper = ((Button)sender).Tag as RightFileSpeech;
+            RightFileSpeech rightFileSpeech = ((Button)sender).Tag as RightFileSpeech;
 
             Microsoft.Win32.SaveFileDialog save_file_dialog = new Microsoft.Win32.SaveFileDialog()
             {
                 Filter = "All(*.*)|*",
             };
 
-            save_file_dialog.FileName = object_wrapper.uploadFile.attName;
+            save_file_dialog.FileName = rightFileSpeech.uploadFile.attName;
 
             if (save_file_dialog.ShowDialog() == true)
             {
-                this.SendMessageManager.DownloadAsFileEnQueue(object_wrapper.uploadFile.attId, object_wrapper.messageId, save_file_dialog.FileName, FileDownType.UPFILE);
+                this.SendMessageManager.DownloadAsFileEnQueue(rightFileSpeech.uploadFile.attId, rightFileSpeech.messageId, save_file_dialog.FileName, FileDownType.UPFILE);
             }
         }
 
@@ -1114,13 +1114,13 @@ namespace GroupOffice.Chat
             string folderPath = "";
             if (((Button)sender).Tag.GetType().Equals(typeof(LeftFileSpeech)))
             {
-                LeftFileSpeech object_wrapper = (LeftFileSpeech)((Button)sender).Tag;
-                folderPath = StringUtil.getPathExtractFromFilePath(object_wrapper.uploadFile.attFilePath);
+                LeftFileSpeech leftFileSpeech = (LeftFileSpeech)((Button)sender).Tag;
+                folderPath = StringUtil.getPathExtractFromFilePath(leftFileSpeech.uploadFile.attFilePath);
             }
             else
             {
-                RightFileSpeech object_wrapper = (RightFileSpeech)((Button)sender).Tag;
-                folderPath = StringUtil.getPathExtractFromFilePath(object_wrapper.uploadFile.attFilePath);
+                RightFileSpeech rightFileSpeech = (RightFileSpeech)((Button)sender).Tag;
+                folderPath = StringUtil.getPathExtractFromFilePath(rightFileSpeech.uploadFile.attFilePath);
             }
             
             if (StringUtil.isEmpty(folderPath))
@@ -1132,15 +1132,15 @@ namespace GroupOffice.Chat
 
         public void DownFileName_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            LeftFileSpeech object_wrapper = (LeftFileSpeech)((TextBlock)sender).Tag;
+            LeftFileSpeech leftFileSpeech = (LeftFileSpeech)((TextBlock)sender).Tag;
 
-            if (object_wrapper == null || object_wrapper.uploadFile == null)
+            if (leftFileSpeech == null || leftFileSpeech.uploadFile == null)
             {
                 Logger.writeWarn("ChatWindow/DownFileName_MouseLeftButtonUp Invalid LeftFileSpeech Item");
                 return;
             }
 
-            ExecuteFile(object_wrapper.uploadFile.attFilePath, object_wrapper.uploadFile.attName, object_wrapper.uploadFile.attSize, object_wrapper.uploadFile.attId, object_wrapper.messageId, FileDownType.DOWNFILE);
+            ExecuteFile(leftFileSpeech.uploadFile.attFilePath, leftFileSpeech.uploadFile.attName, leftFileSpeech.uploadFile.attSize, leftFileSpeech.uploadFile.attId, leftFileSpeech.messageId, FileDownType.DOWNFILE);
         }
 
         private void ExecuteFile(string attFilePath, string attName, string attSize, string attId, string messageId, FileDownType downType)
@@ -1198,15 +1198,15 @@ namespace GroupOffice.Chat
 
         public void UploadFileName_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            RightFileSpeech object_wrapper = (RightFileSpeech)((TextBlock)sender).Tag;
+            RightFileSpeech rightFileSpeech = (RightFileSpeech)((TextBlock)sender).Tag;
 
-            if (object_wrapper == null || object_wrapper.uploadFile == null)
+            if (rightFileSpeech == null || rightFileSpeech.uploadFile == null)
             {
                 Logger.writeWarn("ChatWindow/DownFileName_MouseLeftButtonUp Invalid RightFileSpeech Item");
                 return;
             }
 
-            ExecuteFile(object_wrapper.uploadFile.attFilePath, object_wrapper.uploadFile.attName, object_wrapper.uploadFile.attSize, object_wrapper.uploadFile.attId, object_wrapper.messageId, FileDownType.UPFILE);
+            ExecuteFile(rightFileSpeech.uploadFile.attFilePath, rightFileSpeech.uploadFile.attName, rightFileSpeech.uploadFile.attSize, rightFileSpeech.uploadFile.attId, rightFileSpeech.messageId, FileDownType.UPFILE);
         }
 
         public void BubbleAttImage_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
@@ -1215,38 +1215,38 @@ namespace GroupOffice.Chat
 
             if (((Image)sender).Tag.GetType() == typeof(LeftFileSpeech))
             {
-                LeftFileSpeech object_wrapper = ((Image)sender).Tag as LeftFileSpeech;
+                LeftFileSpeech leftFileSpeech = ((Image)sender).Tag as LeftFileSpeech;
 
-                if (object_wrapper == null || object_wrapper.uploadFile == null)
+                if (leftFileSpeech == null || leftFileSpeech.uploadFile == null)
                 {
                     Logger.writeWarn("ChatWindow/DownFileName_MouseLeftButtonUp Invalid LeftFileSpeech Item");
                     return;
                 }
-                if (StringUtil.isNotEmpty(object_wrapper.uploadFile.photoSmallFullPath))
+                if (StringUtil.isNotEmpty(leftFileSpeech.uploadFile.photoSmallFullPath))
                 {
-                    ShowImageViewWindow(object_wrapper.messageId);
+                    ShowImageViewWindow(leftFileSpeech.messageId);
                     return;
                 }
 
-                ExecuteFile(object_wrapper.uploadFile.attFilePath, object_wrapper.uploadFile.attName, object_wrapper.uploadFile.attSize, object_wrapper.uploadFile.attId, object_wrapper.messageId, FileDownType.DOWNFILE);
+                ExecuteFile(leftFileSpeech.uploadFile.attFilePath, leftFileSpeech.uploadFile.attName, leftFileSpeech.uploadFile.attSize, leftFileSpeech.uploadFile.attId, leftFileSpeech.messageId, FileDownType.DOWNFILE);
             }
             else if (((Image)sender).Tag.GetType() == typeof(RightFileSpeech))
             {
-                RightFileSpeech object_wrapper = ((Image)sender).Tag as RightFileSpeech;
+                RightFileSpeech rightFileSpeech = ((Image)sender).Tag as RightFileSpeech;
 
-                if (object_wrapper == null || object_wrapper.uploadFile == null)
+                if (rightFileSpeech == null || rightFileSpeech.uploadFile == null)
                 {
                     Logger.writeWarn("ChatWindow/DownFileName_MouseLeftButtonUp Invalid RightFileSpeech Item");
                     return;
                 }
 
-                if (StringUtil.isNotEmpty(object_wrapper.uploadFile.photoSmallFullPath) && StringUtil.isNotEmpty(object_wrapper.uploadFile.attId))
+                if (StringUtil.isNotEmpty(rightFileSpeech.uploadFile.photoSmallFullPath) && StringUtil.isNotEmpty(rightFileSpeech.uploadFile.attId))
                 {
-                    ShowImageViewWindow(object_wrapper.messageId);
+                    ShowImageViewWindow(rightFileSpeech.messageId);
                     return;
                 }
 
-                ExecuteFile(object_wrapper.uploadFile.attFilePath, object_wrapper.uploadFile.attName, object_wrapper.uploadFile.attSize, object_wrapper.uploadFile.attId, object_wrapper.messageId, FileDownType.UPFILE);
+                ExecuteFile(rightFileSpeech.uploadFile.attFilePath, rightFileSpeech.uploadFile.attName, rightFileSpeech.uploadFile.attSize, rightFileSpeech.uploadFile.attId, rightFileSpeech.messageId, FileDownType.UPFILE);
             }
         }
 

@@ -43,9 +43,9 @@ namespace GroupOffice.Chat {
 
         private void ThemeListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            EmoticonItem tt = (EmoticonItem) ThemeListBox.SelectedItem;
+            EmoticonItem theme = (EmoticonItem) ThemeListBox.SelectedItem;
 
-            EmoticonListBox.ItemsSource = ImageLoader.LoadEmoticon(tt.index);
+            EmoticonListBox.ItemsSource = ImageLoader.LoadEmoticon(theme.index);
         }
 
         private void EmoticonListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)

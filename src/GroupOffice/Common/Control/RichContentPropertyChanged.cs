@@ -71,11 +71,11 @@ namespace GroupOffice.Common.Control
 
             //RichTextBox가 몇개 존재하는지 검사해서 저장하는 값으로 일정 개수가 넘으면 가상화 처리 해준다
             var chatWindow = (ChatWindow)Window.GetWindow(dependencyObject);
-            if (chatWindow.bubbleRichTextVeiwser.Count > VIRTUAL_RICHTEXTVIEWER_FETCH_COUNT)
+            if (chatWindow.bubbleRichTextViewers.Count > VIRTUAL_RICHTEXTVIEWER_FETCH_COUNT)
             {
-                chatWindow.bubbleRichTextVeiwser.RemoveAt(0);
+                chatWindow.bubbleRichTextViewers.RemoveAt(0);
             }
-            chatWindow.bubbleRichTextVeiwser.Add(dependencyObject);
+            chatWindow.bubbleRichTextViewers.Add(dependencyObject);
 
             string content = escapeChareter((string)dependencyPropertyChangedEventArgs.NewValue);
             if (string.IsNullOrEmpty(content))
