@@ -28,10 +28,10 @@ namespace GroupOffice.Chat
 
         public void InitializeChatContextMenuEvent()
         {
-            ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(0)).Click += new RoutedEventHandler(this.MostTopContextMenu_Click);
-            ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(1)).Click += new RoutedEventHandler(this.SaveChatContextMenu_Click);
-            ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(2)).Click += new RoutedEventHandler(this.SetRoomNameContextMenu_Click);
-            ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(4)).Click += new RoutedEventHandler(this.ExitContextMenu_Click);
+            ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(BCM_MOSTTOP)).Click += new RoutedEventHandler(this.MostTopContextMenu_Click);
+            ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(BCM_SAVECHAT)).Click += new RoutedEventHandler(this.SaveChatContextMenu_Click);
+            ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(BCM_ROOMNAME)).Click += new RoutedEventHandler(this.SetRoomNameContextMenu_Click);
+            ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(BCM_EXIT)).Click += new RoutedEventHandler(this.ExitContextMenu_Click);
         }
 
         private void MostTopContextMenu_Click(object sender, RoutedEventArgs e)
@@ -56,61 +56,61 @@ namespace GroupOffice.Chat
 
         public void SetTopmostContextMenu(bool istop)
         {
-            ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(0)).IsChecked = istop;
+            ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(BCM_MOSTTOP)).IsChecked = istop;
         }
 
         public void SetChatContextMenuType(ChatContextMenuType type)
         {
             if (type == ChatContextMenuType.TYPE_SINGLE)
             {
-                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(0)).IsEnabled = true;
-                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(1)).IsEnabled = true;
-                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(2)).IsEnabled = true;
-                ((Separator) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(3)).Visibility = Visibility.Collapsed;
-                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(4)).Visibility = Visibility.Collapsed;
+                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(BCM_MOSTTOP)).IsEnabled = true;
+                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(BCM_SAVECHAT)).IsEnabled = true;
+                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(BCM_ROOMNAME)).IsEnabled = true;
+                ((Separator) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(BCM_SAPERATOR)).Visibility = Visibility.Collapsed;
+                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(BCM_EXIT)).Visibility = Visibility.Collapsed;
             }
             else if (type == ChatContextMenuType.TYPE_SINGLE_FIRST)
             {
-                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(0)).IsEnabled = true;
-                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(1)).IsEnabled = false;
-                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(2)).IsEnabled = false;
-                ((Separator) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(3)).Visibility = Visibility.Collapsed;
-                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(4)).Visibility = Visibility.Collapsed;
+                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(BCM_MOSTTOP)).IsEnabled = true;
+                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(BCM_SAVECHAT)).IsEnabled = false;
+                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(BCM_ROOMNAME)).IsEnabled = false;
+                ((Separator) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(BCM_SAPERATOR)).Visibility = Visibility.Collapsed;
+                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(BCM_EXIT)).Visibility = Visibility.Collapsed;
             }
             else if (type == ChatContextMenuType.TYPE_MULTIOFF)
             {
-                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(0)).IsEnabled = true;
-                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(1)).IsEnabled = true;
-                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(2)).IsEnabled = false;
-                ((Separator) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(3)).Visibility = Visibility.Visible;
-                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(4)).Visibility = Visibility.Visible;
-                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(4)).IsEnabled = false;
+                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(BCM_MOSTTOP)).IsEnabled = true;
+                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(BCM_SAVECHAT)).IsEnabled = true;
+                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(BCM_ROOMNAME)).IsEnabled = false;
+                ((Separator) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(BCM_SAPERATOR)).Visibility = Visibility.Visible;
+                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(BCM_EXIT)).Visibility = Visibility.Visible;
+                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(BCM_EXIT)).IsEnabled = false;
             }
             else if (type == ChatContextMenuType.TYPE_MULTION)
             {
-                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(0)).IsEnabled = true;
-                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(1)).IsEnabled = true;
-                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(2)).IsEnabled = true;
-                ((Separator) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(3)).Visibility = Visibility.Visible;
-                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(4)).Visibility = Visibility.Visible;
-                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(4)).IsEnabled = true;
+                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(BCM_MOSTTOP)).IsEnabled = true;
+                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(BCM_SAVECHAT)).IsEnabled = true;
+                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(BCM_ROOMNAME)).IsEnabled = true;
+                ((Separator) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(BCM_SAPERATOR)).Visibility = Visibility.Visible;
+                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(BCM_EXIT)).Visibility = Visibility.Visible;
+                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(BCM_EXIT)).IsEnabled = true;
             }
             else if (type == ChatContextMenuType.TYPE_MULTI_FIRST)
             {
-                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(0)).IsEnabled = true;
-                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(1)).IsEnabled = false;
-                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(2)).IsEnabled = false;
-                ((Separator) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(3)).Visibility = Visibility.Visible;
-                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(4)).Visibility = Visibility.Visible;
-                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(4)).IsEnabled = true;
+                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(BCM_MOSTTOP)).IsEnabled = true;
+                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(BCM_SAVECHAT)).IsEnabled = false;
+                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(BCM_ROOMNAME)).IsEnabled = false;
+                ((Separator) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(BCM_SAPERATOR)).Visibility = Visibility.Visible;
+                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(BCM_EXIT)).Visibility = Visibility.Visible;
+                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(BCM_EXIT)).IsEnabled = true;
             }
             else if (type == ChatContextMenuType.TYPE_PUBSUB)
             {
-                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(0)).IsEnabled = true;
-                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(1)).Visibility = Visibility.Collapsed;
-                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(2)).Visibility = Visibility.Collapsed;
-                ((Separator) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(3)).Visibility = Visibility.Visible;
-                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(4)).Visibility = Visibility.Visible;
+                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(BCM_MOSTTOP)).IsEnabled = true;
+                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(BCM_SAVECHAT)).Visibility = Visibility.Collapsed;
+                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(BCM_ROOMNAME)).Visibility = Visibility.Collapsed;
+                ((Separator) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(BCM_SAPERATOR)).Visibility = Visibility.Visible;
+                ((MenuItem) this.parent._ChatContextMenuButton.ContextMenu.Items.GetItemAt(BCM_EXIT)).Visibility = Visibility.Visible;
             }
         }
 

@@ -232,7 +232,7 @@ namespace GroupOffice.Chat
             else
             {
                 mDataCtx.mChatType = ChatType.single;
-                ChatMemberModelItem member = arg.members.items[0] as ChatMemberModelItem;
+                ChatMemberModelItem member = arg.members.items[0];
                 mDataCtx.ChatSeq = member.memberSeq;
                 mDataCtx.UserInfo = UsersInfoMap.Instance().usersInfoMap[mDataCtx.ChatSeq] as UserInfoModel;
             }
@@ -573,8 +573,6 @@ namespace GroupOffice.Chat
                 {
                     return;
                 }
-                ChatMemberModel new_preChatMemberModel = new ChatMemberModel();
-
                 if (mDataCtx.mChatType == ChatType.single)
                 {
                     ChatNewWindowArg arg = new ChatNewWindowArg();
@@ -612,7 +610,7 @@ namespace GroupOffice.Chat
             ReNameRoomDialog roomNameDialog = new ReNameRoomDialog(mDataCtx.RoomLabel, chatUserSeq, mDataCtx.ChatSeq, mDataCtx.mChatType);
             roomNameDialog.mParentWindow = this;
             var result = roomNameDialog.ShowDialog();
-            if (result.GetValueOrDefault() && result != null)
+            if (result.GetValueOrDefault())
             {
                 mDataCtx.RoomLabel = roomNameDialog.roomName;
 
@@ -728,7 +726,7 @@ namespace GroupOffice.Chat
 
             ChatWorker worker = new ChatWorker();
             worker.CommandComplete += delegate (CommandResultTO obj) {
-                CommandResultTO completeObject = (CommandResultTO)obj;
+                CommandResultTO completeObject = obj;
                 if (GOExCode.SUCCESS.Equals(completeObject.code))
                 {
                     SetLeaveChatWindow();
@@ -746,7 +744,7 @@ namespace GroupOffice.Chat
         {
             ChatWorker worker = new ChatWorker();
             worker.CommandComplete += delegate (CommandResultTO obj) {
-                CommandResultTO completeObject = (CommandResultTO)obj;
+                CommandResultTO completeObject = obj;
                 if (GOExCode.SUCCESS.Equals(completeObject.code))
                 {
                     RemoveChatHistoryTO removeChatHistoryto = completeObject.obj as RemoveChatHistoryTO;
@@ -1568,7 +1566,7 @@ namespace GroupOffice.Chat
                     {
                         ChatWorker worker = new ChatWorker();
                         worker.CommandComplete += delegate (CommandResultTO obj) {
-                            CommandResultTO completeObject = (CommandResultTO)obj;
+                            CommandResultTO completeObject = obj;
                             if (!GOExCode.SUCCESS.Equals(completeObject.code))
                             {
                                 GOMsgBox.Show(completeObject, this);
@@ -1632,7 +1630,7 @@ namespace GroupOffice.Chat
 
         private void RightSpeechGrid_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            System.Type type = ((Grid)sender).Tag.GetType() != null ? ((Grid)sender).Tag.GetType() : null;
+            System.Type type = ((Grid)sender).Tag.GetType();
             if (type == typeof(RightTextSpeech) || type == typeof(RightFileSpeech) || type == typeof(RightEmoticonSpeech))
             {
                 RightTextSpeech TextSpeech = (RightTextSpeech)((Grid)sender).Tag;
@@ -1876,7 +1874,7 @@ namespace GroupOffice.Chat
 
                 ChatWorker worker = new ChatWorker();
                 worker.CommandComplete += delegate (CommandResultTO obj) {
-                    CommandResultTO completeObject = (CommandResultTO)obj;
+                    CommandResultTO completeObject = obj;
                     if (GOExCode.SUCCESS.Equals(completeObject.code))
                     {
                         CreateRoomTO chatWindowModel = completeObject.obj as CreateRoomTO;

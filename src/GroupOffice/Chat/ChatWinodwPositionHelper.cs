@@ -3,7 +3,7 @@ using System.Windows;
 namespace GroupOffice.Chat
 {
     /// <summary>
-    /// 채팅창을 부모 창 옆에 (오른쪽, 화면을 넘으면 왼쪽) 둔다. 이름은 부르는 쪽의 철자 그대로
+    /// 채팅창을 부모 창 옆에 (오른쪽, 화면을 넘으면 왼쪽) 둔다
     /// </summary>
     public class ChatWinodwPositionHelper
     {

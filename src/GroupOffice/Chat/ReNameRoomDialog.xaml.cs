@@ -101,7 +101,7 @@ namespace GroupOffice.Chat {
             chatWorker = new ChatWorker();
             chatWorker.CommandComplete += delegate (CommandResultTO resultSet)
             {
-                CommandResultTO serverResult = (CommandResultTO)resultSet;
+                CommandResultTO serverResult = resultSet;
 
                 if (serverResult.code.Equals(GOExCode.SUCCESS))
                 {
