@@ -271,9 +271,9 @@ namespace GroupOffice.Config
         private void _MemberSyncButton_Click(object sender, System.Windows.RoutedEventArgs e)
         {
             _LoadingLayer.Visibility = Visibility.Visible;
-            var temp = (Button)sender; 
-            temp.IsEnabled = false;
-            temp.Content = GroupOffice.Properties.Resources.LAB_LOGIN_SYNC;
+            var syncButton = (Button)sender; 
+            syncButton.IsEnabled = false;
+            syncButton.Content = GroupOffice.Properties.Resources.LAB_LOGIN_SYNC;
 
             memberSyncWorker = new LoginWorker();
             memberSyncWorker.CommandComplete += (CommandResultTO obj) =>

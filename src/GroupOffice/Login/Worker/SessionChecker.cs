@@ -60,7 +60,7 @@ namespace GroupOffice.Login.Worker
                 }
             }
 
-            Object mResult = null;
+            Object taskResult = null;
 
             ServerData serverData = new ServerData();
 
@@ -68,23 +68,23 @@ namespace GroupOffice.Login.Worker
 
             try
             {
-                mResult = serverData.GetSyncCommand<AliveTO>(UrlManager.GetServerContext() + UrlManager.URL_ALIVE, (BaseReqTransObject)null);
-                Logger.writeInfo("LoginServerData/alive [" + mResult + "]");
+                taskResult = serverData.GetSyncCommand<AliveTO>(UrlManager.GetServerContext() + UrlManager.URL_ALIVE, (BaseReqTransObject)null);
+                Logger.writeInfo("LoginServerData/alive [" + taskResult + "]");
             }
             catch(Exception ex)
             {
-                mResult = ex;
+                taskResult = ex;
             }
 
-            if (SuccessCheckProc(mResult) == true)
+            if (SuccessCheckProc(taskResult) == true)
             {
                 cacheAliveCheckTime = Environment.TickCount;
-                SetResult(MakeResult(GOExCode.SUCCESS, String.Empty, mResult));
+                SetResult(MakeResult(GOExCode.SUCCESS, String.Empty, taskResult));
                 return;
             }
             else
             {
-                BaseTransObject to = mResult as BaseTransObject;
+                BaseTransObject to = taskResult as BaseTransObject;
                 if (to != null && IsUnAuthenticate(to) == true)
                 {
                     cacheAliveCheckTime = Environment.TickCount;
@@ -99,7 +99,7 @@ namespace GroupOffice.Login.Worker
                     return;
                 }
                 
-                SetResult(MakeResult(to.code, to.message, to.name, mResult));
+                SetResult(MakeResult(to.code, to.message, to.name, taskResult));
                 return;
             }
         }
@@ -144,9 +144,9 @@ namespace GroupOffice.Login.Worker
             return instance;
         }
 
-        public void SessionCheckerCommand( DelegateSessionCheckerTask delegateLogin )
+        public void SessionCheckerCommand( DelegateSessionCheckerTask delegateSessionChecker )
         {
-            mQueue.Enqueue(delegateLogin);
+            mQueue.Enqueue(delegateSessionChecker);
 
             Logger.writeInfo("SessionCheckerTask/SessionCheckerCommand EnqueueCount=" + mQueue.Count);
             if (!isRuning)

@@ -54,7 +54,7 @@ namespace GroupOffice.Login.Worker
                 preCompanyId = ApplicationCommonData.data.CurruntCompany.CompanyId;
                 ApplicationCommonData.data.WasHost = ApplicationCommonData.data.GroupCompany.GetCompanyInfo(companyId).SiteUrl;
 
-                Object mResult = null;
+                Object taskResult = null;
 
                 ServerData serverData = new ServerData();
                 serverData.SetContentType("application/x-www-form-urlencoded");
@@ -62,17 +62,17 @@ namespace GroupOffice.Login.Worker
                 Logger.writeDebug("SessionSwitchWorker/SessionSwitchToServer companyId=" + companyId);
                 try
                 {
-                    mResult = serverData.PostSyncCommand<SessionSwitchTO>(UrlManager.GetServerContext() + UrlManager.URL_TOKENLOGIN, "token=" + sessionID + "&companyId=" + companyId);
+                    taskResult = serverData.PostSyncCommand<SessionSwitchTO>(UrlManager.GetServerContext() + UrlManager.URL_TOKENLOGIN, "token=" + sessionID + "&companyId=" + companyId);
                 }
                 catch (Exception ex)
                 {
-                    mResult = ex;
+                    taskResult = ex;
                     Logger.writeError("SessionSwitchWorker/SessionSwitchToServer Exception " + ex.Message);
                 }
 
-                if (SuccessCheckProc(mResult) == true)
+                if (SuccessCheckProc(taskResult) == true)
                 {
-                    sessionSwitchTO = (SessionSwitchTO)mResult;
+                    sessionSwitchTO = (SessionSwitchTO)taskResult;
                     
                     // 전환된 회사 정보로 TEAM OFFICE ID를 가져온다
                     ApplicationCommonData.data.CurruntCompany.CompanyId = sessionSwitchTO.data.companyId;
@@ -110,23 +110,23 @@ namespace GroupOffice.Login.Worker
         {
             if (isWorkerCancel == true) { return; }
 
-            Object mResult = null;
+            Object taskResult = null;
             try
             {
                 ServerData serverData = new ServerData();
-                mResult = serverData.GetSyncCommand<MobileBaseConfigTO>(UrlManager.GetServerContext() + UrlManager.URL_MOBILE_BASE_CONFIG, (BaseReqTransObject)null);
+                taskResult = serverData.GetSyncCommand<MobileBaseConfigTO>(UrlManager.GetServerContext() + UrlManager.URL_MOBILE_BASE_CONFIG, (BaseReqTransObject)null);
             }
             catch (Exception ex)
             {
-                mResult = ex;
+                taskResult = ex;
                 Logger.writeError("SessionSwitchWorker/GetMobileBaseConfig Exception " + ex.Message);
             }
 
-            if (SuccessCheckProc(mResult) == true)
+            if (SuccessCheckProc(taskResult) == true)
             {
-                if (mResult.GetType() == typeof(MobileBaseConfigTO))
+                if (taskResult.GetType() == typeof(MobileBaseConfigTO))
                 {
-                    MobileBaseConfigTO to = (MobileBaseConfigTO)mResult;
+                    MobileBaseConfigTO to = (MobileBaseConfigTO)taskResult;
                     ApplicationCommonData.data.functionPolicy.UseNoteMail = to.data.noteService;
                     ApplicationCommonData.data.functionPolicy.UseConference = to.data.conference;
                     if (to.data.chatConfigModel != null)
@@ -152,21 +152,21 @@ namespace GroupOffice.Login.Worker
             Logger.writeInfo("SessionSwitchWorker/GetLinkMenus()");
             if (isWorkerCancel == true) { return; }
 
-            Object mResult = null;
+            Object taskResult = null;
             try
             {
                 ServerData serverData = new ServerData();
-                mResult = serverData.GetSyncCommand<LinkMenu.TransObject.LinkMenuTO>(UrlManager.GetServerContext() + UrlManager.URL_MESSENGER_LINKS, (BaseReqTransObject)null);
+                taskResult = serverData.GetSyncCommand<LinkMenu.TransObject.LinkMenuTO>(UrlManager.GetServerContext() + UrlManager.URL_MESSENGER_LINKS, (BaseReqTransObject)null);
             }
             catch (Exception ex)
             {
-                mResult = ex;
+                taskResult = ex;
                 Logger.writeError("SessionSwitchWorker/GetLinkMenus Exception " + ex.Message);
             }
 
-            if (SuccessCheckProc(mResult) == true)
+            if (SuccessCheckProc(taskResult) == true)
             {
-                if (mResult.GetType() == typeof(LinkMenu.TransObject.LinkMenuTO))
+                if (taskResult.GetType() == typeof(LinkMenu.TransObject.LinkMenuTO))
                 {
                     if (ApplicationCommonData.data.LegacyLinkMenu == null)
                     {
@@ -177,7 +177,7 @@ namespace GroupOffice.Login.Worker
                         ApplicationCommonData.data.LegacyLinkMenu = null;
                         ApplicationCommonData.data.LegacyLinkMenu = new Main.Model.LinkMenuModel();
                     }
-                    ApplicationCommonData.data.LegacyLinkMenu.LoadLinkMenu(mResult as LinkMenu.TransObject.LinkMenuTO);
+                    ApplicationCommonData.data.LegacyLinkMenu.LoadLinkMenu(taskResult as LinkMenu.TransObject.LinkMenuTO);
                 }
                 SetResult(MakeResult(GOExCode.SUCCESS, "", sessionSwitchTO));
             }
