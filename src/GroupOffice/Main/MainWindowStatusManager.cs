@@ -53,31 +53,31 @@ namespace GroupOffice.Main
         private const int BCM_EXIT = 11;
 
         /// <summary>
-        /// MainContextMenu의 Index 정보 - Open
+        /// TrayContextMenu의 Index 정보 - Open
         /// </summary>
         private const int CCM_OPEN = 0;
         /// <summary>
-        /// MainContextMenu의 Index 정보 - Config
+        /// TrayContextMenu의 Index 정보 - Config
         /// </summary>
         private const int CCM_CONFIG = 1;
         /// <summary>
-        /// MainContextMenu의 Index 정보 - Today Config
+        /// TrayContextMenu의 Index 정보 - Today Config
         /// </summary>
         private const int CCM_TODAY_CONFIG = 2;
         /// <summary>
-        /// MainContextMenu의 Index 정보 - Version
+        /// TrayContextMenu의 Index 정보 - Version
         /// </summary>
         private const int CCM_VERSION = 3;
         /// <summary>
-        /// MainContextMenu의 Index 정보 - Lock
+        /// TrayContextMenu의 Index 정보 - Lock
         /// </summary>
         private const int CCM_LOCK = 4;
         /// <summary>
-        /// MainContextMenu의 Index 정보 - Logout
+        /// TrayContextMenu의 Index 정보 - Logout
         /// </summary>
         private const int CCM_LOGOUT = 5;
         /// <summary>
-        /// MainContextMenu의 Index 정보 - Exit
+        /// TrayContextMenu의 Index 정보 - Exit
         /// </summary>
         private const int CCM_EXIT = 6;
 
@@ -150,15 +150,15 @@ namespace GroupOffice.Main
         /// </summary>
         public void InitializeMainContextMenuEvent()
         {
-            ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(0))).Click += new System.Windows.RoutedEventHandler(this.ProfileContextMenu_Click);
-            ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(1))).Click += new System.Windows.RoutedEventHandler(this.SaveChatContextMenu_Click);
-            ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(2))).Click += new System.Windows.RoutedEventHandler(this.ConfigContextMenu_Click);
-            ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(4))).Click += new System.Windows.RoutedEventHandler(this.TodayConfigContextMenu_Click);
-            ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(6))).Click += new System.Windows.RoutedEventHandler(this.VersionContextMenu_Click);
-            ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(8))).Click += new System.Windows.RoutedEventHandler(this.LockContextMenu_Click);
-            ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(9))).Click += new System.Windows.RoutedEventHandler(this.LogoutContextMenu_Click);
-            ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(10))).Click += new System.Windows.RoutedEventHandler(this.ServerInitContextMenu_Click);
-            ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(11))).Click += new System.Windows.RoutedEventHandler(this.ExitContextMenu_Click);
+            ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_PROFILE))).Click += new System.Windows.RoutedEventHandler(this.ProfileContextMenu_Click);
+            ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_SAVECHAT))).Click += new System.Windows.RoutedEventHandler(this.SaveChatContextMenu_Click);
+            ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_CONFIG))).Click += new System.Windows.RoutedEventHandler(this.ConfigContextMenu_Click);
+            ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_TODAY_CONFIG))).Click += new System.Windows.RoutedEventHandler(this.TodayConfigContextMenu_Click);
+            ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_VERSION))).Click += new System.Windows.RoutedEventHandler(this.VersionContextMenu_Click);
+            ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_LOCK))).Click += new System.Windows.RoutedEventHandler(this.LockContextMenu_Click);
+            ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_LOGOUT))).Click += new System.Windows.RoutedEventHandler(this.LogoutContextMenu_Click);
+            ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_SERVER_INIT))).Click += new System.Windows.RoutedEventHandler(this.ServerInitContextMenu_Click);
+            ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_EXIT))).Click += new System.Windows.RoutedEventHandler(this.ExitContextMenu_Click);
         }
 
         /// <summary>
@@ -392,102 +392,102 @@ namespace GroupOffice.Main
             switch (type)
             {
                 case ContextMenuType.TYPE_INIT:
-                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(0))).IsEnabled = false;
-                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(1))).IsEnabled = false;
-                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(2))).IsEnabled = false;
-                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(4))).IsEnabled = false;
-                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(6))).IsEnabled = true;
-                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(8))).IsEnabled = false;
-                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(9))).IsEnabled = false;
-                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(10))).IsEnabled = false;
-                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(11))).IsEnabled = true;
+                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_PROFILE))).IsEnabled = false;
+                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_SAVECHAT))).IsEnabled = false;
+                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_CONFIG))).IsEnabled = false;
+                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_TODAY_CONFIG))).IsEnabled = false;
+                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_VERSION))).IsEnabled = true;
+                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_LOCK))).IsEnabled = false;
+                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_LOGOUT))).IsEnabled = false;
+                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_SERVER_INIT))).IsEnabled = false;
+                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_EXIT))).IsEnabled = true;
 
-                    trayIconController.ContextMenu.MenuItems[0].Enabled = true;
-                    trayIconController.ContextMenu.MenuItems[1].Enabled = false;
-                    trayIconController.ContextMenu.MenuItems[2].Enabled = false;
-                    trayIconController.ContextMenu.MenuItems[3].Enabled = true;
-                    trayIconController.ContextMenu.MenuItems[4].Text = Resources.MENU_LOCK;
-                    trayIconController.ContextMenu.MenuItems[4].Enabled = false;
-                    trayIconController.ContextMenu.MenuItems[5].Enabled = false;
-                    trayIconController.ContextMenu.MenuItems[6].Enabled = true;
+                    trayIconController.ContextMenu.MenuItems[CCM_OPEN].Enabled = true;
+                    trayIconController.ContextMenu.MenuItems[CCM_CONFIG].Enabled = false;
+                    trayIconController.ContextMenu.MenuItems[CCM_TODAY_CONFIG].Enabled = false;
+                    trayIconController.ContextMenu.MenuItems[CCM_VERSION].Enabled = true;
+                    trayIconController.ContextMenu.MenuItems[CCM_LOCK].Text = Resources.MENU_LOCK;
+                    trayIconController.ContextMenu.MenuItems[CCM_LOCK].Enabled = false;
+                    trayIconController.ContextMenu.MenuItems[CCM_LOGOUT].Enabled = false;
+                    trayIconController.ContextMenu.MenuItems[CCM_EXIT].Enabled = true;
 
                     trayIconController.Icon = global::GroupOffice.Properties.Resources.icon16;
                     break;
                 case ContextMenuType.TYPE_LOGIN:
-                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(0))).IsEnabled = true;
-                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(1))).IsEnabled = true;
-                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(2))).IsEnabled = true;
-                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(4))).IsEnabled = true;
-                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(6))).IsEnabled = true;
-                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(8))).IsEnabled = true;
-                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(9))).IsEnabled = true;
-                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(10))).IsEnabled = true;
-                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(11))).IsEnabled = true;
+                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_PROFILE))).IsEnabled = true;
+                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_SAVECHAT))).IsEnabled = true;
+                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_CONFIG))).IsEnabled = true;
+                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_TODAY_CONFIG))).IsEnabled = true;
+                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_VERSION))).IsEnabled = true;
+                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_LOCK))).IsEnabled = true;
+                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_LOGOUT))).IsEnabled = true;
+                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_SERVER_INIT))).IsEnabled = true;
+                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_EXIT))).IsEnabled = true;
 
-                    trayIconController.ContextMenu.MenuItems[0].Enabled = true;
-                    trayIconController.ContextMenu.MenuItems[1].Enabled = true;
-                    trayIconController.ContextMenu.MenuItems[2].Enabled = true;
-                    trayIconController.ContextMenu.MenuItems[3].Enabled = true;
-                    trayIconController.ContextMenu.MenuItems[4].Text = Resources.MENU_LOCK;
-                    trayIconController.ContextMenu.MenuItems[4].Enabled = true;
-                    trayIconController.ContextMenu.MenuItems[5].Enabled = true;
-                    trayIconController.ContextMenu.MenuItems[6].Enabled = true;
+                    trayIconController.ContextMenu.MenuItems[CCM_OPEN].Enabled = true;
+                    trayIconController.ContextMenu.MenuItems[CCM_CONFIG].Enabled = true;
+                    trayIconController.ContextMenu.MenuItems[CCM_TODAY_CONFIG].Enabled = true;
+                    trayIconController.ContextMenu.MenuItems[CCM_VERSION].Enabled = true;
+                    trayIconController.ContextMenu.MenuItems[CCM_LOCK].Text = Resources.MENU_LOCK;
+                    trayIconController.ContextMenu.MenuItems[CCM_LOCK].Enabled = true;
+                    trayIconController.ContextMenu.MenuItems[CCM_LOGOUT].Enabled = true;
+                    trayIconController.ContextMenu.MenuItems[CCM_EXIT].Enabled = true;
 
                     trayIconController.Icon = global::GroupOffice.Properties.Resources.icon16;
 
                     if (ApplicationCommonData.data.functionPolicy.UseSSOLogin == true)
                     {
-                        ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(8))).IsEnabled = false;
-                        ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(9))).IsEnabled = false;
-                        ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(10))).IsEnabled = false;
+                        ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_LOCK))).IsEnabled = false;
+                        ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_LOGOUT))).IsEnabled = false;
+                        ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_SERVER_INIT))).IsEnabled = false;
 
-                        trayIconController.ContextMenu.MenuItems[4].Enabled = false;
-                        trayIconController.ContextMenu.MenuItems[5].Enabled = false;
+                        trayIconController.ContextMenu.MenuItems[CCM_LOCK].Enabled = false;
+                        trayIconController.ContextMenu.MenuItems[CCM_LOGOUT].Enabled = false;
                     }
 
                     break;
                 case ContextMenuType.TYPE_LOCK:
-                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(0))).IsEnabled = true;
-                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(1))).IsEnabled = true;
-                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(2))).IsEnabled = true;
-                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(4))).IsEnabled = true;
-                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(6))).IsEnabled = true;
-                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(9))).IsEnabled = true;
-                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(10))).IsEnabled = true;
-                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(11))).IsEnabled = true;
+                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_PROFILE))).IsEnabled = true;
+                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_SAVECHAT))).IsEnabled = true;
+                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_CONFIG))).IsEnabled = true;
+                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_TODAY_CONFIG))).IsEnabled = true;
+                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_VERSION))).IsEnabled = true;
+                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_LOGOUT))).IsEnabled = true;
+                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_SERVER_INIT))).IsEnabled = true;
+                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_EXIT))).IsEnabled = true;
 
-                    trayIconController.ContextMenu.MenuItems[0].Enabled = false;
-                    trayIconController.ContextMenu.MenuItems[1].Enabled = false;
-                    trayIconController.ContextMenu.MenuItems[2].Enabled = false;
-                    trayIconController.ContextMenu.MenuItems[3].Enabled = true;
-                    trayIconController.ContextMenu.MenuItems[2].Enabled = false;
-                    trayIconController.ContextMenu.MenuItems[4].Enabled = true;
-                    trayIconController.ContextMenu.MenuItems[4].Text = Resources.MENU_UNLOCK;
-                    trayIconController.ContextMenu.MenuItems[5].Enabled = true;
-                    trayIconController.ContextMenu.MenuItems[6].Enabled = true;
+                    trayIconController.ContextMenu.MenuItems[CCM_OPEN].Enabled = false;
+                    trayIconController.ContextMenu.MenuItems[CCM_CONFIG].Enabled = false;
+                    trayIconController.ContextMenu.MenuItems[CCM_TODAY_CONFIG].Enabled = false;
+                    trayIconController.ContextMenu.MenuItems[CCM_VERSION].Enabled = true;
+                    trayIconController.ContextMenu.MenuItems[CCM_TODAY_CONFIG].Enabled = false;
+                    trayIconController.ContextMenu.MenuItems[CCM_LOCK].Enabled = true;
+                    trayIconController.ContextMenu.MenuItems[CCM_LOCK].Text = Resources.MENU_UNLOCK;
+                    trayIconController.ContextMenu.MenuItems[CCM_LOGOUT].Enabled = true;
+                    trayIconController.ContextMenu.MenuItems[CCM_EXIT].Enabled = true;
 
                     trayIconController.Icon = global::GroupOffice.Properties.Resources.lock_icon16;
                     break;
                 case ContextMenuType.TYPE_UNLOCK:
-                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(0))).IsEnabled = true;
-                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(1))).IsEnabled = true;
-                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(2))).IsEnabled = true;
-                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(4))).IsEnabled = true;
-                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(6))).IsEnabled = true;
-                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(8))).IsEnabled = true;
-                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(9))).IsEnabled = true;
-                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(10))).IsEnabled = true;
-                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(11))).IsEnabled = true;
+                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_PROFILE))).IsEnabled = true;
+                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_SAVECHAT))).IsEnabled = true;
+                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_CONFIG))).IsEnabled = true;
+                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_TODAY_CONFIG))).IsEnabled = true;
+                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_VERSION))).IsEnabled = true;
+                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_LOCK))).IsEnabled = true;
+                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_LOGOUT))).IsEnabled = true;
+                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_SERVER_INIT))).IsEnabled = true;
+                    ((MenuItem)(parent._MainContextMenuButton.ContextMenu.Items.GetItemAt(BCM_EXIT))).IsEnabled = true;
 
-                    trayIconController.ContextMenu.MenuItems[0].Enabled = true;
-                    trayIconController.ContextMenu.MenuItems[1].Enabled = true;
-                    trayIconController.ContextMenu.MenuItems[2].Enabled = true;
-                    trayIconController.ContextMenu.MenuItems[3].Enabled = true;
-                    trayIconController.ContextMenu.MenuItems[2].Enabled = true;
-                    trayIconController.ContextMenu.MenuItems[4].Enabled = true;
-                    trayIconController.ContextMenu.MenuItems[4].Text = Resources.MENU_LOCK;
-                    trayIconController.ContextMenu.MenuItems[5].Enabled = true;
-                    trayIconController.ContextMenu.MenuItems[6].Enabled = true;
+                    trayIconController.ContextMenu.MenuItems[CCM_OPEN].Enabled = true;
+                    trayIconController.ContextMenu.MenuItems[CCM_CONFIG].Enabled = true;
+                    trayIconController.ContextMenu.MenuItems[CCM_TODAY_CONFIG].Enabled = true;
+                    trayIconController.ContextMenu.MenuItems[CCM_VERSION].Enabled = true;
+                    trayIconController.ContextMenu.MenuItems[CCM_TODAY_CONFIG].Enabled = true;
+                    trayIconController.ContextMenu.MenuItems[CCM_LOCK].Enabled = true;
+                    trayIconController.ContextMenu.MenuItems[CCM_LOCK].Text = Resources.MENU_LOCK;
+                    trayIconController.ContextMenu.MenuItems[CCM_LOGOUT].Enabled = true;
+                    trayIconController.ContextMenu.MenuItems[CCM_EXIT].Enabled = true;
 
                     trayIconController.Icon = global::GroupOffice.Properties.Resources.icon16;
                     

@@ -381,8 +381,7 @@ namespace GroupOffice.Login.Worker
             ServerData sd = new ServerData();
             try
             {
-                UserSessionTO userAccount = new UserSessionTO();
-                userAccount = sd.GetSyncCommand<UserSessionTO>(UrlManager.GetServerContext() + UrlManager.URL_USER_SESSION, (BaseReqTransObject)null);
+                UserSessionTO userAccount = sd.GetSyncCommand<UserSessionTO>(UrlManager.GetServerContext() + UrlManager.URL_USER_SESSION, (BaseReqTransObject)null);
 
                 if (SuccessCheckProc(userAccount))
                 {
@@ -426,8 +425,8 @@ namespace GroupOffice.Login.Worker
                         }
                         companyInfo.UserId = sc.userId;
                         companyInfo.UserLoginId = sc.userLoginId;
-                        companyInfo.UserUseOrg = sc.userUseOrg.ToLower().Equals("true") ? true : false;
-                        companyInfo.UserPcMessengerAccessible = sc.userPcMessengerAccessible.ToLower().Equals("true") ? true : false;
+                        companyInfo.UserUseOrg = sc.userUseOrg.ToLower().Equals("true");
+                        companyInfo.UserPcMessengerAccessible = sc.userPcMessengerAccessible.ToLower().Equals("true");
                         companyInfo.GroupDepth = sc.groupDepth;
                         companyInfo.sortOrder = orderNum;
                         orderNum++;
@@ -696,12 +695,11 @@ namespace GroupOffice.Login.Worker
                 ServerData sd = new ServerData();
                 apnsTO = sd.GetSyncCommand<ApnsUsersTO>(UrlManager.GetServerContext() + UrlManager.URL_APNS_TOKENS, (BaseReqTransObject)null);
 
-                ApnsUsersTO result = apnsTO;
-                if (result.code.Equals(GOExCode.SUCCESS))
+                if (apnsTO.code.Equals(GOExCode.SUCCESS))
                 {
                     UserInfoModel userInfo;
                     string apnsRepId;
-                    foreach (string userId in result.data)
+                    foreach (string userId in apnsTO.data)
                     {
                         userInfo = (UserInfoModel) UsersInfoMap.Instance().usersInfoMap[userId];
                         if (userInfo != null)
