@@ -45,15 +45,15 @@ namespace GroupOffice.Member
             _ProfileContent.Content = _DeptGrid;
 
             groupChatButton = (Button)LogicalTreeHelper.FindLogicalNode(_DeptGrid, "_DButton1");
-            Button _Button2 = (Button)LogicalTreeHelper.FindLogicalNode(_DeptGrid, "_DButton2");
-            Button _Button3 = (Button)LogicalTreeHelper.FindLogicalNode(_DeptGrid, "_DButton3");
-            Button _Button4 = (Button)LogicalTreeHelper.FindLogicalNode(_DeptGrid, "_DButton4");
+            Button closeButton = (Button)LogicalTreeHelper.FindLogicalNode(_DeptGrid, "_DButton2");
+            Button noteMailButton = (Button)LogicalTreeHelper.FindLogicalNode(_DeptGrid, "_DButton3");
+            Button alimTalkButton = (Button)LogicalTreeHelper.FindLogicalNode(_DeptGrid, "_DButton4");
             mImportDownRoot = (CheckBox)LogicalTreeHelper.FindLogicalNode(_DeptGrid, "_ImportDownRoot");
 
-            _Button2.Content = Properties.Resources.LAB_CLOSE;
-            _Button2.Click += new RoutedEventHandler(_CloseButtom_Click);
-            initAlimTalk(_Button4);
-            initNoteMail(_Button3);
+            closeButton.Content = Properties.Resources.LAB_CLOSE;
+            closeButton.Click += new RoutedEventHandler(_CloseButtom_Click);
+            initAlimTalk(alimTalkButton);
+            initNoteMail(noteMailButton);
             initGroupChat(deptViewModel);
             this.DataContext = this.mDataCtx;
         }
@@ -242,11 +242,11 @@ namespace GroupOffice.Member
 
         private void _GroupAlimTalkButton_Click(object sender, RoutedEventArgs e)
         {
-            AlimTalkWriteWindow awQwindow = new AlimTalkWriteWindow(null);
-            bool addNextMode = awQwindow.AddCircleFromModel(this.mMultiSelectedItem);
+            AlimTalkWriteWindow alimTalkWindow = new AlimTalkWriteWindow(null);
+            bool addNextMode = alimTalkWindow.AddCircleFromModel(this.mMultiSelectedItem);
             if (addNextMode)
             {
-                awQwindow.Show();
+                alimTalkWindow.Show();
                 this.Close();
             }
             else
@@ -257,9 +257,9 @@ namespace GroupOffice.Member
 
         private void _DeptAlimTalkButton_Click(object sender, RoutedEventArgs e)
         {
-            AlimTalkWriteWindow awQwindow = new AlimTalkWriteWindow(null);
-            awQwindow.AddCircleFromModel(mDepartmentViewModel, mImportDownRoot.IsChecked.Value);
-            awQwindow.Show();
+            AlimTalkWriteWindow alimTalkWindow = new AlimTalkWriteWindow(null);
+            alimTalkWindow.AddCircleFromModel(mDepartmentViewModel, mImportDownRoot.IsChecked.Value);
+            alimTalkWindow.Show();
             this.Close();
         }
 

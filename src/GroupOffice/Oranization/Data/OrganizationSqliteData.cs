@@ -1348,12 +1348,12 @@ namespace GroupOffice.Oranization.Data {
 
             using (SQLiteDataReader reader = command.ExecuteReader()) {
                 while (reader.Read()) {
-                    var groupvideModel = new GroupViewModel();
+                    var groupViewModel = new GroupViewModel();
                     var userInfoModel = (UserInfoModel)UsersInfoMap.Instance().usersInfoMap[reader.GetValue(0).ToString()];
 
-                    groupvideModel.UserInfo = userInfoModel;
+                    groupViewModel.UserInfo = userInfoModel;
 
-                    groupViewModelList.Add(groupvideModel);
+                    groupViewModelList.Add(groupViewModel);
                     count++;
                 }
             }
@@ -1402,27 +1402,27 @@ namespace GroupOffice.Oranization.Data {
         private OrganizationModel SearchOrganizationQueryExcute(string selectQuery, string countQuery, string searchText, string companyId) {
             Logger.writeDebug("OrganizationSqliteData/SearchOrganization selectQuery="+selectQuery);
             Logger.writeDebug("countQuery=" + countQuery);
-            SQLiteCommand selectDeptcommand = mConnection.CreateCommand();
-            selectDeptcommand.CommandText = selectQuery;
-            selectDeptcommand.Parameters.AddWithValue("@searchText", searchText);
+            SQLiteCommand selectCommand = mConnection.CreateCommand();
+            selectCommand.CommandText = selectQuery;
+            selectCommand.Parameters.AddWithValue("@searchText", searchText);
 
-            SQLiteCommand countDeptcommand = mConnection.CreateCommand();
-            countDeptcommand.CommandText = countQuery;
-            countDeptcommand.Parameters.AddWithValue("@searchText", searchText);
+            SQLiteCommand countCommand = mConnection.CreateCommand();
+            countCommand.CommandText = countQuery;
+            countCommand.Parameters.AddWithValue("@searchText", searchText);
 
             if (companyId != null) {
-                selectDeptcommand.Parameters.AddWithValue("@companyId", companyId);
-                countDeptcommand.Parameters.AddWithValue("@companyId", companyId);
+                selectCommand.Parameters.AddWithValue("@companyId", companyId);
+                countCommand.Parameters.AddWithValue("@companyId", companyId);
             }
 
             OrganizationModel result = new OrganizationModel();
 
-            using (SQLiteDataReader reader = countDeptcommand.ExecuteReader()) {
+            using (SQLiteDataReader reader = countCommand.ExecuteReader()) {
                 if (reader.Read()) {
                     result.totalCount = reader.GetValue(0).ToString();
                 }
             }
-            using (SQLiteDataReader reader = selectDeptcommand.ExecuteReader()) {
+            using (SQLiteDataReader reader = selectCommand.ExecuteReader()) {
                 while (reader.Read())
                 {
                     if(reader.GetValue(0) != null && !reader.GetValue(0).ToString().Equals("")) {
@@ -1611,13 +1611,13 @@ namespace GroupOffice.Oranization.Data {
             if (removeRevisions.Count > 0) {
                 int idx = 0;
                 string whereCompanyids = "companyId IN (";
-                foreach (var companyid in removeRevisions) {
+                foreach (var company in removeRevisions) {
                     if(idx == 0) {
                         whereCompanyids += "@companyId" + idx;
                     }else {
                         whereCompanyids += ", @companyId" + idx;
                     }
-                    command.Parameters.AddWithValue("@companyId" + idx, companyid.CompanyId);
+                    command.Parameters.AddWithValue("@companyId" + idx, company.CompanyId);
                     idx++;
                 }
                 whereCompanyids += " )";

@@ -38,17 +38,17 @@ namespace GroupOffice.Organization.Component {
       try {
         if (isLeftButtonPress && e.LeftButton == MouseButtonState.Pressed) {
           // Package the data.
-          var obj = new DataObject();
+          var dataObject = new DataObject();
           if (parent.mMultiSelectedUser.GetItems().Count == 0) {
             TreeViewItem dragSource = sender as TreeViewItem;
-            obj.SetData(typeof(OrgaPersonViewModel), dragSource.Header);
+            dataObject.SetData(typeof(OrgaPersonViewModel), dragSource.Header);
             if (dragSource.Header.GetType() == typeof(OrgaDepartmentViewModel)) {
-              obj.SetData(DataFormats.Text, "dept=" + ((OrgaDepartmentViewModel)dragSource.Header).DepartmentName + ":" + ((OrgaDepartmentViewModel)dragSource.Header).DeptEmail);
+              dataObject.SetData(DataFormats.Text, "dept=" + ((OrgaDepartmentViewModel)dragSource.Header).DepartmentName + ":" + ((OrgaDepartmentViewModel)dragSource.Header).DeptEmail);
             } else {
-              obj.SetData(DataFormats.Text, "person=" + ((OrgaPersonViewModel)dragSource.Header).UserInfo.UserId);
+              dataObject.SetData(DataFormats.Text, "person=" + ((OrgaPersonViewModel)dragSource.Header).UserInfo.UserId);
             }
           } else {
-            obj.SetData(typeof(List<OrgaPersonViewModel>), parent.mMultiSelectedUser.GetItems());
+            dataObject.SetData(typeof(List<OrgaPersonViewModel>), parent.mMultiSelectedUser.GetItems());
             String text = null;
             foreach (OrgaPersonViewModel item in parent.mMultiSelectedUser.GetItems()) {
               if (text == null) {
@@ -57,9 +57,9 @@ namespace GroupOffice.Organization.Component {
                 text += "," + item.UserInfo.UserId;
               }
             }
-            obj.SetData(DataFormats.Text, "person=" + text);
+            dataObject.SetData(DataFormats.Text, "person=" + text);
           }
-          DragDrop.DoDragDrop(parent._OrganizationTree, obj, DragDropEffects.Copy);
+          DragDrop.DoDragDrop(parent._OrganizationTree, dataObject, DragDropEffects.Copy);
         }
       } catch (Exception ex) {
         Logger.writeError("OrgDragNDrop/MouseMove Exception=" + ex);

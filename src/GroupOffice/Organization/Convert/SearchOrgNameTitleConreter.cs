@@ -48,22 +48,22 @@ namespace GroupOffice.Organization.Convert
 
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-          string noPhoto = "";
+          string nameTitle = "";
           if (value == null)
           {
-              return noPhoto;
+              return nameTitle;
           }
 
           if (value.GetType() == typeof(UserInfoModel))
           {
-              noPhoto = getSearchNameTitle((UserInfoModel)value);
+              nameTitle = getSearchNameTitle((UserInfoModel)value);
           }
           else if(value.GetType() == typeof(SearchOrgaPersonViewModel))
           {
-            SearchOrgaPersonViewModel mPerson = (SearchOrgaPersonViewModel)value;
-            noPhoto = getSearchNameTitle(mPerson.UserInfo);
+            SearchOrgaPersonViewModel person = (SearchOrgaPersonViewModel)value;
+            nameTitle = getSearchNameTitle(person.UserInfo);
           }
-          return noPhoto;
+          return nameTitle;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
