@@ -39,7 +39,7 @@ namespace GroupOffice.Member
         {
             this.mCurrentWindowType = openType;
             this.InitializeComponent();
-            this.Icon = (System.Windows.Media.ImageSource)ImageUtil.IconToBitmapFram(Properties.Resources.icon32, 0);
+            this.Icon = ImageUtil.IconToBitmapFram(Properties.Resources.icon32, 0);
 
             Grid _DeptGrid = (Grid)FindResource("DeptProfile");
             _ProfileContent.Content = _DeptGrid;

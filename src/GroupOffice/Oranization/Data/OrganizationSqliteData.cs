@@ -1226,9 +1226,7 @@ namespace GroupOffice.Oranization.Data {
                         "  SELECT * FROM (SELECT child_member_id FROM " + TABLE_RELATION + " WHERE parent_id IN (SELECT id FROM " + TABLE_DEPARTMENT + " WHERE companyId=@companyId AND searchName LIKE '%' || @searchText || '%') OR (companyid=@companyId AND duty_name LIKE '%' || @searchText || '%')) " +
                         "))";
 
-            OrganizationModel result = new OrganizationModel();
- 
-            result = SearchOrganizationQueryExcute(query, countQuery, searchText, companyId);
+            OrganizationModel result = SearchOrganizationQueryExcute(query, countQuery, searchText, companyId);
             int count = result.Children.Count;
 
             Logger.writeDebug("OrganizationSqliteData/SearchOrganizationByCompany complete result=" + count);
@@ -1257,8 +1255,7 @@ namespace GroupOffice.Oranization.Data {
                         "  SELECT * FROM (SELECT child_member_id FROM " + TABLE_RELATION + " WHERE parent_id IN (SELECT id FROM " + TABLE_DEPARTMENT + " WHERE searchName LIKE '%' || @searchText || '%') OR duty_name LIKE '%' || @searchText || '%') " +
                         "))";
 
-            OrganizationModel result = new OrganizationModel();
-            result = SearchOrganizationQueryExcute(query, countQuery, searchText, null);
+            OrganizationModel result = SearchOrganizationQueryExcute(query, countQuery, searchText, null);
             int count = result.Children.Count;
 
             Logger.writeDebug("OrganizationSqliteData/SearchOrganization complete result=" + count);
@@ -1283,8 +1280,7 @@ namespace GroupOffice.Oranization.Data {
                         " OR replace(replace(replace(replace(directTel,'-',''), '+' , ''), '.', ''), ' ','') LIKE '%' || @searchText || '%')) " +
                         "))";
 
-            OrganizationModel result = new OrganizationModel();
-            result = SearchOrganizationQueryExcute(query, countQuery, searchText, null);
+            OrganizationModel result = SearchOrganizationQueryExcute(query, countQuery, searchText, null);
             int count = result.Children.Count;
 
             Logger.writeDebug("OrganizationSqliteData/SearchOrganization complete result=" + count);
@@ -1319,8 +1315,7 @@ namespace GroupOffice.Oranization.Data {
                     "))";
 
 
-            OrganizationModel result = new OrganizationModel();
-            result = SearchOrganizationQueryExcute(query, countQuery, searchText, companyId);
+            OrganizationModel result = SearchOrganizationQueryExcute(query, countQuery, searchText, companyId);
             int count = result.Children.Count;
 
             Logger.writeDebug("OrganizationSqliteData/SearchOrganizationExcludeGroupByCompanyId complete result=" + count);
@@ -1375,8 +1370,7 @@ namespace GroupOffice.Oranization.Data {
                         "  SELECT * FROM (SELECT child_member_id FROM " + TABLE_RELATION + " WHERE parent_id IN (SELECT id FROM " + TABLE_DEPARTMENT + " WHERE searchName LIKE '%' || @searchText || '%')) " +
                         ")";
 
-            List<GroupViewModel> list = new List<GroupViewModel>();
-            list = SearchGroupViewModelQueryExcute(query, searchText);
+            List<GroupViewModel> list = SearchGroupViewModelQueryExcute(query, searchText);
             int count = list.Count;
 
             Logger.writeDebug("OrganizationSqliteData/SearchGroupViewModel complete result=" + count);
@@ -1390,8 +1384,7 @@ namespace GroupOffice.Oranization.Data {
                         " OR grade LIKE '%' || @searchText || '%')) " +
                         ")";
 
-            var list = new List<GroupViewModel>();
-            list = SearchGroupViewModelQueryExcute(query, searchText);
+            var list = SearchGroupViewModelQueryExcute(query, searchText);
 
             int count = list.Count;
 

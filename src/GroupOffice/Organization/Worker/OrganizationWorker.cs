@@ -62,7 +62,7 @@ namespace GroupOffice.Organization.Worker
                 }
             };
 
-            bool clearDepartments = isInitData && (page == 0) ? true : false;
+            bool clearDepartments = isInitData && (page == 0);
             sqliteTask.SyncDepartment(departments.data, clearDepartments);
             waitHandle.WaitOne();
 
