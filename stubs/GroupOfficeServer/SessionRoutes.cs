@@ -13,7 +13,7 @@ namespace GroupOfficeServer
         public const string UrlTokenLogin = "/api/tokenlogin";
         public const string UrlLogout = "/api/logout";
         public const string UrlUserSession = "/api/user/session";
-        /// <summary>POST multipart: upload; GET {FileUrl}/{id}[/{name}]: download.</summary>
+        /// <summary>POST multipart: upload; GET {UrlFiles}/{id}[/{name}]: download.</summary>
         public const string UrlFiles = "/api/chat/files";
 
         void RegisterSessionRoutes()

@@ -36,9 +36,9 @@ namespace GroupOffice.Tests
         [Fact]
         public void DispatchPresenceSetsDeviceFlagsOnEveryAccountOfThePerson()
         {
-            UserInfoModel pc = new UserInfoModel() { UserId = "t11-u1", RepId = "t11-rep" };
-            UserInfoModel other = new UserInfoModel() { UserId = "t11-u2", RepId = "t11-rep" };
-            UserInfoModel stranger = new UserInfoModel() { UserId = "t11-u3", RepId = "t11-rep3" };
+            UserInfoModel pc = new UserInfoModel() { UserId = "presence-u1", RepId = "presence-rep" };
+            UserInfoModel other = new UserInfoModel() { UserId = "presence-u2", RepId = "presence-rep" };
+            UserInfoModel stranger = new UserInfoModel() { UserId = "presence-u3", RepId = "presence-rep3" };
             UsersInfoMap.Instance().AddUserInfo(pc.UserId, pc);
             UsersInfoMap.Instance().AddUserInfo(other.UserId, other);
             UsersInfoMap.Instance().AddUserInfo(stranger.UserId, stranger);
@@ -46,9 +46,9 @@ namespace GroupOffice.Tests
             {
                 ChatMessageDispatcher dispatcher = new ChatMessageDispatcher();
 
-                dispatcher.dispatchPresence(Presence("t11-u1", "_pc_a", PresenceType.available, ShowType.NONE));
-                dispatcher.dispatchPresence(Presence("t11-u1", "_pc_b", PresenceType.available, ShowType.away));
-                dispatcher.dispatchPresence(Presence("t11-u1", "phone1", PresenceType.available, ShowType.NONE));
+                dispatcher.dispatchPresence(Presence("presence-u1", "_pc_a", PresenceType.available, ShowType.NONE));
+                dispatcher.dispatchPresence(Presence("presence-u1", "_pc_b", PresenceType.available, ShowType.away));
+                dispatcher.dispatchPresence(Presence("presence-u1", "phone1", PresenceType.available, ShowType.NONE));
                 foreach (UserInfoModel account in new[] { pc, other })
                 {
                     Assert.Equal(XmppPresenceType.Away, account.PcConnectFlag);
@@ -60,20 +60,20 @@ namespace GroupOffice.Tests
                 Assert.Empty(stranger.PCConnectDevices);
 
                 // one PC leaves: the flag stays while another PC is connected, then goes offline with the last one
-                dispatcher.dispatchPresence(Presence("t11-u1", "_pc_a", PresenceType.unavailable, ShowType.NONE));
+                dispatcher.dispatchPresence(Presence("presence-u1", "_pc_a", PresenceType.unavailable, ShowType.NONE));
                 Assert.Equal(XmppPresenceType.Away, pc.PcConnectFlag);
                 Assert.Single(pc.PCConnectDevices);
-                dispatcher.dispatchPresence(Presence("t11-u1", "_pc_b", PresenceType.unavailable, ShowType.NONE));
+                dispatcher.dispatchPresence(Presence("presence-u1", "_pc_b", PresenceType.unavailable, ShowType.NONE));
                 Assert.Equal(XmppPresenceType.Offline, pc.PcConnectFlag);
                 Assert.Empty(pc.PCConnectDevices);
                 Assert.Equal(XmppPresenceType.Online, pc.MobileConnectFlag);
 
-                dispatcher.dispatchPresence(Presence("t11-u1", "phone1", PresenceType.unavailable, ShowType.NONE));
+                dispatcher.dispatchPresence(Presence("presence-u1", "phone1", PresenceType.unavailable, ShowType.NONE));
                 Assert.Equal(XmppPresenceType.Offline, other.MobileConnectFlag);
                 Assert.Empty(other.MobileConnectDevices);
 
                 // someone not in the directory changes nothing
-                dispatcher.dispatchPresence(Presence("t11-nobody", "_pc_x", PresenceType.available, ShowType.NONE));
+                dispatcher.dispatchPresence(Presence("presence-nobody", "_pc_x", PresenceType.available, ShowType.NONE));
             }
             finally
             {

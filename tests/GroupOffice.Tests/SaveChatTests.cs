@@ -15,7 +15,6 @@ namespace GroupOffice.Tests
     [Collection("program")]
     public class SaveChatTests
     {
-        const string SAVEAT_FORMAT = "yyyy-MM-ddTHH:mm:ss";
 
         static SqliteResultTO Run(Action<SaveChatSqliteTask> start)
         {
@@ -65,7 +64,7 @@ namespace GroupOffice.Tests
             Assert.Equal(listed.SaveAt, detail.SaveAt);
 
             // the stored time, as SaveChatToFile parses it
-            DateTime saveAt = DateTime.ParseExact(detail.SaveAt, SAVEAT_FORMAT, null);
+            DateTime saveAt = DateTime.ParseExact(detail.SaveAt, SaveChatSqliteTask.SAVEAT_FORMAT, null);
             Assert.InRange(saveAt, before, after);
 
             // newest first
@@ -100,7 +99,7 @@ namespace GroupOffice.Tests
             SaveChatDetailModel detail = Detail(Save("Minutes", text));
 
             // SaveChatFile's dialog proposes this name; the chosen path goes to SaveChatFiletoFile, which then opens notepad
-            string name = DateTime.ParseExact(detail.SaveAt, SAVEAT_FORMAT, null).ToString("yyyyMMddHHmm") + ".txt";
+            string name = DateTime.ParseExact(detail.SaveAt, SaveChatSqliteTask.SAVEAT_FORMAT, null).ToString("yyyyMMddHHmm") + ".txt";
             string path = Path.Combine(TestEnvironment.DataHome, name);
             MethodInfo toFile = typeof(SaveChatToFile).GetMethod("SaveChatFiletoFile", BindingFlags.NonPublic | BindingFlags.Instance);
             try

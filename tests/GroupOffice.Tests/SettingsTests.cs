@@ -89,21 +89,21 @@ namespace GroupOffice.Tests
         public void ProfileItemsAndTodaySettingsAreSavedAndReadBack()
         {
             // the company's policy from sign-in (LoginWorker): only the items it allows are offered and count
-            ProfileVisiblePolicy policy = ApplicationCommonData.data.GroupCompany.GetCompanyInfo("c16").profileVisiblePolicy;
+            ProfileVisiblePolicy policy = ApplicationCommonData.data.GroupCompany.GetCompanyInfo("c2").profileVisiblePolicy;
             policy.allowed = true;
             policy.visibleProfileItems = new List<string>() { "email", "mobileNo", "job" };
-            Assert.Equal(new[] { "job", "mobileNo" }, ProfileVisibleItemManager.GetPossibleItems("c16"));
-            ProfileVisibleItemManager.SetVisibleItems("c16", new List<string>() { "job", "grade" });
-            Assert.Equal("job,grade", new ApplicationConfigXml().GetCompanyConfigInfos().Find(c => c.CompanyId == "c16").ProfileVisibleItems);
-            Assert.Equal(new[] { "job" }, ProfileVisibleItemManager.GetVisibleItems("c16"));
+            Assert.Equal(new[] { "job", "mobileNo" }, ProfileVisibleItemManager.GetPossibleItems("c2"));
+            ProfileVisibleItemManager.SetVisibleItems("c2", new List<string>() { "job", "grade" });
+            Assert.Equal("job,grade", new ApplicationConfigXml().GetCompanyConfigInfos().Find(c => c.CompanyId == "c2").ProfileVisibleItems);
+            Assert.Equal(new[] { "job" }, ProfileVisibleItemManager.GetVisibleItems("c2"));
             // only the possible items count; a company without settings has none
-            ApplicationConfigData.GetConfig().SetCompanyProfileVisibleItems("c16", "email,mobileNo");
-            Assert.Equal(new[] { "mobileNo" }, ProfileVisibleItemManager.GetVisibleItems("c16"));
+            ApplicationConfigData.GetConfig().SetCompanyProfileVisibleItems("c2", "email,mobileNo");
+            Assert.Equal(new[] { "mobileNo" }, ProfileVisibleItemManager.GetVisibleItems("c2"));
             Assert.Empty(ProfileVisibleItemManager.GetVisibleItems("none"));
             // a company that does not allow it: nothing
             policy.allowed = false;
-            Assert.Empty(ProfileVisibleItemManager.GetPossibleItems("c16"));
-            Assert.Empty(ProfileVisibleItemManager.GetVisibleItems("c16"));
+            Assert.Empty(ProfileVisibleItemManager.GetPossibleItems("c2"));
+            Assert.Empty(ProfileVisibleItemManager.GetVisibleItems("c2"));
 
             ApplicationConfigData config = ApplicationConfigData.GetConfig();
             config.SetTodayMailBox(TodayMailBox.INBOX);

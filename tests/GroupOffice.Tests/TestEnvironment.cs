@@ -24,7 +24,7 @@ namespace GroupOffice.Tests
     public class TestEnvironment
     {
         /// <summary>
-        /// WPF is there (Windows). Under Mono it is not: a job that reaches a WPF type (App, Application.SetCookie) stops there.
+        /// WPF is there (Windows). Under Mono it is not: a call that reaches a WPF type (App, Application.SetCookie) stops there.
         /// </summary>
         public static readonly bool HasWpf = Type.GetType("System.Windows.Application, PresentationFramework, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35") != null;
 
