@@ -155,17 +155,17 @@ namespace GroupOffice
 			for (int i = 0; i < array.Length; i++)
 			{
 				string text = array[i];
-				string[] array2 = text.Split(new char[]
+				string[] keyValue = text.Split(new char[]
 				{
 					'='
 				});
-				if (array2.Length == 2)
+				if (keyValue.Length == 2)
 				{
 					Logger.writeInfo(new string[]
 					{
-						"App/SetArgumentDictionary Start Argument :: key=" + array2[0] + ", value=" + array2[1]
+						"App/SetArgumentDictionary Start Argument :: key=" + keyValue[0] + ", value=" + keyValue[1]
 					});
-					dictionary.Add(array2[0], array2[1]);
+					dictionary.Add(keyValue[0], keyValue[1]);
 				}
 			}
 			ApplicationCommonData.data.StartArgument.ArgumentDictionary = dictionary;
@@ -189,7 +189,7 @@ namespace GroupOffice
 
 		private int GetSameApplicationCount()
 		{
-			int num = 0;
+			int count = 0;
 			Process currentProcess = Process.GetCurrentProcess();
 			int sessionId = Process.GetCurrentProcess().SessionId;
 			Process[] processesByName = Process.GetProcessesByName(currentProcess.ProcessName);
@@ -215,7 +215,7 @@ namespace GroupOffice
 						}
 						else
 						{
-							num++;
+							count++;
 						}
 					}
 					catch (System.Exception ex)
@@ -227,7 +227,7 @@ namespace GroupOffice
 					}
 				}
 			}
-			return num;
+			return count;
 		}
 		private void PipesMessageHandler(string message)
 		{

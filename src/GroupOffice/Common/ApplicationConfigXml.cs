@@ -932,9 +932,9 @@ namespace GroupOffice.Common
             }
             return this.LockMessenger;
         }
-        public void SetLockMessenger(String viewDirectTel)
+        public void SetLockMessenger(String lockMessenger)
         {
-            this.LockMessenger = viewDirectTel;
+            this.LockMessenger = lockMessenger;
             this.SaveConfigXml();
         }
         #endregion
@@ -1009,9 +1009,9 @@ namespace GroupOffice.Common
             return this.FirstCompanyLevelExecute;
         }
 
-        public void SetFirstCompanyLevelExecute(String firstExecute)
+        public void SetFirstCompanyLevelExecute(String firstCompanyLevelExecute)
         {
-            this.FirstCompanyLevelExecute = firstExecute;
+            this.FirstCompanyLevelExecute = firstCompanyLevelExecute;
             this.SaveConfigXml();
         }
 

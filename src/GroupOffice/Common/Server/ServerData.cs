@@ -201,9 +201,9 @@ namespace GroupOffice.Common.Server
             {
                SetResult(WebExceptionProc(we, url, GetCommandToString(mCommand)));
             }
-            catch (Exception e2)
+            catch (Exception ex)
             {
-                SetResult(WebExceptionProc(e2, url, GetCommandToString(mCommand)));
+                SetResult(WebExceptionProc(ex, url, GetCommandToString(mCommand)));
             }
         }
 
