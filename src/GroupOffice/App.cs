@@ -151,10 +151,9 @@ namespace GroupOffice
 		private void SetStartArgumentDictionary(string[] args)
 		{
 			Dictionary<string, string> dictionary = new Dictionary<string, string>();
-			string[] array = args;
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < args.Length; i++)
 			{
-				string text = array[i];
+				string text = args[i];
 				string[] keyValue = text.Split(new char[]
 				{
 					'='
@@ -194,10 +193,9 @@ namespace GroupOffice
 			int sessionId = Process.GetCurrentProcess().SessionId;
 			Process[] processesByName = Process.GetProcessesByName(currentProcess.ProcessName);
 			List<Process> list = new List<Process>();
-			Process[] array = processesByName;
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < processesByName.Length; i++)
 			{
-				Process process = array[i];
+				Process process = processesByName[i];
 				if (process.SessionId == sessionId)
 				{
 					list.Add(process);

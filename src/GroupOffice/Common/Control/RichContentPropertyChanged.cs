@@ -127,7 +127,7 @@ namespace GroupOffice.Common.Control
             double max_width = 200d;
 
             //채팅창의 창 크기를 가져와서 그 크기를 넘어가면 메세지 박스의 크기를 조절해 준다
-            var isRoom = chatWindow.mDataCtx.mChatType == ChatType.room ? true : false;
+            var isRoom = chatWindow.mDataCtx.mChatType == ChatType.room;
             int offSet = 0;
 
             if (isRoom)

@@ -15,7 +15,7 @@ namespace GroupOffice.Common.Server
         public static string getCompanyCookieSessionID(string companyId)
         {
             bool isHttps = ApplicationCommonData.data.IsHttps && ApplicationCommonData.data.HttpsScope == HttpsScope.ALL;
-            string host = UrlManager.getServerURL(isHttps, ApplicationCommonData.data.GroupCompany.GetCompanyInfo(companyId).SiteUrl); ;
+            string host = UrlManager.getServerURL(isHttps, ApplicationCommonData.data.GroupCompany.GetCompanyInfo(companyId).SiteUrl);
             return GetCookieSessionId(host);
         }
 

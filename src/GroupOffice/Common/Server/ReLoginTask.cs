@@ -192,7 +192,7 @@ namespace GroupOffice.Common.Server
                 AutoResetEvent waitHandle = new AutoResetEvent(false);
                 object _object = null;
                 ServerData serverData = new ServerData();
-                serverData.SetContentType("application/x-www-form-urlencoded");
+                serverData.SetContentType(ServerData.CONTENTTYPE_FORM_URLENCODE);
                 serverData.delegateServerData += (object obj) =>
                 {
                     _object = obj;

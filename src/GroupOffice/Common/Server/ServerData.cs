@@ -385,7 +385,7 @@ namespace GroupOffice.Common.Server
         {
             
             string url = UrlManager.getDefaultServerURL(UseSSL) + subUrl;
-            HttpWebRequest httpWebrequest = (HttpWebRequest)WebRequest.Create(url) as HttpWebRequest;
+            HttpWebRequest httpWebrequest = (HttpWebRequest)WebRequest.Create(url);
             httpWebrequest.Method = "POST";
             string boundary = "---------------------------" + DateTime.Now.Ticks.ToString("x", System.Globalization.NumberFormatInfo.InvariantInfo);
             httpWebrequest.ContentType = "multipart/form-data; boundary=" + boundary;

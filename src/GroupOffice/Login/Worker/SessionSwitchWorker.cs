@@ -57,7 +57,7 @@ namespace GroupOffice.Login.Worker
                 Object taskResult = null;
 
                 ServerData serverData = new ServerData();
-                serverData.SetContentType("application/x-www-form-urlencoded");
+                serverData.SetContentType(ServerData.CONTENTTYPE_FORM_URLENCODE);
 
                 Logger.writeDebug("SessionSwitchWorker/SessionSwitchToServer companyId=" + companyId);
                 try
