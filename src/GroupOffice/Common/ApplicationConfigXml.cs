@@ -396,7 +396,11 @@ namespace GroupOffice.Common
                         Console.WriteLine(ex.ToString());
                     }
 
-                    this.LoadConfigXml("config2.xml");
+                    // config2.xml 도 잘못된 XML 이면 다시 읽지 않는다
+                    if (!filename.Equals("config2.xml"))
+                    {
+                        this.LoadConfigXml("config2.xml");
+                    }
                 }
                 catch (Exception ex)
                 {
