@@ -40,12 +40,13 @@ namespace GroupOffice.Main
         }
 
         /// <summary>
-        /// 프로그램이 로그아웃 시킴: 저장된 비밀번호가 있으면 다시 로그인
+        /// 프로그램이 로그아웃 시킴: 비밀번호 (저장했거나 실행 중에 둔 것) 가 있으면 다시 로그인
         /// </summary>
         public void ReloginEvent()
         {
             isFirstLoaded = false;
             LoadConfig();
+            _PasswordBox.Password = ApplicationConfigData.GetConfig().GetPassword() ?? string.Empty;
             if (BuildConfig.GetConfig().isSSOLoginMode() || _PasswordBox.SecurePassword.Length > 0)
             {
                 Login();
