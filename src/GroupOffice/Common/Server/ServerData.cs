@@ -444,11 +444,10 @@ namespace GroupOffice.Common.Server
             httpWebrequest.ContentLength = contentLength;
             byte[] boundarybytes;
             byte[] trailer;
+            httpWebrequest.Headers.Add("pragma", "no-cache");
+            httpWebrequest.Headers.Add("cache-control", "no-cache");
             using (Stream requestStream = httpWebrequest.GetRequestStream())
             {
-                
-                httpWebrequest.Headers.Add("pragma", "no-cache");
-                httpWebrequest.Headers.Add("cache-control", "no-cache");
                 if (values != null)
                 {
                     foreach (string name in values.Keys)
