@@ -475,47 +475,49 @@ namespace GroupOffice.Common.Server
                     boundarybytes = System.Text.Encoding.ASCII.GetBytes(string.Format("Content-Type: {0}{1}{1}", file.ContentType, Environment.NewLine));
                     requestStream.Write(boundarybytes, 0, boundarybytes.Length);
 
-                    FileStream fileStream = new FileStream(file.Filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-
-                    status.status = DownUploadStatus.Start;
-                    status.totalSize = (int)fileStream.Length;
-                    status.currentSize = 0;
-                    this.ReportStatus(0, status);
-
-
-
-
-                    byte[] buf = new byte[UPLOAD_PACKET_SIZE];
-                    int size = fileStream.Read(buf, 0, UPLOAD_PACKET_SIZE);
-                    status.status = DownUploadStatus.Doing;
-                    status.currentSize += size;
-
-                    while (size > 0)
+                    using (FileStream fileStream = new FileStream(file.Filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                     {
-                        if (this.isWorkerCancel)
+
+                        status.status = DownUploadStatus.Start;
+                        status.totalSize = (int)fileStream.Length;
+                        status.currentSize = 0;
+                        this.ReportStatus(0, status);
+
+
+
+
+                        byte[] buf = new byte[UPLOAD_PACKET_SIZE];
+                        int size = fileStream.Read(buf, 0, UPLOAD_PACKET_SIZE);
+                        status.status = DownUploadStatus.Doing;
+                        status.currentSize += size;
+
+                        while (size > 0)
                         {
-                            //Stream Close
-                            requestStream.Close();
-                            fileStream.Close();
-                            throw new GOException(GOExCode.ERR_C_WORK_CANCEL, string.Empty);
+                            if (this.isWorkerCancel)
+                            {
+                                //Stream Close
+                                requestStream.Close();
+                                fileStream.Close();
+                                throw new GOException(GOExCode.ERR_C_WORK_CANCEL, string.Empty);
+                            }
+
+                            this.ReportStatus(0, status);
+                        
+                            requestStream.Write(buf, 0, size);
+                            requestStream.Flush();
+                            size = fileStream.Read(buf, 0, UPLOAD_PACKET_SIZE);
+
+                            status.currentSize += size;
+                        
                         }
 
+                        status.status = DownUploadStatus.Finish;
                         this.ReportStatus(0, status);
-                        
-                        requestStream.Write(buf, 0, size);
-                        requestStream.Flush();
-                        size = fileStream.Read(buf, 0, UPLOAD_PACKET_SIZE);
 
-                        status.currentSize += size;
-                        
+                        boundarybytes = System.Text.Encoding.ASCII.GetBytes(Environment.NewLine);
+                        requestStream.Write(boundarybytes, 0, boundarybytes.Length);
+                        fileStream.Close();
                     }
-
-                    status.status = DownUploadStatus.Finish;
-                    this.ReportStatus(0, status);
-
-                    boundarybytes = System.Text.Encoding.ASCII.GetBytes(Environment.NewLine);
-                    requestStream.Write(boundarybytes, 0, boundarybytes.Length);
-                    fileStream.Close();
                 }
 
             
