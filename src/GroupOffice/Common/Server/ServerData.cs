@@ -601,33 +601,35 @@ namespace GroupOffice.Common.Server
                 status.currentSize = 0;
                 this.ReportStatus(0, status);
 
-                responseStream = webResponse.GetResponseStream();
-                fileStream = File.Create(downloadFilPath);
-                byte[] bytes = new byte[1024];
-                int nRead;
-
-                do
+                using (responseStream = webResponse.GetResponseStream())
+                using (fileStream = File.Create(downloadFilPath))
                 {
-                    if (this.isWorkerCancel)
+                    byte[] bytes = new byte[1024];
+                    int nRead;
+
+                    do
                     {
-                        if (webResponse != null)
-                            webResponse.Close();
-                        if (responseStream != null)
-                            responseStream.Close();
-                        if (fileStream != null)
-                            fileStream.Close();
+                        if (this.isWorkerCancel)
+                        {
+                            if (webResponse != null)
+                                webResponse.Close();
+                            if (responseStream != null)
+                                responseStream.Close();
+                            if (fileStream != null)
+                                fileStream.Close();
 
-                        throw new GOException(GOExCode.ERR_C_WORK_CANCEL, string.Empty);
-                    }        
+                            throw new GOException(GOExCode.ERR_C_WORK_CANCEL, string.Empty);
+                        }        
 
-                    nRead = responseStream.Read(bytes, 0, bytes.Length);
-                    fileStream.Write(bytes, 0, nRead);
-                    totalSize += nRead;
+                        nRead = responseStream.Read(bytes, 0, bytes.Length);
+                        fileStream.Write(bytes, 0, nRead);
+                        totalSize += nRead;
 
-                    status.status = DownUploadStatus.Doing;
-                    status.currentSize = totalSize;
-                    this.ReportStatus(0, status);
-                } while (nRead > 0);
+                        status.status = DownUploadStatus.Doing;
+                        status.currentSize = totalSize;
+                        this.ReportStatus(0, status);
+                    } while (nRead > 0);
+                }
 
                 status.status = DownUploadStatus.Finish;
                 this.ReportStatus(0, status);
