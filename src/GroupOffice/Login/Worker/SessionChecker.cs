@@ -166,7 +166,6 @@ namespace GroupOffice.Login.Worker
             {
                 mAliveResult = checkSessionAlive();
                 System.Threading.Thread.Sleep(1000);
-                isRuning = false;
             }
         }
 
@@ -177,6 +176,8 @@ namespace GroupOffice.Login.Worker
         /// <param name="e"></param>
         protected void CommandTaskComplete(object sender, RunWorkerCompletedEventArgs e)
         {
+            // 대기열은 요청한 (UI) 쓰레드에서만: 여기서 멈춤을 알려야 그 사이에 온 요청도 이 결과로 답한다
+            isRuning = false;
             DelegateSessionCheckerTask listener;
             int count = mQueue.Count;
             Logger.writeInfo("SessionCheckerTask/CommandTaskComplete  Delegate Count = " + count);
