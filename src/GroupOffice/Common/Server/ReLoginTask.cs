@@ -39,20 +39,24 @@ namespace GroupOffice.Common.Server
         //모든 쿠키가 만료되었을 경우 재로그인(세션이 만료되었을경우 중복 로그인이 발생해서 막음)
         public void ReLoginCommand(DelegateReLoginTask delegateLogin)
         {
-            mQueue.Enqueue(delegateLogin);
-
-            if (Logger.isDebug())
-                Logger.writeDebug("ReloginTask/ReLoginCommand EnqueueCount=", mQueue.Count.ToString());
-
-            if (!isRuning)
+            // 대기열과 isRuning 은 RunTask 의 결과 전달과 같은 lock 안에서만 바꾼다
+            lock (mQueue)
             {
-                isRuning = true;
-                mWorker = new BackgroundWorker();
-                mWorker.WorkerReportsProgress = true;
-                mWorker.DoWork += RunTask;
-                mWorker.ProgressChanged += progressChanged;
-                mWorker.RunWorkerCompleted += CommandTaskComplete;
-                mWorker.RunWorkerAsync();
+                mQueue.Enqueue(delegateLogin);
+
+                if (Logger.isDebug())
+                    Logger.writeDebug("ReloginTask/ReLoginCommand EnqueueCount=", mQueue.Count.ToString());
+
+                if (!isRuning)
+                {
+                    isRuning = true;
+                    mWorker = new BackgroundWorker();
+                    mWorker.WorkerReportsProgress = true;
+                    mWorker.DoWork += RunTask;
+                    mWorker.ProgressChanged += progressChanged;
+                    mWorker.RunWorkerCompleted += CommandTaskComplete;
+                    mWorker.RunWorkerAsync();
+                }
             }
         }
 
@@ -85,22 +89,25 @@ namespace GroupOffice.Common.Server
                 System.Threading.Thread.Sleep(1000);
 
                 // 프로세스 수행후 event queue 확인
-                int queueCount = mQueue.Count;
-
-                if (Logger.isDebug())
-                    Logger.writeDebug("ReloginTask/Runtask Complete Sleep with Delegate Count = " + queueCount);
-
-                for (int i = 0; i < queueCount; i++)
+                lock (mQueue)
                 {
+                    int queueCount = mQueue.Count;
 
                     if (Logger.isDebug())
-                        Logger.writeDebug("ReloginTask/Runtask Complete Delegate " + i);
+                        Logger.writeDebug("ReloginTask/Runtask Complete Sleep with Delegate Count = " + queueCount);
 
-                    DelegateReLoginTask delegateLogin = mQueue.Dequeue();
-                    delegateLogin(loginResult);
+                    for (int i = 0; i < queueCount; i++)
+                    {
+
+                        if (Logger.isDebug())
+                            Logger.writeDebug("ReloginTask/Runtask Complete Delegate " + i);
+
+                        DelegateReLoginTask delegateLogin = mQueue.Dequeue();
+                        delegateLogin(loginResult);
+                    }
+
+                    isRuning = false;
                 }
-
-                isRuning = false;
             }
         }
 
