@@ -48,6 +48,8 @@ namespace GroupOffice.Organization.Worker
 
             var waitHandle = new AutoResetEvent(false);
             OrganizationSqliteTask sqliteTask = new OrganizationSqliteTask();
+            // 실패는 기다리는 이 쓰레드에서 던진다
+            Exception syncError = null;
 
             sqliteTask.delegateTaskComplete += delegate (object obj)
             {
@@ -58,13 +60,18 @@ namespace GroupOffice.Organization.Worker
                 }
                 else
                 {
-                    throw new Exception("OrganizationSqliteTask SyncDepartment failed");
+                    syncError = new Exception("OrganizationSqliteTask SyncDepartment failed");
+                    waitHandle.Set();
                 }
             };
 
             bool clearDepartments = isInitData && (page == 0);
             sqliteTask.SyncDepartment(departments.data, clearDepartments);
             waitHandle.WaitOne();
+            if (null != syncError)
+            {
+                throw syncError;
+            }
 
             bool lastPage = System.Convert.ToBoolean(departments.page.lastPage);
             if (lastPage)
@@ -115,6 +122,7 @@ namespace GroupOffice.Organization.Worker
 
             var waitHandle = new AutoResetEvent(false);
             OrganizationSqliteTask sqliteTask = new OrganizationSqliteTask();
+            Exception syncError = null;
 
             bool clearUsers = isInitData && (page == 0);
             sqliteTask.SyncUsers(users.data, clearUsers);
@@ -127,10 +135,15 @@ namespace GroupOffice.Organization.Worker
                 }
                 else
                 {
-                    throw new Exception("OrganizationSqliteTask SyncUsers failed");
+                    syncError = new Exception("OrganizationSqliteTask SyncUsers failed");
+                    waitHandle.Set();
                 }
             };
             waitHandle.WaitOne();
+            if (null != syncError)
+            {
+                throw syncError;
+            }
 
             bool lastPage = System.Convert.ToBoolean(users.page.lastPage);
             if (lastPage)
@@ -168,6 +181,7 @@ namespace GroupOffice.Organization.Worker
         {
             var waitHandle = new AutoResetEvent(false);
             var sqliteTask = new OrganizationSqliteTask();
+            Exception syncError = null;
 
             // Relation Data 초기 array clear
             if (page == 0)
@@ -212,10 +226,15 @@ namespace GroupOffice.Organization.Worker
                 }
                 else
                 {
-                    throw new Exception("OrganizationSqliteTask SyncRelation failed");
+                    syncError = new Exception("OrganizationSqliteTask SyncRelation failed");
+                    waitHandle.Set();
                 }
             };
             waitHandle.WaitOne();
+            if (null != syncError)
+            {
+                throw syncError;
+            }
 
             bool lastPage = System.Convert.ToBoolean(relationTO.page.lastPage);
             if (lastPage)
@@ -281,6 +300,7 @@ namespace GroupOffice.Organization.Worker
 
             var waitHandle = new AutoResetEvent(false);
             OrganizationSqliteTask sqliteTask = new OrganizationSqliteTask();
+            Exception syncError = null;
             sqliteTask.SyncDomainCodes(domainCodesTO.data);
             sqliteTask.delegateTaskComplete += delegate (object obj)
             {
@@ -291,10 +311,15 @@ namespace GroupOffice.Organization.Worker
                 }
                 else
                 {
-                    throw new Exception("OrganizationSqliteTask SyncDomainCodes failed");
+                    syncError = new Exception("OrganizationSqliteTask SyncDomainCodes failed");
+                    waitHandle.Set();
                 }
             };
             waitHandle.WaitOne();
+            if (null != syncError)
+            {
+                throw syncError;
+            }
 
             bool lastPage = System.Convert.ToBoolean(domainCodesTO.page.lastPage);
             if (!lastPage)
