@@ -183,15 +183,29 @@ namespace GroupOffice.Organization.Worker
             var sqliteTask = new OrganizationSqliteTask();
             Exception syncError = null;
 
-            // Relation Data 초기 array clear
+            // Relation Data 초기 array clear (따로 task: 이 delegate 는 SyncRelation 의 완료에 불리지 않는다)
             if (page == 0)
             {
-                sqliteTask.ClearRealationTable(relationTargetTO.data);
-                sqliteTask.delegateTaskComplete += delegate (object obj)
+                var clearTask = new OrganizationSqliteTask();
+                clearTask.ClearRealationTable(relationTargetTO.data);
+                clearTask.delegateTaskComplete += delegate (object obj)
                 {
-                    waitHandle.Set();
+                    SqliteResultTO resultTO = obj as SqliteResultTO;
+                    if (null != resultTO && GOExCode.SUCCESS.Equals(resultTO.code))
+                    {
+                        waitHandle.Set();
+                    }
+                    else
+                    {
+                        syncError = new Exception("OrganizationSqliteTask ClearRealationTable failed");
+                        waitHandle.Set();
+                    }
                 };
                 waitHandle.WaitOne();
+                if (null != syncError)
+                {
+                    throw syncError;
+                }
             }
 
             RelationTO relationTO = GetRelations(page, GET_RELATIONS_SIZE, relationTargetTO.data);
