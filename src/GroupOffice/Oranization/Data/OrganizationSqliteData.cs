@@ -428,7 +428,7 @@ namespace GroupOffice.Oranization.Data {
                 int insertCount = 0;
                 int updateCount = 0;
 
-                SQLiteDataReader innerReader;
+                SQLiteDataReader innerReader = null;
                 foreach (var item in data) {
 
                     pParent_Id.Value = item.id;
@@ -493,6 +493,9 @@ namespace GroupOffice.Oranization.Data {
                             }
                         } catch (SQLiteException e) {
                             Logger.writeError("OrganizationSqliteData/SyncRelation SQLiteException - " + e.Message + ",  Parent_Id=" + item.id + ",  pMember_id=" + uItem.userId);
+                            if (innerReader != null) {
+                                innerReader.Close();
+                            }
                         }
                     }
                 }
