@@ -105,7 +105,14 @@ namespace GroupOffice.attchFile
             {
                 folderPath = ApplicationConfigData.GetConfig().GetDownloadPath();
             }
-            Process.Start(folderPath);
+            try
+            {
+                Process.Start(folderPath);
+            }
+            catch (System.ComponentModel.Win32Exception exception)
+            {
+                GOMsgBox.Show(exception.Message, this);
+            }
         }
 
         public void DownFileName_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
