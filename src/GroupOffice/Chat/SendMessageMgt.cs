@@ -274,7 +274,20 @@ namespace GroupOffice.Chat
             downQueue.RemoveAt(0);
             currentDown = speech;
             AttachFileFileEntity file = FileOf(speech);
-            string filePath = downPaths[speech] ?? AttachDownloadQueue.GetDownloadFilePath(file.attName);
+            string filePath;
+            try
+            {
+                filePath = downPaths[speech] ?? AttachDownloadQueue.GetDownloadFilePath(file.attName);
+            }
+            catch (Exception)
+            {
+                // 받을 곳을 정하지 못한 파일은 실패로 두고 다음 파일로
+                downPaths.Remove(speech);
+                SetDownStatus(speech, FileDownUploadStatus.DownloadFail, FileDownUploadStatus.UploadFileDownFail);
+                currentDown = null;
+                DownloadNext();
+                return;
+            }
             downPaths.Remove(speech);
 
             downWorker = new ChatWorker();

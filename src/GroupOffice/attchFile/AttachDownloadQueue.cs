@@ -74,7 +74,18 @@ namespace GroupOffice.attchFile
             current = waitItems[0];
             waitItems.RemoveAt(0);
             AttachFileSpeech item = current;
-            string filePath = GetDownloadFilePath(item.uploadFile.attName);
+            string filePath;
+            try
+            {
+                filePath = GetDownloadFilePath(item.uploadFile.attName);
+            }
+            catch (System.Exception)
+            {
+                // 받을 곳을 정하지 못한 항목 (파일 이름에 쓸 수 없는 글자, 만들 수 없는 폴더) 은 실패로 두고 다음 항목으로
+                SetStatus(item, FileDownUploadStatus.DownloadFail);
+                DownloadNext();
+                return;
+            }
 
             currentWorker = new ChatWorker();
             currentWorker.CommandComplete += delegate (CommandResultTO result)
