@@ -1782,9 +1782,11 @@ namespace GroupOffice.Chat
 
         private void run(object sender, DoWorkEventArgs e)
         {
-            while (!isWorkerCancel)
+            // 캡처 레이어를 닫거나 다시 열면 (새 worker) 이 worker 는 멈춘다
+            BackgroundWorker worker = (BackgroundWorker)sender;
+            while (!isWorkerCancel && worker == mCaptureClipboardDetectWorker)
             {
-                mCaptureClipboardDetectWorker.ReportProgress(0);
+                worker.ReportProgress(0);
                 System.Threading.Thread.Sleep(1000);
             }
         }
