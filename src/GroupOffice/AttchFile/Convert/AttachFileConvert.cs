@@ -77,6 +77,7 @@ namespace GroupOffice.AttchFile.Convert
                     String uiPath = System.Windows.Forms.Application.StartupPath + "/AttachFile/UIContent/message_image.xaml";
                     fs = new System.IO.FileStream(uiPath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
                     Grid newChatBubble = XamlReader.Load(fs) as Grid;
+                    fs.Close();
 
                     /* CONTROLS IN XAML FILE */
                     Image _resImage = (Image)newChatBubble.FindName("_image");

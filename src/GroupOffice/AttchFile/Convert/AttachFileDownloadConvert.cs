@@ -50,6 +50,7 @@ namespace GroupOffice.AttchFile.Convert
                 fs = new System.IO.FileStream(strUiPath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
     
                 Grid stack = XamlReader.Load(fs) as Grid;
+                fs.Close();
 
                 if(speech.uploadFile.uploadStatus == FileDownUploadStatus.DownloadReady)
                 {

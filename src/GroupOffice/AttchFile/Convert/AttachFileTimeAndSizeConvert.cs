@@ -18,6 +18,7 @@ namespace GroupOffice.AttchFile.Convert
                 String uiPath = System.Windows.Forms.Application.StartupPath + "/AttachFile/UIContent/file_time_size.xaml";
                 fs = new System.IO.FileStream(uiPath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
                 Grid newChatBubble = XamlReader.Load(fs) as Grid;
+                fs.Close();
 
                 /* CONTROLS IN XAML FILE */
                 TextBlock _resTextBlock = (TextBlock)newChatBubble.FindName("_tb");
