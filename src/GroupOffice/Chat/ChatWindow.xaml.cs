@@ -2045,7 +2045,7 @@ namespace GroupOffice.Chat
         #region Search
         private void _SearchLayer_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            if (this.Visibility == Visibility.Visible)
+            if (_SearchLayer.Visibility == Visibility.Visible)
             {
                 this.Dispatcher.BeginInvoke(new Action(() =>
                 {
