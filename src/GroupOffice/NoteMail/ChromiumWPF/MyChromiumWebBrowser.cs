@@ -214,13 +214,19 @@ namespace GroupOffice.NoteMail.ChromiumWPF
             Console.WriteLine("MyChromiumWebBrowser/OnPreviewTextInput e.Text=" + e.Text + ", Device=" + e.Device + ", InputMethod.Current.ImeConversionMode="+ System.Windows.Input.InputMethod.Current.ImeConversionMode + ", InputMethod.Current.ImeSentenceMode =" + System.Windows.Input.InputMethod.Current.ImeSentenceMode);
             if (System.Windows.Input.InputMethod.Current.ImeConversionMode == ImeConversionModeValues.Native)
             {
+                // IME 가 여러 글자를 한 번에 확정해도 그 글자를 모두 보낸다
+                bool isSent = false;
                 foreach (char c in e.Text)
                 {
                     if (char.GetUnicodeCategory(c) == UnicodeCategory.OtherLetter)
                     {
                         GetBrowser().GetHost().SendKeyEvent(258, (int)c, 0);
-                        return;
+                        isSent = true;
                     }
+                }
+                if (isSent)
+                {
+                    return;
                 }
             }
             base.OnPreviewTextInput(e);
