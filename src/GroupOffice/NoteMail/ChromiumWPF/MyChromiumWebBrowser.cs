@@ -176,7 +176,8 @@ namespace GroupOffice.NoteMail.ChromiumWPF
             var scanCode = MapVirtualKey((uint)virtualKey, MapType.MAPVK_VK_TO_VSC);
             StringBuilder stringBuilder = new StringBuilder(2);
 
-            var result = ToUnicode((uint)virtualKey, scanCode, keyboardState, stringBuilder, stringBuilder.Capacity, 0);
+            // wFlags 0x4: 키보드 상태 (dead key) 를 바꾸지 않는다. 로그용 변환이 악센트 입력을 지우지 않도록
+            var result = ToUnicode((uint)virtualKey, scanCode, keyboardState, stringBuilder, stringBuilder.Capacity, 0x4);
             switch (result)
             {
                 case -1:
