@@ -83,6 +83,9 @@ namespace GroupOffice.AlimTalk
             AlimTalkWorker worker = new AlimTalkWorker();
             worker.CommandComplete += result =>
             {
+                // 그 사이에 다른 공지를 골랐으면 늦게 온 상세는 버린다
+                if (talk != _TalkList.SelectedItem)
+                    return;
                 if (!GOExCode.SUCCESS.Equals(result.code))
                 {
                     GOMsgBox.Show(result, this);
