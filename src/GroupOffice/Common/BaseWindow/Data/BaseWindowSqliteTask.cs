@@ -54,8 +54,6 @@ namespace GroupOffice.Common.BaseWindow.Data
                         resultData.obj = sqliteObject.getWindowSize(mParamMap[F_IDENTITY] as string);
                         break;
                 }
-
-                sqliteObject.Close();
             }
             catch (SQLiteException ex)
             {
@@ -70,6 +68,10 @@ namespace GroupOffice.Common.BaseWindow.Data
                 resultData.message = Properties.Resources.MSG_ERR_SQL;
 
                 Logger.writeError("BaseWindowSqliteTask/worker Command=" + mCommand + ", NullReferenceException msg - " + ex.Message + ", Source=" + ex.Source);
+            }
+            finally
+            {
+                sqliteObject.Close();
             }
 
             this.mResultObject = resultData;
