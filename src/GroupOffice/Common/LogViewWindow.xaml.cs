@@ -25,6 +25,7 @@ namespace GroupOffice.Common
         private static String LOG_PATH = FileUtil.GetApplicationLogPath() + "\\" + "groupoffice.log";
         // 보여준 곳까지 (byte): 그 뒤에 쓰인 줄을 보인다
         private static long mReadPosition;
+        private FileSystemWatcher watcher;
        
 
         public LogViewWindow()
@@ -38,13 +39,22 @@ namespace GroupOffice.Common
             Logger.TurnOnLogging(log4net.Core.Level.Debug);
             mReadPosition = new FileInfo(LOG_PATH).Length;
 
-            FileSystemWatcher watcher = new FileSystemWatcher();
+            watcher = new FileSystemWatcher();
             watcher.Path = FileUtil.GetApplicationLogPath();
             watcher.Filter = "groupoffice.log";
             watcher.NotifyFilter = NotifyFilters.Size | NotifyFilters.LastWrite;
 
             watcher.Changed += new FileSystemEventHandler(OnChanged);
             watcher.EnableRaisingEvents = true;
+        }
+        // 창을 닫으면 로그 감시도 끝낸다
+        protected override void OnClosed(EventArgs e)
+        {
+            if (watcher != null)
+            {
+                watcher.Dispose();
+            }
+            base.OnClosed(e);
         }
         private static void OnChanged(object source, FileSystemEventArgs e)
         {
